@@ -1,0 +1,143 @@
+namespace ESRI.ArcGIS.Video.Common.Enums
+{
+    /// <summary>
+    /// Enumerated value for each known Video Metadata element
+    /// </summary>
+    public enum MetaDataUID
+    {
+        /// <summary>
+        /// NO_VALUE is 0, so default(MetaDataUID) means no element is set.
+        /// </summary>
+        NO_VALUE,
+
+        /// <summary>
+        /// Counting up from NO_VALUE, this group runs 1 through 27.
+        /// </summary>
+        UID_UNIX_TIME_STAMP,
+        UID_MISSION_ID,
+        UID_PLATFORM_HEADING_ANGLE,
+        UID_PLATFORM_PITCH_ANGLE,
+        UID_PLATFORM_ROLL_ANGLE,
+        UID_PLATFORM_DESIGNATION,
+        UID_IMAGE_SOURCE_SENSOR,
+        UID_IMAGE_COORDINATE_SYSTEM,
+        UID_SENSOR_LATITUDE,
+        UID_SENSOR_LONGITUDE,
+        UID_SENSOR_TRUE_ALTITUDE,
+        UID_SENSOR_HORIZONTAL_FIELD_OF_VIEW,
+        UID_SENSOR_VERTICAL_FIELD_OF_VIEW,
+        UID_SLANT_RANGE,
+        UID_TARGET_WIDTH,
+        UID_FRAME_CENTER_LATITUDE,
+        UID_FRAME_CENTER_LONGITUDE,
+        UID_FRAME_CENTER_ELEVATION,
+        UID_CORNER_LATITUDE_POINT_1,
+        UID_CORNER_LONGITUDE_POINT_1,
+        UID_CORNER_LATITUDE_POINT_2,
+        UID_CORNER_LONGITUDE_POINT_2,
+        UID_CORNER_LATITUDE_POINT_3,
+        UID_CORNER_LONGITUDE_POINT_3,
+        UID_CORNER_LATITUDE_POINT_4,
+        UID_CORNER_LONGITUDE_POINT_4,
+        UID_EVENT_START_TIME_UTC,
+
+        /// <summary>
+        /// Jumps to 257, so this block starts at 257 and runs to 278; the range 28-256 stays
+        /// unused.
+        /// </summary>
+        UID_SECURITY_CLASSIFICATION = 257,
+        UID_CLASSIFYING_COUNTRY_AND_RELEASING_INSTRUCTIONS_COUNTRY_CODING_METHOD,
+        UID_CLASSIFYING_COUNTRY,
+        UID_SECURITY_SCISHI_INFORMATION,
+        UID_CAVEATS,
+        UID_RELEASING_INSTRUCTIONS,
+        UID_CLASSIFIED_BY,
+        UID_DERIVED_FROM,
+        UID_CLASSIFICATION_REASON,
+        UID_DECLASSIFICATION_DATE,
+        UID_CLASSIFICATION_AND_MARKING_SYSTEM,
+        UID_OBJECT_COUNTRY_CODING_METHOD,
+        UID_OBJECT_COUNTRY_CODES,
+        UID_CLASSIFICATION_COMMENTS,
+        UID_UMID_VIDEO,
+        UID_UMID_AUDIO,
+        UID_UMID_DATA,
+        UID_UMID_SYSTEM,
+        UID_STREAM_ID,
+        UID_TRANSPORT_STREAM_ID,
+        UID_ITEM_DESIGNATOR_ID,
+        UID_MISB0102VERSION,
+
+        /// <summary>
+        /// Starts a new block at 513, so UID_MISB0601CHECKSUM is 513, UID_PLATFORM_TAIL_NUMBER 514,
+        /// and so on up to 563.
+        /// </summary>
+        UID_MISB0601CHECKSUM = 513,
+        UID_PLATFORM_TAIL_NUMBER,
+        UID_PLATFORM_TRUE_AIR_SPEED,
+        UID_PLATFORM_INDICATED_AIR_SPEED,
+        UID_SENSOR_RELATIVE_AZIMUTH_ANGLE,
+        UID_SENSOR_RELATIVE_ELEVATION_ANGLE,
+        UID_SENSOR_RELATIVE_ROLL_ANGLE,
+        UID_ICING_DETECTED,
+        UID_WIND_DIRECTION,
+        UID_WIND_SPEED,
+        UID_STATIC_PRESSURE,
+        UID_DENSITY_ALTITUDE,
+        UID_OUTSIDE_AIR_TEMPERATURE,
+        UID_TARGET_LOCATION_LATITUDE,
+        UID_TARGET_LOCATION_LONGITUDE,
+        UID_TARGET_LOCATION_ELEVATION,
+        UID_TARGET_TRACK_GATE_WIDTH,
+        UID_TARGET_TRACK_GATE_HEIGHT,
+        UID_TARGET_ERROR_ESTIMATE_CE90,
+        UID_TARGET_ERROR_ESTIMATE_LE90,
+        UID_GENERIC_FLAG_DATA_01,
+        UID_DIFFERENTIAL_PRESSURE,
+        UID_PLATFORM_ANGLE_OF_ATTACK,
+        UID_PLATFORM_VERTICAL_SPEED,
+        UID_PLATFORM_SIDESLIP_ANGLE,
+        UID_AIRFIELD_BAROMETRIC_PRESSURE,
+        UID_AIRFIELD_ELEVATION,
+        UID_RELATIVE_HUMIDITY,
+        UID_PLATFORM_GROUND_SPEED,
+        UID_GROUND_RANGE,
+        UID_PLATFORM_FUEL_REMAINING,
+        UID_PLATFORM_CALL_SIGN,
+        UID_WEAPON_LOAD,
+        UID_WEAPON_FIRED,
+        UID_LASER_PRF_CODE,
+        UID_SENSOR_FIELD_OF_VIEW_NAME,
+        UID_PLATFORM_MAGNETIC_HEADING,
+        UID_UASLDS_VERSION_NUMBER,
+        UID_TARGET_LOCATION_COVARIANCE_MATRIX,
+        UID_ALT_PLATFORM_LATITUDE,
+        UID_ALT_PLATFORM_LONGITUDE,
+        UID_ALT_PLATFORM_ALTITUDE,
+        UID_ALT_PLATFORM_NAME,
+        UID_ALT_PLATFORM_HEADING,
+        UID_RVT_LOCAL_DATASET,
+        UID_VMTI_LOCAL_DATASET,
+        UID_SENSOR_ELLIPSOID_HEIGHT,
+        UID_ALTERNATE_PLATFORM_ELLIPSOID_HEIGHT,
+        UID_OPERATIONAL_MODE,
+        UID_FRAME_CENTER_HEIGHT_ABOVE_ELLIPSOID,
+        UID_SENSOR_NORTH_VELOCITY,
+        /// <summary>
+        /// Adding members after this one is safe until the count reaches 1024, because the next
+        /// block is fixed at 1025.
+        /// </summary>
+        UID_SENSOR_EAST_VELOCITY,
+
+        #region Values 1025-1028 are custom Metadata values
+        /// <summary>
+        /// Explicit 1025 keeps these custom values apart from the standard blocks; the next three
+        /// are 1026, 1027 and 1028.
+        /// </summary>
+        UID_START_DATE_TIME_UTC = 1025,
+        UID_SENSOR_ROLL_ANGLE,
+        UID_ANGLE_TO_NORTH,
+        UID_OBLIQUITY_ANGLE
+        #endregion
+    }
+}

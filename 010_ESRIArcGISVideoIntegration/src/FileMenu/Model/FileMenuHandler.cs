@@ -1,0 +1,7 @@
+namespace ESRI.ArcGIS.Video.Integration.FileMenu.Model
+{
+    /// <summary>
+    /// FileMenuHandler delegate
+    /// </summary>
+    public delegate void FileMenuHandler(object sender, FileMenuEventArgs args);
+}
