@@ -251,7 +251,7 @@ namespace AvDLL
 		/// Each item is written as a big-endian 16-bit word and only its low 16 bits are kept, so
 		/// 65535 is the largest value that survives unchanged.
 		/// </summary>
-		static public byte[] EmitVDC(int cls, int id, int[] items)
+		static public byte[] EmitVDC(int cls, int id, params int[] items)
 		{
 			byte[] hdr = EmitSignature(cls, id, items.Length * 2);
 			byte[] ret = new byte[hdr.Length + items.Length * 2];
@@ -269,7 +269,7 @@ namespace AvDLL
 		/// The total size is summed first so the result is allocated once, and the parts are then
 		/// copied in the order given.
 		/// </summary>
-		static public byte[] EmitConcatenated(byte[][] classes)
+		static public byte[] EmitConcatenated(params byte[][] classes)
 		{
 			int len = 0, pos = 0;
 			foreach (byte[] clss in classes)
