@@ -16,5 +16,11 @@ namespace AvDLL
         PLAYBACK_SCALED = 1 << 4,
         PLAYBACK_DISCONNECTED = 1 << 5,
         PLAYBACK_EOM = 1 << 6,
+        PLAYBACK_SEEKING = 1 << 7,
+        PLAYBACK_CUING = 1 << 8,
+        PLAYBACK_INACTIVE = 1 << 7,
+        PLAYBACK_BUFFERING = 1 << 8,
+        PLAYBACK_READY = 1 << 9,
+        PLAYBACK_BUFFER_LOW = 1 << 10,
     }
 }

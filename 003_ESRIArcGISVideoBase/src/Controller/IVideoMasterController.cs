@@ -7,15 +7,12 @@ using ESRI.ArcGIS.Video.Base.Events;
 using ESRI.ArcGIS.Video.Base.Model;
 using ESRI.ArcGIS.Video.Common;
 using ESRI.ArcGIS.Video.Common.Enums;
-using ESRI.ArcGIS.Video.Common.GeoprocessorHelper;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Carto;
 using System.Timers;
 using System.Collections.Concurrent;
 using System.IO;
-using ESRI.ArcGIS.Video.Base.MetadataProvider;
 using ESRI.ArcGIS.Video.Common.Properties;
-using ESRI.ArcGIS.Video.Common.ActiveQueryAction;
 
 namespace ESRI.ArcGIS.Video.Base.Controller
 {

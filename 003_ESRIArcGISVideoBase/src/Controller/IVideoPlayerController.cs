@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows;
 using ESRI.ArcGIS.Video.Base.Events;
 using System.Windows.Threading;
-using ESRI.ArcGIS.Video.Base.MetadataProvider;
 using System.IO;
 using ESRI.ArcGIS.Video.Common.Enums;
 using System.Runtime.InteropServices.ComTypes;

@@ -12,6 +12,8 @@ using ESRI.ArcGIS.Video.Common.ArcObjects;
 using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Video.Common.Extensions;
 using ESRI.ArcGIS.Video.Common.Logging;
+using SpatialReferenceExtensions = ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.SpatialReferenceExtensions;
+using static ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.GeodatabaseExtensions;
 using log4net;
 namespace ESRI.ArcGIS.Video.Base.Controller
 {
@@ -682,12 +684,12 @@ namespace ESRI.ArcGIS.Video.Base.Controller
             if (_frameOutlineFeatureClass != null)
             {
                 var correctGeometry = VideoItem.VideoItemInfo.IsFrameOutlineCorrectionEnabled;
-                WriteFeaturesWithRetries(metadataList, _frameOutlineFeatureClass, _frameOutlineFieldIndexes, VideoRecordingType.FrameOutline, correctGeometry, retries, sourceVideoPath);
+                WriteFeaturesWithRetries(metadataList, _frameOutlineFeatureClass, _frameOutlineFieldIndexes, VideoRecordingType.Outline, correctGeometry, retries, sourceVideoPath);
             }
 
             if (_targetFeatureClass != null)
             {
-                WriteFeaturesWithRetries(metadataList, _targetFeatureClass, _targetFieldIndexes, VideoRecordingType.FrameCenter, false, retries, sourceVideoPath);
+                WriteFeaturesWithRetries(metadataList, _targetFeatureClass, _targetFieldIndexes, VideoRecordingType.Target, false, retries, sourceVideoPath);
             }
                      
             var activeView = ArcMap.Document.FocusMap as IActiveView;

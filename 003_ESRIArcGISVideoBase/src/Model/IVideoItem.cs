@@ -4,7 +4,6 @@ using System.IO;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Video.Base.Controller;
-using ESRI.ArcGIS.Video.Base.MetadataProvider;
 using ESRI.ArcGIS.Video.Common;
 using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Geometry;

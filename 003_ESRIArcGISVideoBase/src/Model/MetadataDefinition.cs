@@ -139,7 +139,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                 {
                     // LOCAL DATA SET (LDS) ELEMENTS
                     {
-                        MetaDataUID.Checksum,
+                        MetaDataUID.UID_MISB0601CHECKSUM,
                         new MetadataDefinition(
                             "1", //tag
                             "Checksum", //ldsName
@@ -154,7 +154,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "checksum")
                     },
                     {
-                        MetaDataUID.TimeStamp,
+                        MetaDataUID.UID_UNIX_TIME_STAMP,
                         new MetadataDefinition(
                             "2", //tag
                             "UNIX Time Stamp", //ldsName
@@ -169,7 +169,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "timestamp") //Microseconds
                     },
                     {
-                        MetaDataUID.MissionID,
+                        MetaDataUID.UID_MISSION_ID,
                         new MetadataDefinition(
                             "3", //tag
                             "Mission ID", //ldsName
@@ -184,7 +184,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "m_number") //String
                     },
                     {
-                        MetaDataUID.PlatformTailNumber,
+                        MetaDataUID.UID_PLATFORM_TAIL_NUMBER,
                         new MetadataDefinition(
                             "4", //tag
                             "Platform Tail Number", //ldsName
@@ -199,7 +199,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_tail") //String
                     },
                     {
-                        MetaDataUID.PlatformHeadingAngle,
+                        MetaDataUID.UID_PLATFORM_HEADING_ANGLE,
                         new MetadataDefinition(
                             "5", //tag
                             "Platform Heading Angle", //ldsName
@@ -214,7 +214,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_heading") //Degrees
                     },
                     {
-                        MetaDataUID.PlatformPitchAngle,
+                        MetaDataUID.UID_PLATFORM_PITCH_ANGLE,
                         new MetadataDefinition(
                             "6", //tag
                             "Platform Pitch Angle", //ldsName
@@ -229,7 +229,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_pitch") //Degrees
                     },
                     {
-                        MetaDataUID.PlatformRollAngle,
+                        MetaDataUID.UID_PLATFORM_ROLL_ANGLE,
                         new MetadataDefinition(
                             "7", //tag
                             "Platform Roll Angle", //ldsName
@@ -244,7 +244,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_roll") //Degrees
                     },
                     {
-                        MetaDataUID.PlatformTrueAirspeed,
+                        MetaDataUID.UID_PLATFORM_TRUE_AIR_SPEED,
                         new MetadataDefinition(
                             "8", //tag
                             "Platform True Airspeed", //ldsName
@@ -259,7 +259,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_spd_t") //Meters/Second
                     },
                     {
-                        MetaDataUID.PlatformIndicatedAirspeed,
+                        MetaDataUID.UID_PLATFORM_INDICATED_AIR_SPEED,
                         new MetadataDefinition(
                             "9", //tag
                             "Platform Indicated Airspeed", //ldsName
@@ -274,7 +274,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_spd_i") //Meters/Second
                     },
                     {
-                        MetaDataUID.PlatformDesignation,
+                        MetaDataUID.UID_PLATFORM_DESIGNATION,
                         new MetadataDefinition(
                             "10", //tag
                             "Platform Designation", //ldsName
@@ -289,7 +289,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "m_platform") //String
                     },
                     {
-                        MetaDataUID.ImageSourceSensor,
+                        MetaDataUID.UID_IMAGE_SOURCE_SENSOR,
                         new MetadataDefinition(
                             "11", //tag
                             "Image Source Sensor", //ldsName
@@ -304,7 +304,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "img_src_dev") //String
                     },
                     {
-                        MetaDataUID.ImageCoordinateSystem,
+                        MetaDataUID.UID_IMAGE_COORDINATE_SYSTEM,
                         new MetadataDefinition(
                             "12", //tag
                             "Image Coordinate System", //ldsName
@@ -319,7 +319,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "coord_sys") //String
                     },
                     {
-                        MetaDataUID.SensorLatitude,
+                        MetaDataUID.UID_SENSOR_LATITUDE,
                         new MetadataDefinition(
                             "13", //tag
                             "Sensor Latitude", //ldsName
@@ -334,7 +334,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_y") //Degrees
                     },
                     {
-                        MetaDataUID.SensorLongitude,
+                        MetaDataUID.UID_SENSOR_LONGITUDE,
                         new MetadataDefinition(
                             "14", //tag
                             "Sensor Longitude", //ldsName
@@ -349,7 +349,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_x") //Degrees
                     },
                     {
-                        MetaDataUID.SensorTrueAltitude,
+                        MetaDataUID.UID_SENSOR_TRUE_ALTITUDE,
                         new MetadataDefinition(
                             "15", //tag
                             "Sensor True Altitude", //ldsName
@@ -364,7 +364,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_z") //Meters
                     },
                     {
-                        MetaDataUID.SensorHorizontalFieldOfView,
+                        MetaDataUID.UID_SENSOR_HORIZONTAL_FIELD_OF_VIEW,
                         new MetadataDefinition(
                             "16", //tag
                             "Sensor Horizontal Field of View", //ldsName
@@ -379,7 +379,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "fov_horizontal") //Degrees
                     },
                     {
-                        MetaDataUID.SensorVerticalFieldOfView,
+                        MetaDataUID.UID_SENSOR_VERTICAL_FIELD_OF_VIEW,
                         new MetadataDefinition(
                             "17", //tag
                             "Sensor Vertical Field of View", //ldsName
@@ -394,7 +394,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "fov_vertical") //Degrees
                     },
                     {
-                        MetaDataUID.SensorRelativeAzimuthAngle,
+                        MetaDataUID.UID_SENSOR_RELATIVE_AZIMUTH_ANGLE,
                         new MetadataDefinition(
                             "18", //tag
                             "Sensor Relative Azimuth Angle", //ldsName
@@ -409,7 +409,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_azm_ang") //Degrees
                     },
                     {
-                        MetaDataUID.SensorRelativeElevationAngle,
+                        MetaDataUID.UID_SENSOR_RELATIVE_ELEVATION_ANGLE,
                         new MetadataDefinition(
                             "19", //tag
                             "Sensor Relative Elevation Angle", //ldsName
@@ -424,7 +424,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_ele_ang") //Degrees
                     },
                     {
-                        MetaDataUID.SensorRelativeRollAngle,
+                        MetaDataUID.UID_SENSOR_RELATIVE_ROLL_ANGLE,
                         new MetadataDefinition(
                             "20", //tag
                             "Sensor Relative Roll Angle", //ldsName
@@ -439,7 +439,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_roll_ang") //Degrees
                     },
                     {
-                        MetaDataUID.SlantRange,
+                        MetaDataUID.UID_SLANT_RANGE,
                         new MetadataDefinition(
                             "21", //tag
                             "Slant Range", //ldsName
@@ -454,7 +454,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "slant_range") //Meters
                     },
                     {
-                        MetaDataUID.TargetWidth,
+                        MetaDataUID.UID_TARGET_WIDTH,
                         new MetadataDefinition(
                             "22", //tag
                             "Target Width", //ldsName
@@ -469,7 +469,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "target_w") //Meters
                     },
                     {
-                        MetaDataUID.FrameCenterLatitude,
+                        MetaDataUID.UID_FRAME_CENTER_LATITUDE,
                         new MetadataDefinition(
                             "23", //tag
                             "Frame Center Latitude", //ldsName
@@ -484,7 +484,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_y") //Degrees
                     },
                     {
-                        MetaDataUID.FrameCenterLongitude,
+                        MetaDataUID.UID_FRAME_CENTER_LONGITUDE,
                         new MetadataDefinition(
                             "24", //tag
                             "Frame Center Longitude", //ldsName
@@ -499,7 +499,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_x") //Degrees
                     },
                     {
-                        MetaDataUID.FrameCenterElevation,
+                        MetaDataUID.UID_FRAME_CENTER_ELEVATION,
                         new MetadataDefinition(
                             "25", //tag
                             "Frame Center Elevation", //ldsName
@@ -514,7 +514,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_z") //Meters
                     },
                     {
-                        MetaDataUID.OffsetCornerLatitude1,
+                        MetaDataUID.UID_CORNER_LATITUDE_POINT_1,
                         new MetadataDefinition(
                             "26", //tag
                             "Offset Corner Latitude Point 1", //ldsName
@@ -529,7 +529,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_ul_dy") //Degrees
                     },
                     {
-                        MetaDataUID.OffsetCornerLongitude1,
+                        MetaDataUID.UID_CORNER_LONGITUDE_POINT_1,
                         new MetadataDefinition(
                             "27", //tag
                             "Offset Corner Longitude Point 1", //ldsName
@@ -544,7 +544,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_ul_dx") //Degrees
                     },
                     {
-                        MetaDataUID.OffsetCornerLatitude2,
+                        MetaDataUID.UID_CORNER_LATITUDE_POINT_2,
                         new MetadataDefinition(
                             "28", //tag
                             "Offset Corner Latitude Point 2", //ldsName
@@ -559,7 +559,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_ur_dy") //Degrees
                     },
                     {
-                        MetaDataUID.OffsetCornerLongitude2,
+                        MetaDataUID.UID_CORNER_LONGITUDE_POINT_2,
                         new MetadataDefinition(
                             "29", //tag
                             "Offset Corner Longitude Point 2", //ldsName
@@ -574,7 +574,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_ur_dx") //Degrees
                     },
                     {
-                        MetaDataUID.OffsetCornerLatitude3,
+                        MetaDataUID.UID_CORNER_LATITUDE_POINT_3,
                         new MetadataDefinition(
                             "30", //tag
                             "Offset Corner Latitude Point 3", //ldsName
@@ -589,7 +589,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_lr_dy") //Degrees
                     },
                     {
-                        MetaDataUID.OffsetCornerLongitude3,
+                        MetaDataUID.UID_CORNER_LONGITUDE_POINT_3,
                         new MetadataDefinition(
                             "31", //tag
                             "Offset Corner Longitude Point 3", //ldsName
@@ -604,7 +604,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_lr_dx") //Degrees
                     },
                     {
-                        MetaDataUID.OffsetCornerLatitude4,
+                        MetaDataUID.UID_CORNER_LATITUDE_POINT_4,
                         new MetadataDefinition(
                             "32", //tag
                             "Offset Corner Latitude Point 4", //ldsName
@@ -619,7 +619,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_ll_dy") //Degrees
                     },
                     {
-                        MetaDataUID.OffsetCornerLongitude4,
+                        MetaDataUID.UID_CORNER_LONGITUDE_POINT_4,
                         new MetadataDefinition(
                             "33", //tag
                             "Offset Corner Longitude Point 4", //ldsName
@@ -634,7 +634,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_ll_dx") //Degrees
                     },
                     {
-                        MetaDataUID.IcingDetected,
+                        MetaDataUID.UID_ICING_DETECTED,
                         new MetadataDefinition(
                             "34", //tag
                             "Icing Detected", //ldsName
@@ -649,7 +649,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "met_icing") //Enumeration
                     },
                     {
-                        MetaDataUID.WindDirection,
+                        MetaDataUID.UID_WIND_DIRECTION,
                         new MetadataDefinition(
                             "35", //tag
                             "Wind Direction", //ldsName
@@ -664,7 +664,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "wind_dir") //Degrees
                     },
                     {
-                        MetaDataUID.WindSpeed,
+                        MetaDataUID.UID_WIND_SPEED,
                         new MetadataDefinition(
                             "36", //tag
                             "Wind Speed", //ldsName
@@ -679,7 +679,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "wind_spd") //Meters/Second
                     },
                     {
-                        MetaDataUID.StaticPressure,
+                        MetaDataUID.UID_STATIC_PRESSURE,
                         new MetadataDefinition(
                             "37", //tag
                             "Static Pressure", //ldsName
@@ -694,7 +694,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "met_pressure") //Millibar
                     },
                     {
-                        MetaDataUID.DensityAltitude,
+                        MetaDataUID.UID_DENSITY_ALTITUDE,
                         new MetadataDefinition(
                             "38", //tag
                             "Density Altitude", //ldsName
@@ -709,7 +709,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "met_altitude") //Meters
                     },
                     {
-                        MetaDataUID.OutsideAirTemperature,
+                        MetaDataUID.UID_OUTSIDE_AIR_TEMPERATURE,
                         new MetadataDefinition(
                             "39", //tag
                             "Outside Air Temperature", //ldsName
@@ -724,7 +724,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "met_temp") //Celcius
                     },
                     {
-                        MetaDataUID.TargetLocationLatitude,
+                        MetaDataUID.UID_TARGET_LOCATION_LATITUDE,
                         new MetadataDefinition(
                             "40", //tag
                             "Target Location Latitude", //ldsName
@@ -739,7 +739,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_y") //Degrees
                     },
                     {
-                        MetaDataUID.TargetLocationLongitude,
+                        MetaDataUID.UID_TARGET_LOCATION_LONGITUDE,
                         new MetadataDefinition(
                             "41", //tag
                             "Target Location Longitude", //ldsName
@@ -754,7 +754,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_x") //Degrees
                     },
                     {
-                        MetaDataUID.TargetLocationElevation,
+                        MetaDataUID.UID_TARGET_LOCATION_ELEVATION,
                         new MetadataDefinition(
                             "42", //tag
                             "Target Location Elevation", //ldsName
@@ -769,7 +769,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_z") //Meters
                     },
                     {
-                        MetaDataUID.TargetTrackGateWidth,
+                        MetaDataUID.UID_TARGET_TRACK_GATE_WIDTH,
                         new MetadataDefinition(
                             "43", //tag
                             "Target Track Gate Width", //ldsName
@@ -784,7 +784,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_width") //Pixels
                     },
                     {
-                        MetaDataUID.TargetTrackGateHeight,
+                        MetaDataUID.UID_TARGET_TRACK_GATE_HEIGHT,
                         new MetadataDefinition(
                             "44", //tag
                             "Target Track Gate Height", //ldsName
@@ -799,7 +799,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_height") //Pixels
                     },
                     {
-                        MetaDataUID.TargetErrorEstimateCE90,
+                        MetaDataUID.UID_TARGET_ERROR_ESTIMATE_CE90,
                         new MetadataDefinition(
                             "45", //tag
                             "Target Error Estimate - CE90", //ldsName
@@ -814,7 +814,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_err_x") //Meters
                     },
                     {
-                        MetaDataUID.TargetErrorEstimateLE90,
+                        MetaDataUID.UID_TARGET_ERROR_ESTIMATE_LE90,
                         new MetadataDefinition(
                             "46", //tag
                             "Target Error Estimate - LE90", //ldsName
@@ -829,7 +829,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_err_y") //Meters
                     },
                     {
-                        MetaDataUID.GenericFlagData,
+                        MetaDataUID.UID_GENERIC_FLAG_DATA_01,
                         new MetadataDefinition(
                             "47", //tag
                             "Generic Flag Data", //ldsName
@@ -844,7 +844,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "meta_flags") //Enumeration
                     },
                     {
-                        MetaDataUID.DifferentialPressure,
+                        MetaDataUID.UID_DIFFERENTIAL_PRESSURE,
                         new MetadataDefinition(
                             "49", //tag
                             "Differential Pressure", //ldsName
@@ -859,7 +859,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "met_dif_pres") //Millibar
                     },
                     {
-                        MetaDataUID.PlatformAngleOfAttack,
+                        MetaDataUID.UID_PLATFORM_ANGLE_OF_ATTACK,
                         new MetadataDefinition(
                             "50", //tag
                             "Platform Angle of Attack", //ldsName
@@ -874,7 +874,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_attack") //Degrees
                     },
                     {
-                        MetaDataUID.PlatformVerticalSpeed,
+                        MetaDataUID.UID_PLATFORM_VERTICAL_SPEED,
                         new MetadataDefinition(
                             "51", //tag
                             "Platform Vertical Speed", //ldsName
@@ -889,7 +889,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_dz") //Meters/Second
                     },
                     {
-                        MetaDataUID.PlatformSideslipAngle,
+                        MetaDataUID.UID_PLATFORM_SIDESLIP_ANGLE,
                         new MetadataDefinition(
                             "52", //tag
                             "Platform Sideslip Angle", //ldsName
@@ -904,7 +904,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_slide") //Degrees
                     },
                     {
-                        MetaDataUID.AirfieldBarometricPressure,
+                        MetaDataUID.UID_AIRFIELD_BAROMETRIC_PRESSURE,
                         new MetadataDefinition(
                             "53", //tag
                             "Airfield Barometric Pressure", //ldsName
@@ -919,7 +919,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "af_pressure") //Millibar
                     },
                     {
-                        MetaDataUID.AirfieldElevation,
+                        MetaDataUID.UID_AIRFIELD_ELEVATION,
                         new MetadataDefinition(
                             "54", //tag
                             "Airfield Elevation", //ldsName
@@ -934,7 +934,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "af_z") //Meters
                     },
                     {
-                        MetaDataUID.RelativeHumidity,
+                        MetaDataUID.UID_RELATIVE_HUMIDITY,
                         new MetadataDefinition(
                             "55", //tag
                             "Relative Humidity", //ldsName
@@ -949,7 +949,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "met_humidify") //Percent
                     },
                     {
-                        MetaDataUID.PlatformGroundSpeed,
+                        MetaDataUID.UID_PLATFORM_GROUND_SPEED,
                         new MetadataDefinition(
                             "56", //tag
                             "Platform Ground Speed", //ldsName
@@ -964,7 +964,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_gspeed") //Meters/Second
                     },
                     {
-                        MetaDataUID.GroundRange,
+                        MetaDataUID.UID_GROUND_RANGE,
                         new MetadataDefinition(
                             "57", //tag
                             "Ground Range", //ldsName
@@ -979,7 +979,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "ground_range") //Meters
                     },
                     {
-                        MetaDataUID.PlatformFuelRemaining,
+                        MetaDataUID.UID_PLATFORM_FUEL_REMAINING,
                         new MetadataDefinition(
                             "58", //tag
                             "Platform Fuel Remaining", //ldsName
@@ -994,7 +994,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_fuel") //Kilogram
                     },
                     {
-                        MetaDataUID.PlatformCallSign,
+                        MetaDataUID.UID_PLATFORM_CALL_SIGN,
                         new MetadataDefinition(
                             "59", //tag
                             "Platform Call Sign", //ldsName
@@ -1009,7 +1009,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt_callsign") //String
                     },
                     {
-                        MetaDataUID.WeaponLoad,
+                        MetaDataUID.UID_WEAPON_LOAD,
                         new MetadataDefinition(
                             "60", //tag
                             "Weapon Load", //ldsName
@@ -1024,7 +1024,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "weap_load") //Enumeration
                     },
                     {
-                        MetaDataUID.WeaponFired,
+                        MetaDataUID.UID_WEAPON_FIRED,
                         new MetadataDefinition(
                             "61", //tag
                             "Weapon Fired", //ldsName
@@ -1039,7 +1039,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "weap_fire") //Enumeration
                     },
                     {
-                        MetaDataUID.LaserPRFCode,
+                        MetaDataUID.UID_LASER_PRF_CODE,
                         new MetadataDefinition(
                             "62", //tag
                             "Laser PRF Code", //ldsName
@@ -1054,7 +1054,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "weap_prf") //Enumeration
                     },
                     {
-                        MetaDataUID.SensorFieldOfViewName,
+                        MetaDataUID.UID_SENSOR_FIELD_OF_VIEW_NAME,
                         new MetadataDefinition(
                             "63", //tag
                             "Sensor Field of View Name", //ldsName
@@ -1069,7 +1069,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "fov_name") //Enumeration
                     },
                     {
-                        MetaDataUID.PlatformMagneticHeading,
+                        MetaDataUID.UID_PLATFORM_MAGNETIC_HEADING,
                         new MetadataDefinition(
                             "64", //tag
                             "Platform Magnetic Heading", //ldsName
@@ -1085,7 +1085,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                     },
 
                     {
-                        MetaDataUID.UASLDSversionNumber,
+                        MetaDataUID.UID_UASLDS_VERSION_NUMBER,
                         new MetadataDefinition(
                             "65", //tag
                             "UAS LDS Version Number", //ldsName
@@ -1101,7 +1101,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                     },
 
                     {
-                        MetaDataUID.TargetLocationCovarianceMatrix,
+                        MetaDataUID.UID_TARGET_LOCATION_COVARIANCE_MATRIX,
                         new MetadataDefinition(
                             "66", //tag
                             "Target Location Covariance Matrix", //ldsName
@@ -1116,7 +1116,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "tgt_lcm") //byte[]
                     },
                     {
-                        MetaDataUID.AlternatePlatformLatitude,
+                        MetaDataUID.UID_ALT_PLATFORM_LATITUDE,
                         new MetadataDefinition(
                             "67", //tag
                             "Alternate Platform Latitude", //ldsName
@@ -1131,7 +1131,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt2_y") //Degrees
                     },
                     {
-                        MetaDataUID.AlternatePlatformLongitude,
+                        MetaDataUID.UID_ALT_PLATFORM_LONGITUDE,
                         new MetadataDefinition(
                             "68", //tag
                             "Alternate Platform Longitude", //ldsName
@@ -1146,7 +1146,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt2_x") //Degrees
                     },
                     {
-                        MetaDataUID.AlternatePlatformAltitude,
+                        MetaDataUID.UID_ALT_PLATFORM_ALTITUDE,
                         new MetadataDefinition(
                             "69", //tag
                             "Alternate Platform Altitude", //ldsName
@@ -1161,7 +1161,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt2_z") //Meters
                     },
                     {
-                        MetaDataUID.AlternatePlatformName,
+                        MetaDataUID.UID_ALT_PLATFORM_NAME,
                         new MetadataDefinition(
                             "70", //tag
                             "Alternate Platform Name", //ldsName
@@ -1176,7 +1176,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt2_name") //String
                     },
                     {
-                        MetaDataUID.AlternatePlatformHeading,
+                        MetaDataUID.UID_ALT_PLATFORM_HEADING,
                         new MetadataDefinition(
                             "71", //tag
                             "Alternate Platform Heading", //ldsName
@@ -1191,7 +1191,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt2_heading") //Degrees
                     },
                     {
-                        MetaDataUID.EventStartTimeUTC,
+                        MetaDataUID.UID_EVENT_START_TIME_UTC,
                         new MetadataDefinition(
                             "72", //tag
                             "Event Start Time - UTC", //ldsName
@@ -1207,7 +1207,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                     },
 
                     {
-                        MetaDataUID.SensorEllipsoidHeight,
+                        MetaDataUID.UID_SENSOR_ELLIPSOID_HEIGHT,
                         new MetadataDefinition(
                             "75", //tag
                             "Sensor Ellipsoid Height", //ldsName
@@ -1222,7 +1222,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_ze") //Meters
                     },
                     {
-                        MetaDataUID.AlternatePlatformEllipsoidHeight,
+                        MetaDataUID.UID_ALTERNATE_PLATFORM_ELLIPSOID_HEIGHT,
                         new MetadataDefinition(
                             "76", //tag
                             "Alternate Platform Ellipsoid Height", //ldsName
@@ -1237,7 +1237,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "plt2_ze") //Meters
                     },
                     {
-                        MetaDataUID.OperationalMode,
+                        MetaDataUID.UID_OPERATIONAL_MODE,
                         new MetadataDefinition(
                             "77", //tag
                             "Operational Mode", //ldsName
@@ -1252,7 +1252,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "op_mode") //None
                     },
                     {
-                        MetaDataUID.FrameCenterHeightAboveEllipsoid,
+                        MetaDataUID.UID_FRAME_CENTER_HEIGHT_ABOVE_ELLIPSOID,
                         new MetadataDefinition(
                             "78", //tag
                             "Frame Center Height Above Ellipsoid", //ldsName
@@ -1267,7 +1267,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "frm_ze") //Meters
                     },
                     {
-                        MetaDataUID.SensorNorthVelocity,
+                        MetaDataUID.UID_SENSOR_NORTH_VELOCITY,
                         new MetadataDefinition(
                             "79", //tag
                             "Sensor North Velocity", //ldsName
@@ -1282,7 +1282,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_dy") //Meters/Sec
                     },
                     {
-                        MetaDataUID.SensorEastVelocity,
+                        MetaDataUID.UID_SENSOR_EAST_VELOCITY,
                         new MetadataDefinition(
                             "80", //tag
                             "Sensor East Velocity", //ldsName
@@ -1299,7 +1299,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
 
                     // PRECISION TIME STAMP (PTS) ELEMENTS
                     {
-                        MetaDataUID.ClassificationType_Security,
+                        MetaDataUID.UID_SECURITY_CLASSIFICATION,
                         new MetadataDefinition(
                             "1", //tag
                             "Security Classification", //ldsName
@@ -1314,7 +1314,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_clas") //None
                     },
                     {
-                        MetaDataUID.ClassifyingCountryCodeMethod_Security,
+                        MetaDataUID.UID_CLASSIFYING_COUNTRY_AND_RELEASING_INSTRUCTIONS_COUNTRY_CODING_METHOD,
                         new MetadataDefinition(
                             "2", //tag
                             "Classifying Country and Releasing Instructions Country Coding Method", //ldsName
@@ -1329,7 +1329,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_method") //None
                     },
                     {
-                        MetaDataUID.ClassifyingCountry_Security,
+                        MetaDataUID.UID_CLASSIFYING_COUNTRY,
                         new MetadataDefinition(
                             "3", //tag
                             "Classifying Country", //ldsName
@@ -1344,7 +1344,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_country") //None
                     },
                     {
-                        MetaDataUID.SCI_SHI_information_Security,
+                        MetaDataUID.UID_SECURITY_SCISHI_INFORMATION,
                         new MetadataDefinition(
                             "4", //tag
                             "Security-SCI/SHI Information", //ldsName
@@ -1359,7 +1359,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_info") //None
                     },
                     {
-                        MetaDataUID.Caveats_Security,
+                        MetaDataUID.UID_CAVEATS,
                         new MetadataDefinition(
                             "5", //tag
                             "Caveats", //ldsName
@@ -1374,7 +1374,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_caveats") //None
                     },
                     {
-                        MetaDataUID.ReleasingInstructions_Security,
+                        MetaDataUID.UID_RELEASING_INSTRUCTIONS,
                         new MetadataDefinition(
                             "6", //tag
                             "Releasing Instructions", //ldsName
@@ -1389,7 +1389,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_rel") //None
                     },
                     {
-                        MetaDataUID.ClassifiedBy_Security,
+                        MetaDataUID.UID_CLASSIFIED_BY,
                         new MetadataDefinition(
                             "7", //tag
                             "Classified By", //ldsName
@@ -1404,7 +1404,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_auth") //None
                     },
                     {
-                        MetaDataUID.DerivedFrom_Security,
+                        MetaDataUID.UID_DERIVED_FROM,
                         new MetadataDefinition(
                             "8", //tag
                             "Derived From", //ldsName
@@ -1419,7 +1419,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_derived") //None
                     },
                     {
-                        MetaDataUID.ClassificationReason_Security,
+                        MetaDataUID.UID_CLASSIFICATION_REASON,
                         new MetadataDefinition(
                             "9", //tag
                             "Classification Reason", //ldsName
@@ -1434,7 +1434,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_reason") //None
                     },
                     {
-                        MetaDataUID.DeclassificationDate_Security,
+                        MetaDataUID.UID_DECLASSIFICATION_DATE,
                         new MetadataDefinition(
                             "10", //tag
                             "Declassification Date", //ldsName
@@ -1449,7 +1449,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_declass_date") //None
                     },
                     {
-                        MetaDataUID.ClassificationAndMarkingSystem_Security,
+                        MetaDataUID.UID_CLASSIFICATION_AND_MARKING_SYSTEM,
                         new MetadataDefinition(
                             "11", //tag
                             "Classification and Marking System", //ldsName
@@ -1464,7 +1464,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_sys") //None
                     },
                     {
-                        MetaDataUID.ObjectCountryCodingMethod_ClassifiedLocation,
+                        MetaDataUID.UID_OBJECT_COUNTRY_CODING_METHOD,
                         new MetadataDefinition(
                             "12", //tag
                             "Object Country Coding Method", //ldsName
@@ -1479,7 +1479,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_obj_method") //None
                     },
                     {
-                        MetaDataUID.objectCountryCodes_ClassifiedLocation,
+                        MetaDataUID.UID_OBJECT_COUNTRY_CODES,
                         new MetadataDefinition(
                             "13", //tag
                             "Object Country Codes", //ldsName
@@ -1494,7 +1494,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_obj_codes") //None
                     },
                     {
-                        MetaDataUID.ClassificationComments_ClassifiedLocation,
+                        MetaDataUID.UID_CLASSIFICATION_COMMENTS,
                         new MetadataDefinition(
                             "14", //tag
                             "Classification Comments", //ldsName
@@ -1509,7 +1509,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sec_comments") //None
                     },
                     {
-                        MetaDataUID.UMIDVideo,
+                        MetaDataUID.UID_UMID_VIDEO,
                         new MetadataDefinition(
                             "15", //tag
                             "UMID Video", //ldsName
@@ -1524,7 +1524,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "umid_v") //None
                     },
                     {
-                        MetaDataUID.UMIDAudio,
+                        MetaDataUID.UID_UMID_AUDIO,
                         new MetadataDefinition(
                             "16", //tag
                             "UMID Audio", //ldsName
@@ -1539,7 +1539,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "umid_a") //None
                     },
                     {
-                        MetaDataUID.UMIDData,
+                        MetaDataUID.UID_UMID_DATA,
                         new MetadataDefinition(
                             "17", //tag
                             "UMID Data", //ldsName
@@ -1554,7 +1554,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "umid_d") //None
                     },
                     {
-                        MetaDataUID.UMIDSystem,
+                        MetaDataUID.UID_UMID_SYSTEM,
                         new MetadataDefinition(
                             "18", //tag
                             "UMID System", //ldsName
@@ -1569,7 +1569,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "umid_s") //None
                     },
                     {
-                        MetaDataUID.StreamID_GroundControlMessageMetadata,
+                        MetaDataUID.UID_STREAM_ID,
                         new MetadataDefinition(
                             "19", //tag
                             "Stream ID", //ldsName
@@ -1584,7 +1584,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "stream_id") //None
                     },
                     {
-                        MetaDataUID.TransportStreamID_GroundControlMessageMetadata,
+                        MetaDataUID.UID_TRANSPORT_STREAM_ID,
                         new MetadataDefinition(
                             "20", //tag
                             "Transport Stream ID", //ldsName
@@ -1599,7 +1599,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "ts_id") //None
                     },
                     {
-                        MetaDataUID.itemDesignatorID_GroundControlMessageMetadata,
+                        MetaDataUID.UID_ITEM_DESIGNATOR_ID,
                         new MetadataDefinition(
                             "21", //tag
                             "Item Designator ID", //ldsName
@@ -1614,7 +1614,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "item_id") //byte[]
                     },
                     {
-                        MetaDataUID.version_Security,
+                        MetaDataUID.UID_MISB0102VERSION,
                         new MetadataDefinition(
                             "22", //tag
                             "Version", //ldsName
@@ -1631,7 +1631,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
 
                     //UDS MAPPING OPERATORS
                     {
-                        MetaDataUID.dateOfCollection_timeOfCollection_missionStart,
+                        MetaDataUID.UID_START_DATE_TIME_UTC,
                         new MetadataDefinition(
                             null,
                             null,
@@ -1646,7 +1646,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "m_start_date") //String
                     },
                     {
-                        MetaDataUID.sensorRollAngle,
+                        MetaDataUID.UID_SENSOR_ROLL_ANGLE,
                         new MetadataDefinition(
                             null,
                             null,
@@ -1661,7 +1661,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_roll") //Degrees
                     },
                     {
-                        MetaDataUID.sensorPointingAzimuth,
+                        MetaDataUID.UID_ANGLE_TO_NORTH,
                         new MetadataDefinition(
                             null,
                             null,
@@ -1676,7 +1676,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "sen_heading") //Degrees
                     },
                     {
-                        MetaDataUID.sensorElevationAngle,
+                        MetaDataUID.UID_OBLIQUITY_ANGLE,
                         new MetadataDefinition(
                             null,
                             null,

@@ -8,6 +8,7 @@ using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Video.Common.Extensions;
 using ESRI.ArcGIS.Video.Common.Logging;
+using SpatialReferenceExtensions = ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.SpatialReferenceExtensions;
 using log4net;
 
 namespace ESRI.ArcGIS.Video.Base.Model {
@@ -80,14 +81,14 @@ namespace ESRI.ArcGIS.Video.Base.Model {
         /// </summary>
         public void TryPopulateSpecialValues(bool populateCameraPoint = true, bool populateFrameCenterPoint = true, bool populateFrameCornerPoints = true) {
             DateTime timestamp;
-            if (!Timestamp.HasValue && TryGetAttribute(MetaDataUID.TIMESTAMP, out timestamp)) {
+            if (!Timestamp.HasValue && TryGetAttribute(MetaDataUID.UID_UNIX_TIME_STAMP, out timestamp)) {
                 Timestamp = timestamp;
             }
             WKSPointZ point;
-            if (populateCameraPoint && PopulatePoint(this, out point, MetaDataUID.SENSOR_LONGITUDE, MetaDataUID.SENSOR_LATITUDE, MetaDataUID.SENSOR_TRUE_ALTITUDE, false)) {
+            if (populateCameraPoint && PopulatePoint(this, out point, MetaDataUID.UID_SENSOR_LONGITUDE, MetaDataUID.UID_SENSOR_LATITUDE, MetaDataUID.UID_SENSOR_TRUE_ALTITUDE, false)) {
                 CameraPoint = point;
             }
-            if (populateFrameCenterPoint && PopulatePoint(this, out point, MetaDataUID.FRAME_CENTER_LONGITUDE, MetaDataUID.FRAME_CENTER_LATITUDE, MetaDataUID.FRAME_CENTER_ELEVATION, false)) {
+            if (populateFrameCenterPoint && PopulatePoint(this, out point, MetaDataUID.UID_FRAME_CENTER_LONGITUDE, MetaDataUID.UID_FRAME_CENTER_LATITUDE, MetaDataUID.UID_FRAME_CENTER_ELEVATION, false)) {
                 FrameCenterPoint = point;
             }
             WKSPointZ[] points;
@@ -156,20 +157,20 @@ namespace ESRI.ArcGIS.Video.Base.Model {
                 switch (i)
                 {
                     case 0:
-                        xField = MetaDataUID.FRAME_CORNER_1_LONGITUDE;
-                        yField = MetaDataUID.FRAME_CORNER_1_LATITUDE;
+                        xField = MetaDataUID.UID_CORNER_LONGITUDE_POINT_1;
+                        yField = MetaDataUID.UID_CORNER_LATITUDE_POINT_1;
                         break;
                     case 1:
-                        xField = MetaDataUID.FRAME_CORNER_2_LONGITUDE;
-                        yField = MetaDataUID.FRAME_CORNER_2_LATITUDE;
+                        xField = MetaDataUID.UID_CORNER_LONGITUDE_POINT_2;
+                        yField = MetaDataUID.UID_CORNER_LATITUDE_POINT_2;
                         break;
                     case 2:
-                        xField = MetaDataUID.FRAME_CORNER_3_LONGITUDE;
-                        yField = MetaDataUID.FRAME_CORNER_3_LATITUDE;
+                        xField = MetaDataUID.UID_CORNER_LONGITUDE_POINT_3;
+                        yField = MetaDataUID.UID_CORNER_LATITUDE_POINT_3;
                         break;
                     case 3:
-                        xField = MetaDataUID.FRAME_CORNER_4_LONGITUDE;
-                        yField = MetaDataUID.FRAME_CORNER_4_LATITUDE;
+                        xField = MetaDataUID.UID_CORNER_LONGITUDE_POINT_4;
+                        yField = MetaDataUID.UID_CORNER_LATITUDE_POINT_4;
                         break;
                 }
                 pointsRetVals[i] = PopulatePoint(metadata, out points[i], xField, yField, zField, false);

@@ -26,6 +26,10 @@ using ESRI.ArcGIS.Video.Common.Extensions;
 using ESRI.ArcGIS.Video.Common.Functions;
 using log4net;
 using ESRI.ArcGIS.Video.Common.Logging;
+using SaveAsType = ESRI.ArcGIS.Video.CommonGeoprocessing.Enums.SaveAsType;
+using ArcObjectsActivator = ESRI.ArcGIS.Video.CommonGeoprocessing.ArcObjects.ArcObjectsActivator;
+using SpatialReferenceExtensions = ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.SpatialReferenceExtensions;
+using static ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.GeodatabaseExtensions;
 
 namespace ESRI.ArcGIS.Video.Common.ArcObjects
 {

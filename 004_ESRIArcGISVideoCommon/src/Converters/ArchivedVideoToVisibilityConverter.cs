@@ -5,7 +5,6 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.DataSourcesRaster;
 using ESRI.ArcGIS.Geometry;
 using System.Windows;
-using ESRI.ArcGIS.Video.Common.Models;
 
 
 namespace ESRI.ArcGIS.Video.Common.Converters
@@ -19,7 +18,7 @@ namespace ESRI.ArcGIS.Video.Common.Converters
             // The value must be a boxed VideoFileType; any other value makes the unboxing cast
             // throw.
             Common.Enums.VideoFileType type = (Common.Enums.VideoFileType)value;
-            if (type == Common.Enums.VideoFileType.ArchivedMotionFMV)
+            if (type == Common.Enums.VideoFileType.Archive)
             {
                 return Visibility.Visible;
             }

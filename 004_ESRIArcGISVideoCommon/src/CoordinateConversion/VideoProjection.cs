@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MathNet.Numerics.LinearAlgebra.Double;
-using MathNet.Numerics.LinearAlgebra.Generic;
+using MathNet.Numerics.LinearAlgebra;
 using System.Windows;
 using ESRI.ArcGIS.Geometry;
 using Point = System.Windows.Point;
@@ -16,8 +16,8 @@ namespace ESRI.ArcGIS.Video.Common.CoordinateConversion
     {
         private const int DIMENSION = 8;
 
-        MathNet.Numerics.LinearAlgebra.Generic.Vector<double> coefficientsVideoToMap = new MathNet.Numerics.LinearAlgebra.Double.DenseVector(DIMENSION);
-        MathNet.Numerics.LinearAlgebra.Generic.Vector<double> coefficientsMapToVideo = new MathNet.Numerics.LinearAlgebra.Double.DenseVector(DIMENSION);
+        MathNet.Numerics.LinearAlgebra.Vector<double> coefficientsVideoToMap = new MathNet.Numerics.LinearAlgebra.Double.DenseVector(DIMENSION);
+        MathNet.Numerics.LinearAlgebra.Vector<double> coefficientsMapToVideo = new MathNet.Numerics.LinearAlgebra.Double.DenseVector(DIMENSION);
 
         public VideoProjection(ICollection<Point> videoPoints,
                                         ICollection<Point> mapPoints)
@@ -63,7 +63,7 @@ namespace ESRI.ArcGIS.Video.Common.CoordinateConversion
         private Matrix<double> PopulateTransformMatrix(ICollection<Point> originalPoints,
             ICollection<Point> mappedPoints)
         {
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> X = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(DIMENSION, DIMENSION);
+            MathNet.Numerics.LinearAlgebra.Matrix<double> X = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(DIMENSION, DIMENSION);
 
             for (int i = 0; i < DIMENSION; i++)
             {
@@ -103,11 +103,11 @@ namespace ESRI.ArcGIS.Video.Common.CoordinateConversion
         private Matrix<double> FindCoefficients(ICollection<Point> mappedPoints,
                                                 Matrix<double> aMatrix)
         {
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> B = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(DIMENSION, 1);
+            MathNet.Numerics.LinearAlgebra.Matrix<double> B = new MathNet.Numerics.LinearAlgebra.Double.DenseMatrix(DIMENSION, 1);
 
             // The matrix is only invertible if the source points determine a unique transform;
             // three collinear or two repeated points leave no unique solution.
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> AMatrix = aMatrix.Inverse();
+            MathNet.Numerics.LinearAlgebra.Matrix<double> AMatrix = aMatrix.Inverse();
 
             for (int i = 0; i < DIMENSION; i++)
             {
@@ -137,7 +137,7 @@ namespace ESRI.ArcGIS.Video.Common.CoordinateConversion
         /// <returns></returns>
         public Point VideoToMapPoint(Point videoPoint)
         {
-            MathNet.Numerics.LinearAlgebra.Generic.Vector<double> coefficients = this.coefficientsVideoToMap;
+            MathNet.Numerics.LinearAlgebra.Vector<double> coefficients = this.coefficientsVideoToMap;
             // Example: with a = [2, 0, 10, 0, 2, 20, 0, 0] the point (3, 4) maps to (16, 28).
             // Where a6*x + a7*y equals -1 the denominator is zero and the double division yields
             // infinity or NaN.
@@ -155,7 +155,7 @@ namespace ESRI.ArcGIS.Video.Common.CoordinateConversion
         /// <returns></returns>
         public Point MapToVideoPoint(IPoint mapPoint)
         {
-            MathNet.Numerics.LinearAlgebra.Generic.Vector<double> coefficients = this.coefficientsMapToVideo;
+            MathNet.Numerics.LinearAlgebra.Vector<double> coefficients = this.coefficientsMapToVideo;
             // Same formula as the double overload, reading X and Y from the ArcObjects point.
             double xNew = (coefficients[0] * mapPoint.X + coefficients[1] * mapPoint.Y + coefficients[2]) / (coefficients[6] * mapPoint.X + coefficients[7] * mapPoint.Y + 1);
             double yNew = (coefficients[3] * mapPoint.X + coefficients[4] * mapPoint.Y + coefficients[5]) / (coefficients[6] * mapPoint.X + coefficients[7] * mapPoint.Y + 1);
@@ -170,7 +170,7 @@ namespace ESRI.ArcGIS.Video.Common.CoordinateConversion
         /// <returns></returns>
         public Point MapToVideoPoint(double xVal, double yVal)
         {
-            MathNet.Numerics.LinearAlgebra.Generic.Vector<double> coefficients = this.coefficientsMapToVideo;
+            MathNet.Numerics.LinearAlgebra.Vector<double> coefficients = this.coefficientsMapToVideo;
             double xNew = (coefficients[0] * xVal + coefficients[1] * yVal + coefficients[2]) / (coefficients[6] * xVal + coefficients[7] * yVal + 1);
             double yNew = (coefficients[3] * xVal + coefficients[4] * yVal + coefficients[5]) / (coefficients[6] * xVal + coefficients[7] * yVal + 1);
 

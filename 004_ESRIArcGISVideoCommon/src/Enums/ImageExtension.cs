@@ -3,5 +3,5 @@ namespace ESRI.ArcGIS.Video.Common.Enums
     /// <summary>
     /// Supported video image extensions
     /// </summary>
-    public enum ImageExtension { jp2, jpg, ntf, png, tif }
+    public enum ImageExtension { jp2, jpg, ntf, png, tif, pgw, tfw, None }
 }

@@ -14,6 +14,10 @@ namespace ESRI.ArcGIS.Video.Common.Enums
         SlowRewind,
         Stopped,
         StreamDisconnected,
-        Other
+        Other,
+        NotOpen,
+        Buffering,
+        Ready,
+        Slow
     }
 }

@@ -14,6 +14,9 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Enums
         SlowRewind,
         Stopped,
         StreamDisconnected,
-        Other
+        Other,
+        Seeking,
+        Cuing,
+        NotReady
     }
 }

@@ -61,6 +61,19 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Functions
 
         #region String formatting / manipulation
 
+        public static string RemoveSpecialCharacters(string input)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in input)
+            {
+                // Keeps only ASCII letters, digits and '_'. "my clip-1.ts" becomes "myclip1ts".
+                if ((c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || c == '_')
+                    sb.Append(c);
+            }
+
+            return sb.ToString();
+        }
+
         public static string StripPunctuation(this string s)
         {
             var sb = new StringBuilder();

@@ -1,0 +1,17 @@
+// Stand-in for the desktop GIS host API (ESRI.ArcGIS.Framework): only the members this project calls.
+namespace ESRI.ArcGIS.Framework
+{
+  public interface IDocument
+  {
+    string Title { get; }
+    IApplication Parent { get; }
+  }
+
+  public interface IApplication
+  {
+    string Name { get; }
+    int hWnd { get; }
+    IDocument Document { get; }
+    ESRI.ArcGIS.esriSystem.IExtension FindExtensionByName(string extensionName);
+  }
+}
