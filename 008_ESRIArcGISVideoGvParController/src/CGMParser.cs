@@ -545,7 +545,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 // look for element parameters that are redundant through multiple classes
                 List<CGMParameter> classMatchParams = new List<CGMParameter>();
                 int upOffset = 0;
-                if ((owner.ElemID != CGMParser.CGMElementID.CGM_ELEMT_GRAPHICAL_PRIMITIVE) && (!Name.Contains("list")) && (!Name.Contains("table")))
+                if ((owner.ElemID != CGMElementID.CGM_ELEMT_GRAPHICAL_PRIMITIVE) && (!Name.Contains("list")) && (!Name.Contains("table")))
                 {
 
                     foreach (CGMClass elem in owner)
@@ -1076,7 +1076,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
 
                                     var fList = owner["font list"] as CGMClass;
 
-                                    var pFontFace = fList[(int)fIndex] as CGMParameter;
+                                    var pFontFace = fList[(int)fIndex - 1] as CGMParameter;
 
                                     GetValue<string>(pFontFace, ref fFace);
                                     UInt32 gcHeight = 0;
@@ -1367,10 +1367,10 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                             GetValue<CGMLineStyles>(pLStyle, ref lStyle);
                             var pLCap = owner[root + " cap"];
                             CGMCapTypes lCap = CGMCapTypes.CGM_CAP_ROUND;
-                            GetValue<CGMLineStyles>(pLStyle, ref lStyle);
+                            GetValue<CGMCapTypes>(pLCap as CGMParameter, ref lCap);
                             var pLJoin = owner[root + " join"];
                             CGMJoinTypes lJoin = CGMJoinTypes.CGM_JOIN_ROUND;
-                            GetValue<CGMLineStyles>(pLStyle, ref lStyle);
+                            GetValue<CGMJoinTypes>(pLJoin as CGMParameter, ref lJoin);
                             shape.StrokeThickness = (double)width;
                             shape.StrokeDashArray = CGMLineStyleExtension.GetStrokeCollection(lStyle);
                             shape.StrokeDashCap = CGMCapTypeExtension.GetLineCap(lCap);
@@ -1874,7 +1874,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             new CGMClassCfg[]{
               new CGMClassCfg("escape",1,null)
             }),
-          new CGMElemCfg("segment control", CGMElementID.CGM_ELEMT_READER_VISIBILITY,
+          new CGMElemCfg("segment control", CGMElementID.CGM_ELEMT_SEGMENT_CTRL_ATTRIBUTES,
             new CGMClassCfg[]{
               new CGMClassCfg("copy segment",1,null),
               new CGMClassCfg("inheritance filter",2,null),
@@ -1884,7 +1884,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
               new CGMClassCfg("segment display priority",6,null),
               new CGMClassCfg("segment pick priority",7,null),
             }),
-           new CGMElemCfg("application structure", CGMElementID.CGM_ELEMT_APPLICATION_STRUCTURE,
+           new CGMElemCfg("application structure", CGMElementID.CGM_ELEMT_APP_STRUCTURE,
             new CGMClassCfg[]{
               new CGMClassCfg("application structure",1,new CGMParamCfg[]{
                 new CGMParamCfg("application name",CGMParamType.CGM_PARMT_STRING),

@@ -85,12 +85,12 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
 
             switch (sourceType)
             {
-                case MetadataSourceType.Predator:
+                case MetadataSourceType.SOURCE_ESD:
                     // Once any Predator batch has arrived, Stanag4609 batches are ignored for the
                     // rest of this producer's life.
                     this.klvPredatorMetadata = true;
                     break;
-                case MetadataSourceType.Stanag4609:
+                case MetadataSourceType.SOURCE_KLV:
                     if (this.klvPredatorMetadata)
                         return;
                     break;
@@ -121,7 +121,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                                 ESD = entry.ESD,
                                 ESDName = entry.ESDName,
                                 Format = entry.Format,
-                                Identifier = entry.Identifier,
+                                Identifier = (ESRI.ArcGIS.Video.Common.Enums.MetaDataUID)entry.Identifier,
                                 LDSName = entry.Description,
                                 MappedUDS = entry.MappedUDS,
                                 ReturnValue = entry.Value,

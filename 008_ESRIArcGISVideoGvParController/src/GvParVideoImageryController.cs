@@ -15,7 +15,6 @@ using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Video.Common.Extensions;
 using ESRI.ArcGIS.Video.Common.Functions;
 using ESRI.ArcGIS.Video.Common.Logging;
-using ESRI.ArcGIS.Video.Common.Model;
 using ESRI.ArcGIS.Video.GvPar.Properties;
 using log4net;
 using Point = System.Windows.Point;
@@ -507,7 +506,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             System.Drawing.Rectangle roiRectangle = default(System.Drawing.Rectangle);
             // Reads the visible region of the frame and the frame's output size. Corners are then
             // recomputed for that region, so the georeference covers only what is on screen.
-            GetCurrentPlayer().GetFrameWindow(ref roiRectangle, ref outSize);
+            GetCurrentPlayer().GetFrameWindow(out roiRectangle, out outSize);
             var corners = new WKSPointZ[4];
             // This relies on frameCorners having been received from metadata.
             FindLocalCorners(frameCorners, roiRectangle, outSize, ref corners);

@@ -274,7 +274,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             try
             {
                 bool isLoaded = false;
-                if (_videoItem.VideoItemInfo.VideoFileType == VideoFileType.Uri)
+                if (_videoItem.VideoItemInfo.VideoFileType == VideoFileType.Stream)
                 {
                     // With recreatePlayer, the native player is replaced before loading. The
                     // player controller is rebuilt only after a successful load, so on failure the
@@ -303,7 +303,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                         _player.Play();
                     }
                 }
-                else if (_videoItem.VideoItemInfo.VideoFileType == VideoFileType.Local)
+                else if (_videoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive)
                 {
                     isLoaded = _player.Load(uri.LocalPath, false, false, 5000);
                 }
@@ -337,7 +337,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             bitmapSize = new System.Drawing.Size();
             if (CurrentPlayer != null)
             {
-                CurrentPlayer.GetFrameWindow(ref region, ref bitmapSize);
+                CurrentPlayer.GetFrameWindow(out region, out bitmapSize);
             }
         }
 
@@ -489,7 +489,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             get => _isAutomaticVideoLoopingEnabled;
             // Looping can only be turned on for local files. Setting true on a stream, or when
             // there is no item, stores false.
-            set => _isAutomaticVideoLoopingEnabled = (_videoItem != null) && (_videoItem.VideoItemInfo.VideoFileType == VideoFileType.Local) && value;
+            set => _isAutomaticVideoLoopingEnabled = (_videoItem != null) && (_videoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive) && value;
         }
 
         /// <summary>
@@ -500,7 +500,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
         {
             get
             {
-                if (_player.FrameSkip == global::AvDLL.FrameSkip.Key)
+                if (_player.FrameSkip == global::AvDLL.FrameSkip.SKIP_NONKEY)
                 {
                     return true;
                 }
@@ -510,18 +510,18 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             {
                 if (value)
                 {
-                    _player.FrameSkip = global::AvDLL.FrameSkip.Key;
+                    _player.FrameSkip = global::AvDLL.FrameSkip.SKIP_NONKEY;
                     if (_bufferPlayer != null)
                     {
-                        _bufferPlayer.FrameSkip = global::AvDLL.FrameSkip.Key;
+                        _bufferPlayer.FrameSkip = global::AvDLL.FrameSkip.SKIP_NONKEY;
                     }
                 }
                 else
                 {
-                    _player.FrameSkip = global::AvDLL.FrameSkip.None;
+                    _player.FrameSkip = global::AvDLL.FrameSkip.SKIP_NONE;
                     if (_bufferPlayer != null)
                     {
-                        _bufferPlayer.FrameSkip = global::AvDLL.FrameSkip.None;
+                        _bufferPlayer.FrameSkip = global::AvDLL.FrameSkip.SKIP_NONE;
                     }
                 }
                 NotifyPropertyChanged("KeyFramesOnly");
@@ -664,7 +664,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             {
                 // When a looping local file ends, it restarts from 0 directly on the callback
                 // thread. No state is reported, so listeners never see Stopped between loops.
-                if ((this.IsVideoLoopingEnabled) && (this._videoItem.VideoItemInfo.VideoFileType == VideoFileType.Local) && (state == PlaybackState.Ended))
+                if ((this.IsVideoLoopingEnabled) && (this._videoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive) && (state == PlaybackState.PLAYBACK_EOM))
                 {
                     if ((this.PrimaryPlayer != null) && (this.PrimaryPlayer.Loaded))
                     {
@@ -694,31 +694,31 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 // Flags are tested in order, and the first match wins. A state matching none keeps
                 // the previous value but still raises the event. Writing _videoState directly
                 // raises VideoStateChanged but no PropertyChanged for VideoState.
-                if (state.HasFlag(PlaybackState.Active)) 
+                if (state.HasFlag(PlaybackState.PLAYBACK_PLAYING)) 
                 {
                     _videoState = VideoState.Playing;
                 }
-                else if (state.HasFlag(PlaybackState.Inactive))
+                else if (state.HasFlag(PlaybackState.PLAYBACK_INACTIVE))
                 {
                     _videoState = VideoState.Playing;
                 }
-                else if (state.HasFlag(PlaybackState.Buffering))
+                else if (state.HasFlag(PlaybackState.PLAYBACK_BUFFERING))
                 {
                     _videoState = VideoState.Buffering;
                 }
-                else if (state.HasFlag(PlaybackState.Ready))
+                else if (state.HasFlag(PlaybackState.PLAYBACK_READY))
                 {
                     _videoState = VideoState.Ready;
                 }
-                else if (state.HasFlag(PlaybackState.BufferLow))
+                else if (state.HasFlag(PlaybackState.PLAYBACK_BUFFER_LOW))
                 {
                     _videoState = VideoState.Slow;
                 }
-                else if (state.HasFlag(PlaybackState.Ended))
+                else if (state.HasFlag(PlaybackState.PLAYBACK_EOM))
                 {
                     _videoState = VideoState.Stopped;
                 }
-                else if (state.HasFlag(PlaybackState.Destroyed))
+                else if (state.HasFlag(PlaybackState.PLAYBACK_UNLOADED))
                 {
                     _videoState = VideoState.Stopped;
                 }

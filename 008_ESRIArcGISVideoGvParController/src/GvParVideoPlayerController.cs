@@ -394,19 +394,19 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
 
             // Determine the state that the player is in now and raise events and if its a network source reload it.
             // Since player states are flags, we have to use the HasFlag method for a comparison.
-            if (playerState.HasFlag(PlaybackState.Running))
+            if (playerState.HasFlag(PlaybackState.PLAYBACK_PLAYING))
             {
-                this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerStart });
+                this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.Play });
                 this.VideoPlayerState = VideoState.Playing;
                 this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.Playing });
             }
-            else if (playerState.HasFlag(PlaybackState.Stopped) || playerState.HasFlag(PlaybackState.Loading))
+            else if (playerState.HasFlag(PlaybackState.PLAYBACK_STOPPED) || playerState.HasFlag(PlaybackState.PLAYBACK_UNLOADED))
             {
 
                 // A stopped or still-loading network source is reloaded and played again. A failed
                 // reload pauses the player and shows the invalid-address message. File sources in
                 // these states are left alone.
-                if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Network)
+                if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Stream)
                 {
                     if (videoItem.VideoMasterController.LoadSourceUri(videoItem.VideoItemInfo.SourceUri, true) == true)
                     {
@@ -438,7 +438,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             this.GetCurrentPlayer().Pause(); // Pause the current player.
 
             // Fire required events.
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerPause });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.Pause });
             this.VideoPlayerState = VideoState.Paused;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.Paused });
         }
@@ -451,7 +451,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             this.GetCurrentPlayer().Stop(); // Stop the video player.
 
             // Fire required events
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerStop });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.Stop });
             this.VideoPlayerState = VideoState.Stopped;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.Stopped });
 
@@ -479,7 +479,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             // Ask CCK to seek to the position, without clearing all the AO's.
             this.SeekTo(movedForwardTimeSpan, true, false);
 
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerStepFwd });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.StepForward });
             this.VideoPlayerState = VideoState.Paused;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.Paused });
 
@@ -505,7 +505,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             // Ask CCK to seek to the position, without clearing all the AO's.
             this.SeekTo(movedBackwardTimeSpan, true, false);
 
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerStepReverse });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.StepBackward });
             this.VideoPlayerState = VideoState.Paused;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.Paused });
 
@@ -532,7 +532,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             currentPlayer.SlowFwd();
 
             // Raise event for player control button.
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerSlowFwd });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.SlowForward });
             this.VideoPlayerState = VideoState.SlowForward;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.SlowForward });
 
@@ -560,9 +560,9 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             currentPlayer.SlowRev();
 
             // Raise event for video player control button
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerSlowRev });
-            this.VideoPlayerState = VideoState.SlowReverse;
-            this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.SlowReverse });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.SlowReverse });
+            this.VideoPlayerState = VideoState.SlowRewind;
+            this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.SlowRewind });
 
             // Clears all displayed graphics.
             this.videoItem.VideoDigitizingController.ClearAllGraphics();
@@ -589,7 +589,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 player.Rate = (Convert.ToDouble(Math.Truncate(Convert.ToDecimal(player.Rate))) + 1);
             }
 
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerFastFwd });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.FastForward });
             this.VideoPlayerState = VideoState.FastForward;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.FastForward });
 
@@ -623,9 +623,9 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 player.Rate += -1;
             }
 
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerFastRev });
-            this.VideoPlayerState = VideoState.FastReverse;
-            this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.FastReverse });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.Rewind });
+            this.VideoPlayerState = VideoState.FastRewind;
+            this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.FastRewind });
 
             // Clears all displayed graphics.
             this.videoItem.VideoDigitizingController.ClearAllGraphics();
@@ -641,7 +641,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             // Stop is relied on to leave the position at the start, so no seek is issued.
             currentPlayer.Stop();  
 
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerGoToStart });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.JumpToStart });
             this.VideoPlayerState = VideoState.Stopped;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.Stopped });
 
@@ -666,7 +666,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             }
 
             // If a network source without a replay buffer, we seek to the end and play. Otherwise we seek to the end and pause.
-            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Network && videoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled == false)
+            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Stream && videoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled == false)
             {
                 GetCurrentPlayer().Play();
             }
@@ -676,7 +676,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             }
 
             // Fire required events for player control button.
-            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.PlayerGoToEnd });
+            this.FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() { PlayerFunction = PlayerFunctions.JumpToEnd });
             this.VideoPlayerState = VideoState.Paused;
             this.VideoPlayerStateChanged(new VideoStateChangedEventsArgs() { VideoState = VideoState.Paused });
 

@@ -9,7 +9,8 @@ namespace ESRI.ArcGIS.Video.Common.Enums
     Polyline,
     Polygon,
     Text,
-    None
+    None,
+    MeasurementLine
   }
 
   public enum BitmapScaling

@@ -12,6 +12,8 @@ namespace ESRI.ArcGIS.Video.Common.Enums
         PlatformFCName,
         FrameCenterFCName,
         FrameOutlineFCName,
-        IsVideoArchivingEnabled
+        IsVideoArchivingEnabled,
+        MetadataRecordingFilePath,
+        StorageType
     }
 }

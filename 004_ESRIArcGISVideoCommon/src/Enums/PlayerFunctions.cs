@@ -17,6 +17,7 @@ namespace ESRI.ArcGIS.Video.Common.Enums
         SlowForward,
         SlowReverse,
         JumpToStart,
-        JumpToEnd
+        JumpToEnd,
+        Seek
     }
 }

@@ -9,6 +9,7 @@ namespace ESRI.ArcGIS.Video.Common.Enums
         /// </summary>
         h264,
         mpeg4, mpg4, mp4, mt2s, ps, ts,
-        mpeg2, mpg2, mp2, mpeg, mpg, vob 
+        mpeg2, mpg2, mp2, mpeg, mpg, vob,
+        wmv
     }
 }

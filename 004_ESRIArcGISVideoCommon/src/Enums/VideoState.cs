@@ -18,6 +18,7 @@ namespace ESRI.ArcGIS.Video.Common.Enums
         NotOpen,
         Buffering,
         Ready,
-        Slow
+        Slow,
+        Restart
     }
 }

@@ -136,9 +136,9 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions
             }
 
             // The result of this line is discarded; the returned string comes only from the next
-            // line, which applies the path-character regex to the original input.
+            // line, which applies the file-name-character regex to the original input.
             Truncate(RemoveInvalidFileNameChars(path), 260);
-            string validPath = InvalidPathNameRegex.Value.Replace(path, replacement);
+            string validPath = InvalidFileNameRegex.Value.Replace(path, replacement);
             return validPath;
         }
 

@@ -46,6 +46,11 @@ namespace ESRI.ArcGIS.DataSourcesGDB
             }
         }
 
+        public IWorkspace Open(IPropertySet connectionProperties, int hWnd)
+        {
+            throw NoEngine.Error("FileGDBWorkspaceFactory.Open (connection properties)");
+        }
+
         public bool ContainsWorkspace(string parentDirectory, IFileNames fileNames)
         {
             FileNamesClass names = fileNames as FileNamesClass;
@@ -76,6 +81,11 @@ namespace ESRI.ArcGIS.DataSourcesGDB
         public IWorkspace OpenFromFile(string fileName, int hWnd)
         {
             throw NoEngine.Error("SdeWorkspaceFactory.OpenFromFile");
+        }
+
+        public IWorkspace Open(IPropertySet connectionProperties, int hWnd)
+        {
+            throw NoEngine.Error("SdeWorkspaceFactory.Open");
         }
 
         public bool ContainsWorkspace(string parentDirectory, IFileNames fileNames)

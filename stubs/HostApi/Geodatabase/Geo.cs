@@ -195,6 +195,7 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IWorkspaceFactory
     {
         IWorkspace OpenFromFile(string fileName, int hWnd);
+        IWorkspace Open(IPropertySet connectionProperties, int hWnd);
         IWorkspaceName Create(string parentDirectory, string name, IPropertySet connectionProperties, int hWnd);
         bool ContainsWorkspace(string parentDirectory, IFileNames fileNames);
         bool IsWorkspace(string fileName);
