@@ -2,7 +2,7 @@ using AvDLL;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Controller;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Events;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Model;
-using ESRI.ArcGIS.Video.CommonGeoprocessing.Constants;
+using MetaDataUID = ESRI.ArcGIS.Video.CommonGeoprocessing.Enums.MetaDataUID;
 using System;
 using System.Linq;
 using System.Threading;
@@ -86,7 +86,7 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
                         ESD = entry.ESD,
                         ESDName = entry.ESDName,
                         Format = entry.Format,
-                        Identifier = entry.Identifier,
+                        Identifier = (MetaDataUID)entry.Identifier,
                         LDSName = entry.Description,
                         MappedUDS = entry.MappedUDS,
                         ReturnValue = entry.Value,

@@ -112,7 +112,7 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
                     loaded = player.Load(uri.ToString(), false, false, 5000);
                     player.Play();
                 }
-                else if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.File)
+                else if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive)
                 {
                     loaded = player.Load(uri.LocalPath, false, false, 5000);
                 }
@@ -152,27 +152,27 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
             {
                 // The order of the checks decides precedence when several flags are set, e.g.
                 // Paused wins over Playing. Stopped is shown as Paused.
-                if ((state & AvDLL.PlaybackState.State_Paused) == AvDLL.PlaybackState.State_Paused)
+                if ((state & AvDLL.PlaybackState.PLAYBACK_PAUSED) == AvDLL.PlaybackState.PLAYBACK_PAUSED)
                 {
                     VideoPlayerController.VideoPlayerState = VideoState.Paused;
                 }
-                else if ((state & AvDLL.PlaybackState.State_Stopped) == AvDLL.PlaybackState.State_Stopped)
+                else if ((state & AvDLL.PlaybackState.PLAYBACK_STOPPED) == AvDLL.PlaybackState.PLAYBACK_STOPPED)
                 {
                     VideoPlayerController.VideoPlayerState = VideoState.Paused;
                 }
-                else if ((state & AvDLL.PlaybackState.State_Playing) == AvDLL.PlaybackState.State_Playing)
+                else if ((state & AvDLL.PlaybackState.PLAYBACK_PLAYING) == AvDLL.PlaybackState.PLAYBACK_PLAYING)
                 {
                     VideoPlayerController.VideoPlayerState = VideoState.Playing;
                 }
-                else if ((state & AvDLL.PlaybackState.Seeking) == AvDLL.PlaybackState.Seeking)
+                else if ((state & AvDLL.PlaybackState.PLAYBACK_SEEKING) == AvDLL.PlaybackState.PLAYBACK_SEEKING)
                 {
                     VideoPlayerController.VideoPlayerState = VideoState.Seeking;
                 }
-                else if ((state & AvDLL.PlaybackState.Closed) == AvDLL.PlaybackState.Closed)
+                else if ((state & AvDLL.PlaybackState.PLAYBACK_UNLOADED) == AvDLL.PlaybackState.PLAYBACK_UNLOADED)
                 {
                     VideoPlayerController.VideoPlayerState = VideoState.NotReady;
                 }
-                else if ((state & AvDLL.PlaybackState.Cuing) == AvDLL.PlaybackState.Cuing)
+                else if ((state & AvDLL.PlaybackState.PLAYBACK_CUING) == AvDLL.PlaybackState.PLAYBACK_CUING)
                 {
                     VideoPlayerController.VideoPlayerState = VideoState.Cuing;
                 } 

@@ -4,7 +4,6 @@ using ESRI.ArcGIS.Video.BaseGeoprocessing;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Controller;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Events;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Model;
-using ESRI.ArcGIS.Video.BaseGeoprocessing.Util;
 using ESRI.ArcGIS.Video.CommonGeoprocessing.Enums;
 
 namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
@@ -179,10 +178,10 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
             }
             player.SlowRev();
             FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs() {PlayerFunction = PlayerFunctions.SlowReverse});
-            VideoPlayerState = VideoState.SlowReverse;
+            VideoPlayerState = VideoState.SlowRewind;
             VideoPlayerStateChanged(new VideoStateChangedEventsArgs()
             {
-                VideoState = VideoState.SlowReverse
+                VideoState = VideoState.SlowRewind
             });
         }
 
@@ -233,12 +232,12 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
             }
             FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs()
             {
-                PlayerFunction = PlayerFunctions.FastReverse
+                PlayerFunction = PlayerFunctions.Rewind
             });
-            VideoPlayerState = VideoState.FastReverse;
+            VideoPlayerState = VideoState.FastRewind;
             VideoPlayerStateChanged(new VideoStateChangedEventsArgs()
             {
-                VideoState = VideoState.FastReverse
+                VideoState = VideoState.FastRewind
             });
         }
 
@@ -267,7 +266,7 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
             // other type the player is paused, yet the reported state is Paused in both cases.
             player.Seek(player.PositionInfo.End - 500000000); // (5 sec before end of stream) 
 
-            if (this.videoItem.VideoItemInfo.VideoFileType == VideoFileType.V)
+            if (this.videoItem.VideoItemInfo.VideoFileType == VideoFileType.Stream)
             {
                 player.Play();
             }

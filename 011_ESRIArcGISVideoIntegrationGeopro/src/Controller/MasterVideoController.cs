@@ -112,7 +112,7 @@ namespace ESRI.ArcGIS.Video.IntegrationGeoprocessing.Controller
             VideoItemInfo info = new VideoItemInfo
             {
                 ShortName = isStream ? uri.OriginalString : shortName,
-                VideoFileType = isStream ? VideoFileType.Live : VideoFileType.VideoFile,
+                VideoFileType = isStream ? VideoFileType.Stream : VideoFileType.Archive,
                 VideoID = Guid.NewGuid(),
                 SourceUri = uri,
                 IsFrameOutlineCorrectionEnabled = true

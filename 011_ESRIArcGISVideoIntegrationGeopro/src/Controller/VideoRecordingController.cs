@@ -62,7 +62,7 @@ namespace ESRI.ArcGIS.Video.IntegrationGeoprocessing.Controller
 
             // Files use their short name with spaces and dots removed, so "run 1.v2" gives
             // "run1v2_Platform"; streams use their GUID, as a URL is not a usable layer name.
-            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.VideoFile)
+            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive)
                 fcNamePrefix = videoItem.VideoItemInfo.ShortName.Replace(" ", null).Replace(".", "") + "_Platform";
             else
                 fcNamePrefix = "Stream" + videoItem.VideoItemInfo.VideoID.ToString() + "_Platform";
@@ -78,7 +78,7 @@ namespace ESRI.ArcGIS.Video.IntegrationGeoprocessing.Controller
                 VideoRecordingInfo.PlatformFCName = fcName;
 
             // Same naming rule as the platform layer, with the "_FrameCenter" suffix.
-            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.VideoFile)
+            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive)
                 fcNamePrefix = videoItem.VideoItemInfo.ShortName.Replace(" ", null).Replace(".", "") + "_FrameCenter";
             else
                 fcNamePrefix = "Stream" + videoItem.VideoItemInfo.VideoID.ToString() + "_FrameCenter";
@@ -92,7 +92,7 @@ namespace ESRI.ArcGIS.Video.IntegrationGeoprocessing.Controller
                 VideoRecordingInfo.FrameCenterFCName = fcName;
 
             // Same naming rule again, with the "_FrameOutline" suffix.
-            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.VideoFile)
+            if (videoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive)
                 fcNamePrefix = videoItem.VideoItemInfo.ShortName.Replace(" ", null).Replace(".", "") + "_FrameOutline";
             else
                 fcNamePrefix = "Stream" + videoItem.VideoItemInfo.VideoID.ToString() + "_FrameOutline";

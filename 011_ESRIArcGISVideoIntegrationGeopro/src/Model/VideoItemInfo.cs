@@ -67,7 +67,7 @@ namespace ESRI.ArcGIS.Video.IntegrationGeoprocessing.Model
         {
             get
             {
-                if (videoFileType == VideoFileType.Live)
+                if (videoFileType == VideoFileType.Stream)
                     return true;
                 return false;
             }

@@ -1,0 +1,13 @@
+using System;
+using ESRI.ArcGIS.Video.BaseGeoprocessing.Model;
+
+namespace ESRI.ArcGIS.Video.BaseGeoprocessing.Events
+{
+    /// <summary>
+    /// Carries decoded metadata for the current video frame.
+    /// </summary>
+    public class VideoMetadataEventArgs : EventArgs
+    {
+        public MetadataInfo2 MetadataInfo2 { get; set; }
+    }
+}
