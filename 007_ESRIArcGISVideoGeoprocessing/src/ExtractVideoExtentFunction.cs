@@ -629,7 +629,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                             {
                                 ((IWorkspaceEdit2)wSpace).StartEditing(false);
                             }
-                            WriteFeatures(metadataInfo, frameOutlineFeatureClass, VideoRecordingType.Frame_Outline, true);
+                            WriteFeatures(metadataInfo, frameOutlineFeatureClass, VideoRecordingType.FrameOutline, true);
 
                             // Every 101 writes (the counter runs 0..100), the edits are saved by
                             // stopping with save and restarting, which bounds the unsaved edit
@@ -686,7 +686,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 while (metadataInfoQueue.Count > 0 && !cancel)
                 {
                     metadataInfo = metadataInfoQueue.Dequeue();
-                    WriteFeatures(metadataInfo, frameOutlineFeatureClass, VideoRecordingType.Frame_Outline, true);
+                    WriteFeatures(metadataInfo, frameOutlineFeatureClass, VideoRecordingType.FrameOutline, true);
                     if (writeCount == SaveEditsRate)
                     {
                         workspaceEdit.StopEditing(true);
@@ -1508,13 +1508,13 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                 switch (featureClassArchiveType)
                 {
-                    case VideoRecordingType.Camera_Point:
+                    case VideoRecordingType.Platform:
                         featureBuffer.Shape = metadataInfo.CreateCameraPointGeometry();
                         break;
-                    case VideoRecordingType.Frame_Center_Point:
+                    case VideoRecordingType.FrameCenter:
                         featureBuffer.Shape = metadataInfo.CreateFrameCenterPointGeometry();
                         break;
-                    case VideoRecordingType.Frame_Outline:
+                    case VideoRecordingType.FrameOutline:
                         var geomBuff = metadataInfo.CreateFrameOutlinePolygonGeometry(correctGeometry);
                         var poly = (ESRI.ArcGIS.Geometry.IPolygon)geomBuff;
                         var polygonCollection = poly as ESRI.ArcGIS.Geometry.IPointCollection4;

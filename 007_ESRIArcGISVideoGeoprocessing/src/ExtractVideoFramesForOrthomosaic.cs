@@ -924,7 +924,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             String destFilePath = null;
 
             MetadataAttribute frameCenterLatteAttrib;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.FrameCenterLat, out frameCenterLatteAttrib))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_FRAME_CENTER_LATITUDE, out frameCenterLatteAttrib))
             {
                 destFilePath += frameCenterLatteAttrib.Value.ToString() + ", ";
             }
@@ -934,7 +934,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute frameCenterLonAttrib;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.FrameCenterLon, out frameCenterLonAttrib))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_FRAME_CENTER_LONGITUDE, out frameCenterLonAttrib))
             {
                 destFilePath += frameCenterLonAttrib.Value.ToString() + ", ";
             }
@@ -944,7 +944,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute sensorAltitude;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorTrueAltitude, out sensorAltitude))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_TRUE_ALTITUDE, out sensorAltitude))
             {
                 destFilePath += sensorAltitude.Value.ToString() + ", ";
             }
@@ -954,7 +954,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute sensorLatAttrib;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorLatitude, out sensorLatAttrib))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_LATITUDE, out sensorLatAttrib))
             {
                 destFilePath += sensorLatAttrib.Value.ToString() + ", ";
             }
@@ -964,7 +964,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute sensorLonAttrib;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorLongitude, out sensorLonAttrib))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_LONGITUDE, out sensorLonAttrib))
             {
                 destFilePath += sensorLonAttrib.Value.ToString() + ", ";
             }
@@ -974,7 +974,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute platformHeadingAngle;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformHeadingAngle, out platformHeadingAngle))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_HEADING_ANGLE, out platformHeadingAngle))
             {
                 destFilePath += platformHeadingAngle.Value.ToString() + ", ";
             }
@@ -984,7 +984,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute platformPitchAngle;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformPitchAngle, out platformPitchAngle))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_PITCH_ANGLE, out platformPitchAngle))
             {
                 destFilePath += platformPitchAngle.Value.ToString() + ", ";
             }
@@ -994,7 +994,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute platformRollAngle;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformRollAngle, out platformRollAngle))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_ROLL_ANGLE, out platformRollAngle))
             {
                 destFilePath += platformRollAngle.Value.ToString() + ", ";
             }
@@ -1004,7 +1004,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute sensorRelAzimuthAngle;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelAzimuthAngle, out sensorRelAzimuthAngle))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_AZIMUTH_ANGLE, out sensorRelAzimuthAngle))
             {
                 destFilePath += sensorRelAzimuthAngle.Value.ToString() + ", ";
             }
@@ -1014,7 +1014,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute sensorRelElevationAngle;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelElevationAngle, out sensorRelElevationAngle))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_ELEVATION_ANGLE, out sensorRelElevationAngle))
             {
                 destFilePath += sensorRelElevationAngle.Value.ToString() + ", ";
             }
@@ -1024,7 +1024,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             }
 
             MetadataAttribute sensorRelRollAngle;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelRollAngle, out sensorRelRollAngle))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_ROLL_ANGLE, out sensorRelRollAngle))
             {
                 destFilePath += sensorRelRollAngle.Value.ToString() + ", ";
             }
@@ -1048,7 +1048,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             destFilePath += elapsedTime.ToString("dd\\.hh\\:mm\\:ss") + ", ";
 
             MetadataAttribute sensorHfovAttrib;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorHorFieldView, out sensorHfovAttrib))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_HORIZONTAL_FIELD_OF_VIEW, out sensorHfovAttrib))
             {
                 destFilePath += sensorHfovAttrib.Value.ToString() + ", ";
             }
@@ -1233,14 +1233,14 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                         MetadataAttribute timeStampAttrib;
                         DateTime date1;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PrecisionTimestamp, out timeStampAttrib) &&
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_UNIX_TIME_STAMP, out timeStampAttrib) &&
                             DateTime.TryParse(timeStampAttrib.Value.ToString(), out date1))
                         {
                             metadata.SetQuery(query_Date, (date1.ToString("yyyy:MM:dd HH:mm:ss")));
                         }
 
                         MetadataAttribute sensorHfovAttrib;
-                        metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorHorFieldView, out sensorHfovAttrib);
+                        metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_HORIZONTAL_FIELD_OF_VIEW, out sensorHfovAttrib);
 
                         if (autoCalculateFocalLength)
                         {
@@ -1276,7 +1276,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         //SensorTrueAltitude
                         MetadataAttribute altitudeAttrib;
                         double altitude;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorTrueAltitude, out altitudeAttrib) && double.TryParse(altitudeAttrib.Value.ToString(), out altitude))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_TRUE_ALTITUDE, out altitudeAttrib) && double.TryParse(altitudeAttrib.Value.ToString(), out altitude))
                         {
                             // tag 6 is Altitude
                             ulong[] ul = { CreateRational(Math.Abs(altitude)) };
@@ -1292,7 +1292,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         //PlatformHeadingAngle
                         MetadataAttribute platformHeadingAttrib;
                         double headingAngle;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformHeadingAngle, out platformHeadingAttrib) &&
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_HEADING_ANGLE, out platformHeadingAttrib) &&
                             double.TryParse(platformHeadingAttrib.Value.ToString(), out headingAngle) && headingAngle >= 0 && headingAngle <= 359.99)
                         {
                             headingAngle = Math.Round(headingAngle, 2);
@@ -1307,7 +1307,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         //SensorLatitude
                         MetadataAttribute sensorLatAttrib;
                         double latValue;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorLatitude, out sensorLatAttrib) &&
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_LATITUDE, out sensorLatAttrib) &&
                             double.TryParse(sensorLatAttrib.Value.ToString(), out latValue))
                         {
                             string latRef = NorthHemisphere;
@@ -1335,7 +1335,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         // SensorLongitude
                         MetadataAttribute sensorLonAttrib;
                         double lonValue;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorLongitude, out sensorLonAttrib) &&
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_LONGITUDE, out sensorLonAttrib) &&
                             double.TryParse(sensorLonAttrib.Value.ToString(), out lonValue))
                         {
                             string lonRef = EastHemisphere;
@@ -1358,7 +1358,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                         MetadataAttribute timestampAttrib;
                         DateTime gpsTimestamp;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PrecisionTimestamp, out timestampAttrib) &&
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_UNIX_TIME_STAMP, out timestampAttrib) &&
                             (DateTime.TryParse(timestampAttrib.Value.ToString(), out gpsTimestamp)))
                         {
                             // tag 7 is GPSTime
@@ -1383,28 +1383,28 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                         // tag 6 is platform pitch angle
                         MetadataAttribute platformPitchAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformPitchAngle, out platformPitchAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_PITCH_ANGLE, out platformPitchAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>6</ls_tag><ls_name>Platform Pitch Angle</ls_name><value>" + platformPitchAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 7 is platform roll angle
                         MetadataAttribute platformRollAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformRollAngle, out platformRollAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_ROLL_ANGLE, out platformRollAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>7</ls_tag><ls_name>Platform Roll</ls_name><value>" + platformRollAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 10 is platform designation
                         MetadataAttribute platformDesAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformDesignation, out platformDesAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_DESIGNATION, out platformDesAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>10</ls_tag><ls_name>Platform Designation</ls_name><value>" + platformDesAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 11 is image source sensor
                         MetadataAttribute sensorTypeAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorType, out sensorTypeAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_IMAGE_SOURCE_SENSOR, out sensorTypeAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>11</ls_tag><ls_name>Image Source Sensor</ls_name><value>" + sensorTypeAttrib.Value.ToString() + "</value></tag>";
                         }
@@ -1417,49 +1417,49 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                         // tag 18 is sensor relative azimuth angle
                         MetadataAttribute sensorRelAziAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelAzimuthAngle, out sensorRelAziAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_AZIMUTH_ANGLE, out sensorRelAziAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>18</ls_tag><ls_name>Sensor Relative Azimuth Angle</ls_name><value>" + sensorRelAziAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 19 is sensor relative elevation angle
                         MetadataAttribute sensorRelEleAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelElevationAngle, out sensorRelEleAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_ELEVATION_ANGLE, out sensorRelEleAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>19</ls_tag><ls_name>Sensor Relative Elevation Angle</ls_name><value>" + sensorRelEleAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 20 is sensor relative roll angle
                         MetadataAttribute sensorRelRollAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelRollAngle, out sensorRelRollAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_ROLL_ANGLE, out sensorRelRollAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>20</ls_tag><ls_name>Sensor Relative Roll Angle</ls_name><value>" + sensorRelRollAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 21 is slant range
                         MetadataAttribute slantRangeAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SlantRange, out slantRangeAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SLANT_RANGE, out slantRangeAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>21</ls_tag><ls_name>Slant Range</ls_name><value>" + slantRangeAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 23 is frame center latitude
                         MetadataAttribute frameCenterLatAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.FrameCenterLat, out frameCenterLatAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_FRAME_CENTER_LATITUDE, out frameCenterLatAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>23</ls_tag><ls_name>Frame Center Latitude</ls_name><value>" + frameCenterLatAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 24 is frame center longitude
                         MetadataAttribute frameCenterLonAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.FrameCenterLon, out frameCenterLonAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_FRAME_CENTER_LONGITUDE, out frameCenterLonAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>24</ls_tag><ls_name>Frame Center Longitude</ls_name><value>" + frameCenterLonAttrib.Value.ToString() + "</value></tag>";
                         }
 
                         // tag 25 is frame center elevation
                         MetadataAttribute frameCenterEleAttrib;
-                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.FrameCenterElevation, out frameCenterEleAttrib))
+                        if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_FRAME_CENTER_ELEVATION, out frameCenterEleAttrib))
                         {
                             misbMetadata += "<tag><ls_tag>25</ls_tag><ls_name>Frame Center Elevation</ls_name><value>" + frameCenterEleAttrib.Value.ToString() + "</value></tag>";
                         }

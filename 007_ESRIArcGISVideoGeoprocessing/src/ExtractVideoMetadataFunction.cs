@@ -125,7 +125,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             get
             {
                 //Create array of parameters
-                IArray parameters = new ESRI.ArcGIS.esriSystem.Array();
+                IArray parameters = new ArrayClass();
 
                 //Create parameters and add them to the array
                 //---Params to the tool--
@@ -335,7 +335,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     if (pathName.Length + "_Platform".Length > 145)
                     {
                         int lengthToRemove = (pathName.Length + "_Platform".Length) - 145;
-                        pathName = pathName.Substring(0, 145 - lengthToRemove);
+                        pathName = pathName.Substring(0, pathName.Length - lengthToRemove);
                     }
                     // These names are kept in fields because Execute reads them back when it
                     // checks for and creates the feature classes. They are only set while the
@@ -346,7 +346,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     if (pathName.Length + "_FrameCenter".Length > 145)
                     {
                         int lengthToRemove = (pathName.Length + "_FrameCenter".Length) - 145;
-                        pathName = pathName.Substring(0, 145 - lengthToRemove);
+                        pathName = pathName.Substring(0, pathName.Length - lengthToRemove);
                     }
                     frameCenterFCName = String.Concat(pathName, "_FrameCenter");
                     frameCenterFCValue.SetAsText(String.Concat(outputWorkspace.GetAsText(), "\\", frameCenterFCName));
@@ -354,7 +354,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     if (pathName.Length + "_FrameOutline".Length > 145)
                     {
                         int lengthToRemove = (pathName.Length + "_FrameOutline".Length) - 145;
-                        pathName = pathName.Substring(0, 145 - lengthToRemove);
+                        pathName = pathName.Substring(0, pathName.Length - lengthToRemove);
                     }
                     frameOutlineFCName = String.Concat(pathName, "_FrameOutline");
                     frameOutlineFCValue.SetAsText(String.Concat(outputWorkspace.GetAsText(), "\\", frameOutlineFCName));
@@ -726,7 +726,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         }
 
                         //Write UAS features
-                        this.WriteFeatures(metadataInfo, platformFeatureClass, VideoRecordingType.UASPlatform, false, videoItem.VideoItemInfo.FormattedSourceUri);
+                        this.WriteFeatures(metadataInfo, platformFeatureClass, VideoRecordingType.Platform, false, videoItem.VideoItemInfo.FormattedSourceUri);
                         this.WriteFeatures(metadataInfo, frameCenterFeatureClass, VideoRecordingType.FrameCenter, false, videoItem.VideoItemInfo.FormattedSourceUri);
                         this.WriteFeatures(metadataInfo, frameOutlineFeatureClass, VideoRecordingType.FrameOutline, true, videoItem.VideoItemInfo.FormattedSourceUri);
 
@@ -786,7 +786,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         metadataInfo = metadataInfoQueue.Dequeue();
 
                         //Write the features.  Turn on/off what is necessary
-                        this.WriteFeatures(metadataInfo, platformFeatureClass, VideoRecordingType.UASPlatform, false, videoItem.VideoItemInfo.FormattedSourceUri);
+                        this.WriteFeatures(metadataInfo, platformFeatureClass, VideoRecordingType.Platform, false, videoItem.VideoItemInfo.FormattedSourceUri);
                         this.WriteFeatures(metadataInfo, frameCenterFeatureClass, VideoRecordingType.FrameCenter, false, videoItem.VideoItemInfo.FormattedSourceUri);
                         this.WriteFeatures(metadataInfo, frameOutlineFeatureClass, VideoRecordingType.FrameOutline, true, videoItem.VideoItemInfo.FormattedSourceUri);
 
@@ -1392,7 +1392,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                 switch (featureClassArchiveType)
                 {
-                    case VideoRecordingType.UASPlatform:
+                    case VideoRecordingType.Platform:
                         featureBuffer.Shape = metadataInfo.CreateCameraPointGeometry();
                         break;
                     case VideoRecordingType.FrameCenter:
@@ -1433,7 +1433,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     {
                         MetadataAttribute translatedDateTime = null;
 
-                        metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UnixTimeStamp, out translatedDateTime);
+                        metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_UNIX_TIME_STAMP, out translatedDateTime);
 
                         if (translatedDateTime != null)
                         {

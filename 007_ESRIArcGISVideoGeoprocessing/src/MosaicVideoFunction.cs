@@ -13,7 +13,6 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Geoprocessing;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Controller;
-using ESRI.ArcGIS.Video.BaseGeoprocessing.Enums;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Events;
 using ESRI.ArcGIS.Video.BaseGeoprocessing.Model;
 using ESRI.ArcGIS.Video.CommonGeoprocessing.ArcObjects;
@@ -651,28 +650,28 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 var outputImageType = outputImageTypeValue.GetAsText();
                 // PNG stays the default if the type matches none of the cases. The domain limits
                 // input to the five listed codes.
-                var outputImageExtension = ImageExtension.PNG;
+                var outputImageExtension = ImageExtension.png;
                 switch (outputImageType.ToUpper())
                 {
                     case "JPG":
                         _rasterTypeName = _defaultRasterType;
-                        outputImageExtension = ImageExtension.JPG;
+                        outputImageExtension = ImageExtension.jpg;
                         break;
                     case "JP2":
                         _rasterTypeName = _defaultRasterType;
-                        outputImageExtension = ImageExtension.JP2;
+                        outputImageExtension = ImageExtension.jp2;
                         break;
                     case "NITF":
                         _rasterTypeName = _defaultRasterType;
-                        outputImageExtension = ImageExtension.NITF;
+                        outputImageExtension = ImageExtension.ntf;
                         break;
                     case "PNG":
                         _rasterTypeName = _defaultRasterType;
-                        outputImageExtension = ImageExtension.PNG;
+                        outputImageExtension = ImageExtension.png;
                         break;
                     case "TIFF":
                         _rasterTypeName = _defaultRasterType;
-                        outputImageExtension = ImageExtension.TIFF;
+                        outputImageExtension = ImageExtension.tif;
                         break;
                 }
 
@@ -680,14 +679,14 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 // converted inside the capture loop.
                 switch (outputImageExtension)
                 {
-                    case ImageExtension.JPG:
-                    case ImageExtension.NITF:
-                    case ImageExtension.PNG:
+                    case ImageExtension.jpg:
+                    case ImageExtension.ntf:
+                    case ImageExtension.png:
                         _videoItem.VideoMasterController.VideoImageryController.SelectedImageExtension = outputImageExtension;
                         break;
                     default:
                         // JP2, TIFF, ComProduct doesn't support Snap to JP2 or its native format TIFF.  We'll have to convert after the fact.
-                        _videoItem.VideoMasterController.VideoImageryController.SelectedImageExtension = ImageExtension.PNG;
+                        _videoItem.VideoMasterController.VideoImageryController.SelectedImageExtension = ImageExtension.png;
                         break;
                 }
 
@@ -821,15 +820,15 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                     // ComProduct doesn't support TIFF or JP2, its raster extension must be changed to TIFF.
                     var filename = snapPath;
-                    if (ImageExtension.PNG != outputImageExtension && ImageExtension.NITF != outputImageExtension && ImageExtension.JPG != outputImageExtension)
+                    if (ImageExtension.png != outputImageExtension && ImageExtension.ntf != outputImageExtension && ImageExtension.jpg != outputImageExtension)
                     {
                         var saveType = SaveAsType.JP2000;
                         switch (outputImageExtension)
                         {
-                            case ImageExtension.JP2:
+                            case ImageExtension.jp2:
                                 saveType = SaveAsType.JP2000;
                                 break;
-                            case ImageExtension.TIFF:
+                            case ImageExtension.tif:
                                 saveType = SaveAsType.TIFF;
                                 break;
                         }

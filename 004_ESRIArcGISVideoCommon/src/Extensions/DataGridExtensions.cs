@@ -29,9 +29,28 @@ namespace ESRI.ArcGIS.Video.Common.Extensions
         /// </summary>
         public static bool IsEditing(this DataGrid dataGrid)
         {
+            return dataGrid.GetEditingRow() != null;
+        }
+
+        /// <summary>
+        /// The generated row being edited, or null.
+        /// </summary>
+        public static DataGridRow GetEditingRow(this DataGrid dataGrid)
+        {
             return dataGrid.Items.Cast<object>()
                 .Select(item => dataGrid.ItemContainerGenerator.ContainerFromItem(item) as DataGridRow)
-                .Any(row => row != null && row.IsEditing);
+                .FirstOrDefault(row => row != null && row.IsEditing);
+        }
+
+        /// <summary>
+        /// Scrolls the item at the row index and the column at the column index into view.
+        /// </summary>
+        public static void ScrollIntoView(this DataGrid dataGrid, int rowIndex, int columnIndex)
+        {
+            if (rowIndex < 0 || rowIndex >= dataGrid.Items.Count || columnIndex < 0 || columnIndex >= dataGrid.Columns.Count)
+                return;
+
+            dataGrid.ScrollIntoView(dataGrid.Items[rowIndex], dataGrid.Columns[columnIndex]);
         }
     }
 }

@@ -35,6 +35,7 @@ namespace ESRI.ArcGIS.Geometry
   public interface ISpatialReference
   {
     string Name { get; }
+    int FactoryCode { get; }
   }
 
   public interface IGeographicCoordinateSystem : ISpatialReference
@@ -52,6 +53,7 @@ namespace ESRI.ArcGIS.Geometry
   public class UnknownCoordinateSystemClass : IUnknownCoordinateSystem
   {
     public string Name { get { return "Unknown"; } }
+    public int FactoryCode { get { return 0; } }
   }
 
   public interface ISpatialReferenceFactory
@@ -111,8 +113,10 @@ namespace ESRI.ArcGIS.Geometry
     public abstract void SetEmpty();
   }
 
-  public class PointClass : GeometryBase, Point
+  public class PointClass : GeometryBase, Point, IConversionMGRS
   {
+    public string CreateMGRS(int numDigits, bool roundNumbers, esriMGRSModeEnum mode) { throw NoEngine.Error("IConversionMGRS.CreateMGRS"); }
+
     private bool isEmpty = true;
     private double x;
     private double y;
@@ -159,6 +163,8 @@ namespace ESRI.ArcGIS.Geometry
     double YMax { get; set; }
     double Width { get; set; }
     double Height { get; set; }
+    IPoint LowerLeft { get; }
+    IPoint UpperRight { get; }
     void PutCoords(double xMin, double yMin, double xMax, double yMax);
     void CenterAt(IPoint p);
     void Expand(double dx, double dy, bool asRatio);
@@ -170,10 +176,17 @@ namespace ESRI.ArcGIS.Geometry
     void DefineFromWKSPoints(ref WKSPoint[] points);
   }
 
-  public class EnvelopeClass : GeometryBase, IEnvelope, IEnvelopeGEN
+  public class EnvelopeClass : GeometryBase, IEnvelope, IEnvelopeGEN, IRelationalOperator2
   {
     private bool isEmpty = true;
     private double xMin, xMax, yMin, yMax;
+
+    public IPoint LowerLeft { get { return new PointClass { X = xMin, Y = yMin, SpatialReference = SpatialReference }; } }
+    public IPoint UpperRight { get { return new PointClass { X = xMax, Y = yMax, SpatialReference = SpatialReference }; } }
+    public bool Contains(IGeometry other) { throw NoEngine.Error("Contains"); }
+    public bool Overlaps(IGeometry other) { throw NoEngine.Error("Overlaps"); }
+    public bool Touches(IGeometry other) { throw NoEngine.Error("Touches"); }
+    public bool Within(IGeometry other) { throw NoEngine.Error("Within"); }
 
     public double XMin { get { return xMin; } set { xMin = value; isEmpty = false; } }
     public double XMax { get { return xMax; } set { xMax = value; isEmpty = false; } }
@@ -324,6 +337,9 @@ namespace ESRI.ArcGIS.Geometry
 
   public interface IRelationalOperator2 : IRelationalOperator
   {
+    bool Overlaps(IGeometry other);
+    bool Touches(IGeometry other);
+    bool Within(IGeometry other);
   }
 
   public interface IGeometryCollection
@@ -405,6 +421,10 @@ namespace ESRI.ArcGIS.Geometry
     {
       throw NoEngine.Error("Contains");
     }
+
+    public bool Overlaps(IGeometry other) { throw NoEngine.Error("Overlaps"); }
+    public bool Touches(IGeometry other) { throw NoEngine.Error("Touches"); }
+    public bool Within(IGeometry other) { throw NoEngine.Error("Within"); }
 
     public override bool IsEmpty { get { return points.Count == 0; } }
 

@@ -84,7 +84,6 @@ namespace ESRI.ArcGIS.Geoprocessing
     public interface IGPFunctionFactory
     {
         string Name { get; }
-        string Alias { get; }
         IGPFunction GetFunction(string name);
         IGPName GetFunctionName(string name);
         IEnumGPName GetFunctionNames();

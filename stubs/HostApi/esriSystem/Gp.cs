@@ -69,9 +69,7 @@ namespace ESRI.ArcGIS.esriSystem
 
     public enum esriProductCode
     {
-        esriProductCodeBasic = 1,
-        esriProductCodeStandard,
-        esriProductCodeAdvanced
+        esriProductCodeStandard = 1
     }
 
     public enum esriLicenseProductCode
