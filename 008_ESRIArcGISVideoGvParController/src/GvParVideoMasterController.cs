@@ -436,6 +436,20 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             System.Action updateImage = this.RefreshFrame;
             Application.Current.Dispatcher.BeginInvoke(updateImage);
         }
+
+        /// <summary>
+        /// Copies the current player's latest frame into the bitmap, or into a new one when the
+        /// frame size differs; null when no frame is ready.
+        /// </summary>
+        public System.Windows.Media.Imaging.WriteableBitmap GetFrame(System.Windows.Media.Imaging.WriteableBitmap bitmap)
+        {
+            System.Windows.Media.Imaging.WriteableBitmap frame = null;
+            if (CurrentPlayer != null)
+            {
+                CurrentPlayer.GetFrame(bitmap, out frame);
+            }
+            return frame;
+        }
         #endregion Methods
 
         #endregion ExtendedVideoMasterController

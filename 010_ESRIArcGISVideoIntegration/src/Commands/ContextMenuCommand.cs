@@ -616,7 +616,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands {
             // The list holds one entry, FRAME_OUTLINE, and is passed as the third argument. A new
             // list is built on each call, so the callee cannot change a shared one.
             List<GraphicInfoType> ignorList = new List<GraphicInfoType>();
-            ignorList.Add(GraphicInfoType.FRAME_OUTLINE);
+            ignorList.Add(GraphicInfoType.FrameOutline);
 
             masterVideoVM.SelectedVideo.VideoItem.VideoGraphicsController.ZoomToVisibleExtent(2, 2, ignorList);
         }

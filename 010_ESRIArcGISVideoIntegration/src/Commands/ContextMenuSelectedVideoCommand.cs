@@ -106,7 +106,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
                             // A line needs at least two vertices before it can be finished. For
                             // example, one point gives a disabled item and two points give an
                             // enabled one, but only when frame corners were supplied.
-                            case DigitizingType.Line:
+                            case DigitizingType.Polyline:
                                 if ((_digitizedIPoints.Count >= 2) && (_frameCorners != null))
                                     finishSketch = true;
                                 else
@@ -317,6 +317,8 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
                 };
                 RefrehGraphicsItem.Click += RefrehGraphicsItem_Click;
                 rowContenxtMenu.Items.Add(RefrehGraphicsItem);
+                rowContenxtMenu.Items.Add(new MenuItem { Header = "Mosaic Frames", ToolTip = "Start or stop adding the video's frames to a mosaic dataset", IsChecked = _videoItemVM.VideoMosaicController.IsMosaickingEnabled, Command = _videoItemVM.VideoMosaicController.StartStopMosaickingCommand });
+                rowContenxtMenu.Items.Add(new MenuItem { Header = "Load Mosaic Layer", ToolTip = "Add the mosaic dataset to the map", Command = _videoItemVM.VideoMosaicController.LoadMosaicLayerCommand });
 
                 rowContenxtMenu.Items.Add(new Separator());
 
@@ -444,7 +446,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
             _videoItemVM.VideoItem.VideoDigitizingController.ClearAllGraphics();
 
             // Overlays are redrawn only in Render state. In any other state nothing is drawn back.
-            if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Render)
+            if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Ready)
             {
                 if (_videoItemVM.VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                 {
@@ -654,7 +656,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
             {
                 _videoItemVM.SetVideoPlayerWindowToDefaultSize();
 
-                if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Render)
+                if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Ready)
                 {
                     if (_videoItemVM.VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                     {
@@ -682,7 +684,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
             {
                 _videoItemVM.SetVideoPlayerWindowToMaxResolution();
                 _videoItemVM.SetVideoPlayerWindowToMaxResolution();
-                if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Render)
+                if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Ready)
                 {
                     if (_videoItemVM.VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                     {

@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
 using ESRI.ArcGIS.Video.Common.Commands;
-using ESRI.ArcGIS.Video.Common.Extensions.DataGridExtensions;
 using ESRI.ArcGIS.Video.Integration.ViewModel;
 
 namespace ESRI.ArcGIS.Video.Integration.Commands

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using ESRI.ArcGIS.Video.Common.Extensions.DataGridExtensions;
+using ESRI.ArcGIS.Video.Common.Extensions;
 using ESRI.ArcGIS.Video.Integration.ViewModel;
 
 namespace ESRI.ArcGIS.Video.Integration.Commands

@@ -73,7 +73,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         /// </summary>
         private bool CanFastForwardVideo()
         {
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Video_File
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive
                 || videoItemVM.VideoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled)
             {
                 return true;
@@ -98,7 +98,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         private bool CanFastReverseVideo()
         {
 
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Video_File
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive
                 || videoItemVM.VideoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled)
             {
                 return true;
@@ -123,7 +123,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         private bool CanJumpToVideoStart()
         {
 
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Video_File
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive
                 || videoItemVM.VideoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled)
             {
                 return true;
@@ -148,7 +148,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         private bool CanJumpToVideoEnd()
         {
 
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Video_File
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive
                 || videoItemVM.VideoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled)
             {
                 return true;
@@ -382,7 +382,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         /// </summary>
         private bool CanStopVideo()
         {
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Video_File)
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive)
             {
                 return true;
             }
@@ -406,7 +406,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         private bool CanStepVideoForward()
         {
 
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Video_File
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive
                 || videoItemVM.VideoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled)
             {
                 return true;
@@ -431,7 +431,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         private bool CanStepVideoReverse()
         {
 
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Video_File
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive
                 || videoItemVM.VideoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled)
             {
                 return true;
@@ -460,7 +460,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
         private bool CanStartStopLiveStreamReplayBuffer()
         {
 
-            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Live_Video_Stream)
+            if (videoItemVM.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Stream)
             {
                 return true;
             }

@@ -235,7 +235,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 {
                     RenderOptions.SetBitmapScalingMode(videoFrame, System.Windows.Media.BitmapScalingMode.NearestNeighbor);
                 }
-                else if (this.BitmapScalingMode == BitmapScaling.Default) // default
+                else if (this.BitmapScalingMode == BitmapScaling.Unspecified) // default
                 {
                     RenderOptions.SetBitmapScalingMode(videoFrame, System.Windows.Media.BitmapScalingMode.Unspecified);
                 }

@@ -13,20 +13,15 @@ using ESRI.ArcGIS.Video.Base.Model;
 using ESRI.ArcGIS.Video.Common;
 using ESRI.ArcGIS.Video.Common.ArcObjects;
 using ESRI.ArcGIS.Video.Common.Commands;
-using ESRI.ArcGIS.Video.Common.Delegates;
 using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Video.Common.EventHandlers;
 using ESRI.ArcGIS.Video.Common.Extensions;
+using SpatialReferenceExtensions = ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.SpatialReferenceExtensions;
 using ESRI.ArcGIS.Video.Common.Functions;
-using ESRI.ArcGIS.Video.Common.Ioc;
-using ESRI.ArcGIS.Video.Common.Ipp;
 using ESRI.ArcGIS.Video.Common.Logging;
-using ESRI.ArcGIS.Video.Common.Model;
 using ESRI.ArcGIS.Video.Common.Threading;
-using ESRI.ArcGIS.Video.Common.UCs.VideoManager;
 using ESRI.ArcGIS.Video.Common.Xml;
 using ESRI.ArcGIS.Video.Integration.Commands;
-using ESRI.ArcGIS.Video.Integration.Interfaces.Controller;
 using ESRI.ArcGIS.Video.Integration.Model;
 using ESRI.ArcGIS.Video.Integration.View;
 using ESRI.ArcGIS.Video.Integration.ViewModel;
@@ -153,7 +148,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             IsManuallyResizeVideoPlayerWindowsEnabled = false;
 
             // Large expands the followed footprint 2.2 times in FollowVertices.
-            FollowExtentType = FollowExtentType.FollowExtentLarge;
+            FollowExtentType = FollowExtentType.FullExtentExpanded;
             UnitsOfMeasure = UnitsOfMeasure.Default;
             this.IsAddDefaultDataWhenDigitizingEnabled = false;
 
@@ -164,7 +159,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 RasterMapLayer = null,
                 RasterFilePath = null,
                 ElevationConstant = 0,
-                AccuracyElevationType = AccuracyElevationType.Geometry,
+                AccuracyElevationType = AccuracyElevationType.None,
                 RasterLayerCollection = new ObservableCollection<UIRasterLayer>()
             };
             this.VideoXFormController = new VideoXFormController(videoXFormInfo);
@@ -594,8 +589,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             // Both branches reconfigure the same way: a change to enabling, table name, file path
             // or storage type restarts archiving for the item. Other properties are ignored, as is
             // a null item.
-            if (propertyName == MetadataArchivingProperties.IsVideoArchivingEnabled || MetadataArchivingProperties.FCName == propertyName ||
-                MetadataArchivingProperties.FilePath == propertyName)
+            if (propertyName == MetadataArchivingProperties.IsVideoArchivingEnabled || MetadataArchivingProperties.PlatformFCName == propertyName || MetadataArchivingProperties.FrameCenterFCName == propertyName || MetadataArchivingProperties.FrameOutlineFCName == propertyName ||
+                MetadataArchivingProperties.MetadataRecordingFilePath == propertyName)
             {
                 ConfigureMetadataArchiving(videoItem);
             }
@@ -634,7 +629,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             {
                 ShortName = isHttp ? uri.OriginalString : fileOrStreamName,
                 IsAddDefaultDataWhenDigitizingEnabled = true,
-                VideoFileType = isHttp ? VideoFileType.Stream : VideoFileType.File,
+                VideoFileType = isHttp ? VideoFileType.Stream : VideoFileType.Archive,
                 VideoID = GenerateVideoID(inputId),
                 SourceUri = uri,
                 IsFrameOutlineCorrectionEnabled = true
@@ -1941,7 +1936,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             // footprint smaller than the view in both directions) OR zero width OR zero height. In
             // that case the view is only recentred at its current scale. Every other case refits
             // the extent below.
-            if (FollowExtentType == FollowExtentType.Default && !isVideoFollowCountChanged && visibleEnvelope.Width < ArcMap.Document.ActiveView.Extent.Width && visibleEnvelope.Height < ArcMap.Document.ActiveView.Extent.Height ||                 //zoom out case
+            if (FollowExtentType == FollowExtentType.Manual && !isVideoFollowCountChanged && visibleEnvelope.Width < ArcMap.Document.ActiveView.Extent.Width && visibleEnvelope.Height < ArcMap.Document.ActiveView.Extent.Height ||                 //zoom out case
                 visibleEnvelope.Width == 0 || visibleEnvelope.Height == 0) //center on point
             {
                 GeneralArcObjectsFunctions.CenterActiveViewOnEnvelopeCenter(visibleEnvelope, ArcMap.Document.ActiveView);
@@ -1952,11 +1947,11 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 // footprint becomes 1200 x 600 with FollowExtentNormal, and 2200 x 1100 with
                 // FollowExtentLarge or any other type. That includes Default when the follow count
                 // changed or the footprint no longer fits the view.
-                if (FollowExtentType == FollowExtentType.FollowExtentNormal)
+                if (FollowExtentType == FollowExtentType.FullExtent)
                 {
                     visibleEnvelope.Expand(1.2, 1.2, true);
                 }
-                else if (FollowExtentType == FollowExtentType.FollowExtentLarge)
+                else if (FollowExtentType == FollowExtentType.FullExtentExpanded)
                 {
                     visibleEnvelope.Expand(2.2, 2.2, true);
                 }
@@ -2135,13 +2130,13 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             // unchanged.
             switch (Rate)
             {
-                case GraphicsRefreshRate.Slow:
+                case GraphicsRefreshRate.Low:
                     GraphicsRefreshInterval = new System.TimeSpan(0, 0, 0, 2);
                     break;
                 case GraphicsRefreshRate.Medium:
                     GraphicsRefreshInterval = new System.TimeSpan(0, 0, 0, 1);
                     break;
-                case GraphicsRefreshRate.Fast:
+                case GraphicsRefreshRate.High:
                     GraphicsRefreshInterval = new System.TimeSpan(0, 0, 0, 0, 500);
                     break;
                 default:
@@ -2373,8 +2368,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     {
                         switch (this.VideoXFormController.VideoXFormInfo.AccuracyElevationType)
                         {
-                            case AccuracyElevationType.Geometry:
-                                vi.VideoItem.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.Geometry;
+                            case AccuracyElevationType.None:
+                                vi.VideoItem.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.None;
                                 break;
                             case AccuracyElevationType.Constant:
                                 vi.VideoItem.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.Constant;
@@ -2385,8 +2380,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                                 vi.VideoItem.VideoXFormController.VideoXFormInfo.RasterMapLayer = this.VideoXFormController.VideoXFormInfo.RasterMapLayer;
                                 vi.ExplicitlySetVideoXFormVideoItemControlMapLayerIndex();
                                 break;
-                            case AccuracyElevationType.FilePath:
-                                vi.VideoItem.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.FilePath;
+                            case AccuracyElevationType.File:
+                                vi.VideoItem.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.File;
                                 vi.VideoItem.VideoXFormController.VideoXFormInfo.RasterFilePath = this.VideoXFormController.VideoXFormInfo.RasterFilePath;
                                 break;
                             default:

@@ -201,7 +201,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 // exception, including a null bookmark, is logged and also gives false.
                 var value = false;
                 foreach (var keyword in keywords)
-                    if (AndOr == AndOr.And)
+                    if (AndOr == AndOr.AND)
                     {
                         var descriptionContainsKeyword = false;
                         var nameContainsKeyword = false;
@@ -446,31 +446,31 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
                 // TryGetAttribute may set its out value even when it fails, so the field is set
                 // back to null on failure.
-                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.eMetaDataUID_MissionID, out missionID))
+                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_MISSION_ID, out missionID))
                     missionID = null;
 
-                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.eMetaDataUID_SecurityClassification,
+                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_SECURITY_CLASSIFICATION,
                                                      out securityClassification))
                     securityClassification = null;
 
-                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.eMetaDataUID_ClassifyingCountry,
+                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_CLASSIFYING_COUNTRY,
                                                      out classifyingCountry))
                     classifyingCountry = null;
 
                 if (
                     !e.MetadataInfo2.TryGetAttribute(
-                        MetaDataUID.eMetaDataUID_SecurityClassificationSystemReleasingInstructions,
+                        MetaDataUID.UID_RELEASING_INSTRUCTIONS,
                         out classifyingCountryReleasingInstructions))
                     classifyingCountryReleasingInstructions = null;
 
-                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.eMetaDataUID_PlatformDesignation,
+                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_PLATFORM_DESIGNATION,
                                                      out platformDesignation))
                     platformDesignation = null;
 
-                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.eMetaDataUID_PlatformCallSign, out platformCallSign))
+                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_PLATFORM_CALL_SIGN, out platformCallSign))
                     platformCallSign = null;
 
-                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.eMetaDataUID_ImageSourceSensor, out imageSourceSensor))
+                if (!e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_IMAGE_SOURCE_SENSOR, out imageSourceSensor))
                     imageSourceSensor = null;
             }
             catch (Exception exception)
@@ -931,10 +931,10 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
 
                     GeneralArcObjectsFunctions.CreateHiResolutionImageFromActiveView(
-                        ArcMap.Document.ActiveView, visibleExtent, exportRatio: 2.2,
-                        destinationSpatialReference: wgs84SpatialReference,
-                        imageExportType: ImageExportType.Png,
-                        outputImagePath: fullExtentPNG.FullName);
+                        ArcMap.Document.ActiveView, visibleExtent, expandRatio: 2.2,
+                        wgs84SpatialReference: wgs84SpatialReference,
+                        imageExportType: ImageExportType.png,
+                        outputPath: fullExtentPNG.FullName);
                     fullExtentImage = GeneralFunctions.GetExistingImage(fullExtentPNG.FullName);
                 }
 
@@ -979,10 +979,10 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                             GeneralArcObjectsFunctions.CalculateVisibleExtent(geometryCollection2);
 
                     GeneralArcObjectsFunctions.CreateHiResolutionImageFromActiveView(
-                        ArcMap.Document.ActiveView, visibleExtentForFrameOutline, exportRatio: 1.3,
-                        destinationSpatialReference: wgs84SpatialReference,
-                        imageExportType: ImageExportType.Png,
-                        outputImagePath: frameOutlinePNG.FullName);
+                        ArcMap.Document.ActiveView, visibleExtentForFrameOutline, expandRatio: 1.3,
+                        wgs84SpatialReference: wgs84SpatialReference,
+                        imageExportType: ImageExportType.png,
+                        outputPath: frameOutlinePNG.FullName);
 
 
                     frameOutlineImage = GeneralFunctions.GetExistingImage(frameOutlinePNG.FullName);
@@ -1620,7 +1620,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
         #endregion
 
-        public VideoBookmarkController(VideoItem item)
+        public VideoBookmarkController(IVideoItem item)
         {
             videoItem = item;
             videoItem.VideoMasterController.MetadataProducer.VideoMetadataChanged +=

@@ -87,7 +87,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         /// '.'. For example, a non-live clip with no timestamp at 12.345 s gives
         /// "&lt;name&gt;.12.35." followed by the enum name Jpg.
         /// </summary>
-        private FileInfo CreateImageFileInfo(TimeSpan? elapsedSeconds, DateTime? metadataInfoTimeStamp, DirectoryInfo imageDirectory, IVideoItem videoItem, ImageExtension imageExtension = ImageExtension.Jpg)
+        private FileInfo CreateImageFileInfo(TimeSpan? elapsedSeconds, DateTime? metadataInfoTimeStamp, DirectoryInfo imageDirectory, IVideoItem videoItem, ImageExtension imageExtension = ImageExtension.jpg)
         {
             string terminateName = string.Empty;
             string dateTimeFormat = "MM.dd.yyyy_H.mm.ss.ff.";
@@ -189,7 +189,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                             Task.Factory.StartNew(() =>
                                 {
                                     string strCSVData = string.Empty;
-                                FileInfo fileInfo = CreateImageFileInfo(this._videoItem.VideoMasterController.VideoPlayerController.ElapsedTime, e.MetadataInfo2.Timestamp, this._imageOutputDirectory, this._videoItem, ImageExtension.Jpg);
+                                FileInfo fileInfo = CreateImageFileInfo(this._videoItem.VideoMasterController.VideoPlayerController.ElapsedTime, e.MetadataInfo2.Timestamp, this._imageOutputDirectory, this._videoItem, ImageExtension.jpg);
                                 this._videoItem.VideoMasterController.VideoImageryController.SnapFrameToFile(fileInfo.FullName);
 
                                 // Each image gets its own CSV file: this header line, then a
@@ -242,7 +242,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //frame center latitude
             MetadataAttribute attribute;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.FrameCenterLatitude, out attribute))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_FRAME_CENTER_LATITUDE, out attribute))
             {
                 clipboardText += attribute.Value.ToString() + ", ";
             }
@@ -253,7 +253,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //frame center longitude
             MetadataAttribute attribute2;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.FrameCenterLongitude, out attribute2))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_FRAME_CENTER_LONGITUDE, out attribute2))
             {
                 clipboardText += attribute2.Value.ToString() + ", ";
             }
@@ -264,7 +264,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //altitude
             MetadataAttribute attribute3;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorTrueAltitude, out attribute3))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_TRUE_ALTITUDE, out attribute3))
             {
                 clipboardText += attribute3.Value.ToString() + ", ";
             }
@@ -275,7 +275,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //sensor latitude
             MetadataAttribute attribute4;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorLatitude, out attribute4))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_LATITUDE, out attribute4))
             {
                 clipboardText += attribute4.Value.ToString() + ", ";
             }
@@ -286,7 +286,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //sensor longitude
             MetadataAttribute attribute5;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorLongitude, out attribute5))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_LONGITUDE, out attribute5))
             {
                 clipboardText += attribute5.Value.ToString() + ", ";
             }
@@ -297,7 +297,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //platform heading
             MetadataAttribute attribute6;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformHeading, out attribute6))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_HEADING_ANGLE, out attribute6))
             {
                 clipboardText += attribute6.Value.ToString() + ", ";
             }
@@ -308,7 +308,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //platform pitch
             MetadataAttribute attribute7;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformPitch, out attribute7))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_PITCH_ANGLE, out attribute7))
             {
                 clipboardText += attribute7.Value.ToString() + ", ";
             }
@@ -319,7 +319,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //platform roll
             MetadataAttribute attribute8;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.PlatformRoll, out attribute8))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_PLATFORM_ROLL_ANGLE, out attribute8))
             {
                 clipboardText += attribute8.Value.ToString() + ", ";
             }
@@ -330,7 +330,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //sensor relative azimuth
             MetadataAttribute attribute9;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelativeAzimuthAngle, out attribute9))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_AZIMUTH_ANGLE, out attribute9))
             {
                 clipboardText += attribute9.Value.ToString() + ", ";
             }
@@ -341,7 +341,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //sensor relative elevation
             MetadataAttribute attribute10;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelativeElevationAngle, out attribute10))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_ELEVATION_ANGLE, out attribute10))
             {
                 clipboardText += attribute10.Value.ToString() + ", ";
             }
@@ -352,7 +352,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //sensor relative roll
             MetadataAttribute attribute11;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorRelativeRollAngle, out attribute11))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_RELATIVE_ROLL_ANGLE, out attribute11))
             {
                 clipboardText += attribute11.Value.ToString() + ", ";
             }
@@ -378,7 +378,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             //sensor fov
             MetadataAttribute attribute15;
-            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.SensorHorizontalFieldOfView, out attribute15))
+            if (metadataInfo.MetadataAttributes.TryGetValue(MetaDataUID.UID_SENSOR_HORIZONTAL_FIELD_OF_VIEW, out attribute15))
             {
                 clipboardText += attribute15.Value.ToString() + ", ";
             }

@@ -8,6 +8,7 @@ using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Catalog;
 using ESRI.ArcGIS.CatalogUI;
 using ESRI.ArcGIS.ADF;
+using ESRI.ArcGIS.ArcMapUI;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.EngineCore;
 using ESRI.ArcGIS.esriSystem;
@@ -98,21 +99,21 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 IsFollowEnabled = () => videoGraphicsInfo.IsFrameOutlineFollowEnabled
             };
 
-            graphicInfos[GraphicInfoType.PlatformPosition] = new GraphicInfo
+            graphicInfos[GraphicInfoType.Platform] = new GraphicInfo
             {
                 GeometryType = esriGeometryType.esriGeometryPoint,
-                GraphicInfoType = GraphicInfoType.PlatformPosition,
+                GraphicInfoType = GraphicInfoType.Platform,
                 IsDisplayEnabled = () => videoGraphicsInfo.IsPlatformPositionEnabled,
                 IsFollowEnabled = () => videoGraphicsInfo.IsPlatformPositionFollowEnabled
             };
             // Seeded with one vertex because CreateGeometry reads index 0 for points.
-            graphicInfos[GraphicInfoType.PlatformPosition].Vertexes.Add(new WKSPointZ());
+            graphicInfos[GraphicInfoType.Platform].Vertexes.Add(new WKSPointZ());
 
             // The trail shares the platform display flag and is never followed.
-            graphicInfos[GraphicInfoType.PlatformPositionHistory] = new GraphicInfo
+            graphicInfos[GraphicInfoType.PlatformTrail] = new GraphicInfo
             {
                 GeometryType = esriGeometryType.esriGeometryPolyline,
-                GraphicInfoType = GraphicInfoType.PlatformPositionHistory,
+                GraphicInfoType = GraphicInfoType.PlatformTrail,
                 IsDisplayEnabled = () => videoGraphicsInfo.IsPlatformPositionEnabled,
                 IsFollowEnabled = () => false
             };
@@ -418,7 +419,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
                 if (isNew)
                 {
-                    if (kvp.Key == GraphicInfoType.PlatformPosition)
+                    if (kvp.Key == GraphicInfoType.Platform)
                     {
                         graphicTrackerSymbol = GraphicTracker.CreateSymbol(videoGraphicsInfo.PlatformSymbol, null);
                     }
@@ -430,7 +431,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     {
                         graphicTrackerSymbol = GraphicTracker.CreateSymbol(videoGraphicsInfo.FrameOutlineSymbol, null);
                     }
-                    else if (kvp.Key == GraphicInfoType.PlatformPositionHistory)
+                    else if (kvp.Key == GraphicInfoType.PlatformTrail)
                     {
                         graphicTrackerSymbol = GraphicTracker.CreateSymbol(CreateSymbol(esriGeometryType.esriGeometryPolyline), null);
                     }
@@ -489,9 +490,9 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                         // A platform symbol change also recolours the trail from the platform
                         // marker's colour. This requires PlatformSymbol to be an IMarkerSymbol,
                         // otherwise the cast throws out of this method.
-                        if (isPlatformSymbolDirty && kvp.Key == GraphicInfoType.PlatformPosition)
+                        if (isPlatformSymbolDirty && kvp.Key == GraphicInfoType.Platform)
                         {
-                            var platformHistoryGraphicInfo = graphicInfos[GraphicInfoType.PlatformPositionHistory];
+                            var platformHistoryGraphicInfo = graphicInfos[GraphicInfoType.PlatformTrail];
 
                             if (platformHistoryGraphicInfo.IsDisplayEnabled())
                             {
@@ -578,7 +579,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
                     // Heading is applied only for 0 to 360. The angle is the heading minus 90:
                     // heading 90 gives 0 and heading 0 gives -90.
-                    if (graphicInfo.GraphicInfoType == GraphicInfoType.PlatformPosition && videoGraphicsInfo.IsPlatformHeadingEnabled &&
+                    if (graphicInfo.GraphicInfoType == GraphicInfoType.Platform && videoGraphicsInfo.IsPlatformHeadingEnabled &&
                          graphicInfo.IsDirty && graphicInfo.Orientation >= 0 && graphicInfo.Orientation <= 360)
                     {
                         graphicTracker.SetOrientationMode(graphicInfo.Id, esriGTOrientation.esriGTOrientationFixed);
@@ -664,15 +665,15 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     return;
                 }
 
-                if (videoItemVM.VideoItem.VideoMasterController.VideoPlayerController.VideoPlayerState != VideoState.Play
-                    && videoItemVM.VideoItem.VideoMasterController.VideoPlayerController.VideoPlayerState != VideoState.Pause
+                if (videoItemVM.VideoItem.VideoMasterController.VideoPlayerController.VideoPlayerState != VideoState.Playing
+                    && videoItemVM.VideoItem.VideoMasterController.VideoPlayerController.VideoPlayerState != VideoState.Paused
                     && videoItemVM.VideoItem.VideoMasterController.VideoPlayerController.VideoPlayerState != VideoState.Restart)
                 {
                     return;
                 }
 
                 // Platform Position Point
-                var graphicInfo = graphicInfos[GraphicInfoType.PlatformPosition];
+                var graphicInfo = graphicInfos[GraphicInfoType.Platform];
                 var cameraPointIsValid = e.MetadataInfo2.CameraPoint.HasValue;
                 // When the camera point is missing, the platform is marked invalid.
                 // UpdateGraphicInfos then skips it, so the last drawn position stays on the map,
@@ -691,11 +692,11 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
                     // Platform orientation
                     object heading = new object();
-                    e.MetadataInfo2.TryGetAttribute(MetaDataUID.PlatformHeading, out heading);
+                    e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_PLATFORM_HEADING_ANGLE, out heading);
 
                     if (heading == null)
                     {
-                        e.MetadataInfo2.TryGetAttribute(MetaDataUID.PlatformHeading, out heading);
+                        e.MetadataInfo2.TryGetAttribute(MetaDataUID.UID_PLATFORM_HEADING_ANGLE, out heading);
                     }
 
                     if (heading != null)
@@ -710,7 +711,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     if (VideoGraphicsInfo.IsShowTrailEnabled && IsSavePlatformTrailMetadataEnabled &&
                         videoItemVM.VideoPlayerWindow.VideoPlaybackControl.VideoRangeSlider.IsClipping == false)
                     {
-                        graphicInfo = graphicInfos[GraphicInfoType.PlatformPositionHistory];
+                        graphicInfo = graphicInfos[GraphicInfoType.PlatformTrail];
 
                         // Trims the trail so it stays at about MaxTrailPoints. When the count is
                         // above the limit, such as after the limit is lowered, the oldest points
@@ -738,7 +739,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     }
                     else
                     {
-                        graphicInfo = graphicInfos[GraphicInfoType.PlatformPositionHistory];
+                        graphicInfo = graphicInfos[GraphicInfoType.PlatformTrail];
                         graphicInfo.Vertexes.Clear();
                         var polylineValid = graphicInfo.Vertexes.Count > 1;
                         graphicInfo.IsDirty = graphicInfo.IsValid = polylineValid;
@@ -1021,7 +1022,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         {
             if (graphicTracker != null)
             {
-                foreach (var graphicInfo in graphicInfos.Values.Where(gi => gi.Id > -1).Where(gi => gi.GraphicInfoType == GraphicInfoType.PlatformPositionHistory))
+                foreach (var graphicInfo in graphicInfos.Values.Where(gi => gi.Id > -1).Where(gi => gi.GraphicInfoType == GraphicInfoType.PlatformTrail))
                 {
                     graphicTracker.Remove(graphicInfo.Id);
                     graphicInfo.Id = -1;
@@ -1033,7 +1034,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             //even if GraphicTracker is null, we want to clear platform history grapicinfos
             else
             {
-                foreach (var graphicInfo in graphicInfos.Values.Where(gi => gi.Id > -1).Where(gi => gi.GraphicInfoType == GraphicInfoType.PlatformPositionHistory))
+                foreach (var graphicInfo in graphicInfos.Values.Where(gi => gi.Id > -1).Where(gi => gi.GraphicInfoType == GraphicInfoType.PlatformTrail))
                 {
                     graphicInfo.Id = -1;
                 }
@@ -1189,7 +1190,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             // special case for omitted FieldOfView and PlatformPositionHistory (polyline)
             graphicInfos1 = graphicInfos1.Where(gi =>
-                                                    gi.GraphicInfoType != GraphicInfoType.PlatformPositionHistory &&
+                                                    gi.GraphicInfoType != GraphicInfoType.PlatformTrail &&
                                                     gi.GraphicInfoType != GraphicInfoType.FieldOfView);
 
             if (mustBeVisible)
@@ -1226,16 +1227,16 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 {
                     inputGraphicInfoTypes.Remove(GraphicInfoType.FieldOfView);
                 }
-                if (graphicInfoTypes.Contains(GraphicInfoType.PlatformPositionHistory))
+                if (graphicInfoTypes.Contains(GraphicInfoType.PlatformTrail))
                 {
-                    inputGraphicInfoTypes.Remove(GraphicInfoType.PlatformPositionHistory);
+                    inputGraphicInfoTypes.Remove(GraphicInfoType.PlatformTrail);
                 }
             }
             else
             {
                 foreach (GraphicInfoType graphicInfoType in Enum.GetValues(typeof(GraphicInfoType)))
                 {
-                    if (graphicInfoType != GraphicInfoType.FieldOfView || graphicInfoType != GraphicInfoType.PlatformPositionHistory)
+                    if (graphicInfoType != GraphicInfoType.FieldOfView || graphicInfoType != GraphicInfoType.PlatformTrail)
                     {
                         inputGraphicInfoTypes.Add(graphicInfoType);
                     }
@@ -1246,7 +1247,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             // special case for omitted FieldOfView and PlatformPositionHistory (polyline)
             graphicInfos1 = graphicInfos1.Where(gi =>
-                                                    gi.GraphicInfoType != GraphicInfoType.PlatformPositionHistory &&
+                                                    gi.GraphicInfoType != GraphicInfoType.PlatformTrail &&
                                                     gi.GraphicInfoType != GraphicInfoType.FieldOfView)
                                                     .Where(gi => inputGraphicInfoTypes.Contains(gi.GraphicInfoType));
 
@@ -1335,7 +1336,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
                     graphicInfo.Id = -1;
 
-                    if (graphicInfo.GraphicInfoType == GraphicInfoType.PlatformPositionHistory)
+                    if (graphicInfo.GraphicInfoType == GraphicInfoType.PlatformTrail)
                     {
                         graphicInfo.Vertexes.Clear();
                         graphicInfo.Geometry = null;
@@ -1394,9 +1395,9 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             objectFilterList.Add(new GxFilterFeatureClassesClass());
 
             IGxDialog gxDialog = GeneralArcObjectsFunctions.GetGxDialog(title: "Save Marks",
-                                                                               initialLocation: false,
-                                                                               allowNewObject: true,
-                                                                               objectFilters: objectFilterList);
+                                                                               rememberLocation: false,
+                                                                               allowMultiSelect: false,
+                                                                               gxObjectFilterCollectionList: objectFilterList);
 
 
             if (gxDialog.DoModalSave(ArcMap.Application.hWnd))
@@ -1789,7 +1790,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         private bool CanClearGraphicInfoPlatformTrail()
         {
             GraphicInfo graphicInfo;
-            if (graphicInfos.TryGetValue(GraphicInfoType.PlatformPositionHistory, out graphicInfo))
+            if (graphicInfos.TryGetValue(GraphicInfoType.PlatformTrail, out graphicInfo))
             {
                 return true;
             }

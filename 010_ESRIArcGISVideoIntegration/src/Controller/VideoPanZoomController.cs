@@ -508,7 +508,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 return;
             }
 
-            if (DigitizingType.NoGeometry == videoItemVM.VideoItem.VideoDigitizingController.GetGeometryTypeFromCurrentFeatureTemplate())
+            if (DigitizingType.None == videoItemVM.VideoItem.VideoDigitizingController.GetGeometryTypeFromCurrentFeatureTemplate())
             {
                 Mouse.OverrideCursor = new Cursor(new MemoryStream(Resources.Null));
                 return;

@@ -13,7 +13,6 @@ using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Video.Base;
 using ESRI.ArcGIS.Video.Base.Controller;
 using ESRI.ArcGIS.Video.Base.Events;
-using ESRI.ArcGIS.Video.Base.Extensibility;
 using ESRI.ArcGIS.Video.Base.Model;
 using ESRI.ArcGIS.Video.Common;
 using ESRI.ArcGIS.Video.Common.ArcObjects;
@@ -65,7 +64,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
             VideoTimeSyncInfo = timeSyncInfo;
 
-            timeDisplay = ArcObjects.ArcMap.Document.ActiveView.ScreenDisplay as ITimeDisplay;
+            timeDisplay = ArcMap.Document.ActiveView.ScreenDisplay as ITimeDisplay;
         }
 
         public ObservableCollection<string> TimeAwareLayers
@@ -125,7 +124,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     DateTime? timestamp;
                     timestamp = null;
 
-                    if (e.MetadataInfo2.TryGetAttribute((MetaDataUID.TimeStamp), out timestamp))
+                    if (e.MetadataInfo2.TryGetAttribute((MetaDataUID.UID_UNIX_TIME_STAMP), out timestamp))
                     {
                         metadataInfoDateTime = e.MetadataInfo2.Timestamp.Value;
                     }
@@ -260,12 +259,12 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         {
             // Creating a temp collection and assigning it to the property so as to make sure the 
             // property changed notication is not just the refresh of the collection object.
-            TimeAwareLayers = GetTimeAwareLayers(ArcObjects.ArcMap.Document.ActiveView.FocusMap);
+            TimeAwareLayers = GetTimeAwareLayers(ArcMap.Document.ActiveView.FocusMap);
         }
 
         private void ResetTimeExtent()
         {
-            if (ArcObjects.ArcMap.Document.ActiveView == null)
+            if (ArcMap.Document.ActiveView == null)
             {
                 return;
             }
@@ -274,7 +273,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             // implement ITimeDisplay, so it is looked up again here.
             if (timeDisplay == null)
             {
-                timeDisplay = ArcObjects.ArcMap.Document.ActiveView.ScreenDisplay as ITimeDisplay;
+                timeDisplay = ArcMap.Document.ActiveView.ScreenDisplay as ITimeDisplay;
             }
 
             // Clearing both the reference and the value removes the time filter. The time-enabled
@@ -287,7 +286,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
         private void RefreshTimeAwareLayers()
         {
-            IMap iFocusMap = ArcObjects.ArcMap.Document.FocusMap;
+            IMap iFocusMap = ArcMap.Document.FocusMap;
 
             // Applying a partial refresh on the layer that previously related to the time extent.
             IEnumLayer layers = iFocusMap.get_Layers(null, true);
@@ -300,7 +299,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 {
                     // Only time-enabled layers are redrawn, in the geography phase over the
                     // current extent, instead of refreshing the whole view.
-                    ArcObjects.ArcMap.Document.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGeography, layer, ArcObjects.ArcMap.Document.ActiveView.Extent);
+                    ArcMap.Document.ActiveView.PartialRefresh(esriViewDrawPhase.esriViewGeography, layer, ArcMap.Document.ActiveView.Extent);
                 }
                 layer = layers.Next();
             }
@@ -410,7 +409,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
         private bool CanStartStopTimeSync()
         {
-            if (ArcObjects.ArcMap.Document.ActiveView == null)
+            if (ArcMap.Document.ActiveView == null)
             {
                 return false;
             }
@@ -439,7 +438,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
         private bool CanResetTimeExtent()
         {
-            if (ArcObjects.ArcMap.Document.ActiveView == null)
+            if (ArcMap.Document.ActiveView == null)
             {
                 return false;
             }

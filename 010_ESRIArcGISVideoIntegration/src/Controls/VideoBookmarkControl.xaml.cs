@@ -8,7 +8,6 @@ using ESRI.ArcGIS.Video.Common.Logging;
 using log4net;
 using ESRI.ArcGIS.Video.Common;
 using ESRI.ArcGIS.Geodatabase;
-using ESRI.ArcGIS.Video.Common.Multiplexing;
 
 namespace ESRI.ArcGIS.Video.Integration.Controls
 {

@@ -116,7 +116,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
             // The bookmark shortcut is enabled only for a selected video whose type is VideoFile;
             // live streams and other types disable it. This assumes DataContext is a
             // MasterVideoVM.
-            if (((MasterVideoVM)DataContext).SelectedVideo != null && ((MasterVideoVM)DataContext).SelectedVideo.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.VideoFile)
+            if (((MasterVideoVM)DataContext).SelectedVideo != null && ((MasterVideoVM)DataContext).SelectedVideo.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive)
             {
                 e.CanExecute = true;
             }

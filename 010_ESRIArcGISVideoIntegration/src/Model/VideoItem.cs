@@ -33,7 +33,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
     /// Assigns through the property rather than the field, so the info change is raised here as
     /// well. A null info is accepted without a check.
     /// </summary>
-    public VideoItem(VideoItemInfo info)
+    public VideoItem(IVideoItemInfo info)
     {
       VideoItemInfo = info;     
     }

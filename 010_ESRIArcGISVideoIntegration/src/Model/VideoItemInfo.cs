@@ -97,7 +97,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
     {
       // Derived from VideoFileType and has no notification of its own; a VideoFileType change is
       // the signal to reread it.
-      get{ return ((videoFileType == VideoFileType.LiveStream) ? true : false); }
+      get{ return ((videoFileType == VideoFileType.Stream) ? true : false); }
     }
 
     /// <summary>

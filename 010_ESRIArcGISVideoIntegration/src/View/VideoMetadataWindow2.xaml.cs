@@ -13,10 +13,8 @@ using System.Threading;
 using System.Text;
 
 using ESRI.ArcGIS.Video.Base.Events;
-using ESRI.ArcGIS.Video.Base.ViewModel;
 using ESRI.ArcGIS.Video.Base.Model;
 using ESRI.ArcGIS.Video.Base.Controller;
-using ESRI.ArcGIS.Video.Base.Interface;
 using ESRI.ArcGIS.Video.Integration.Controls;
 using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Video.Common.Functions;
@@ -512,7 +510,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
                             // A Unix time stamp is shown in the _unixTimeStampMISBFormatting
                             // pattern. If the value cannot be converted to a DateTime, the raw
                             // text is shown instead, so one bad packet does not blank the row.
-                            if (kvp.Key == MetaDataUID.UnixTimeStamp)
+                            if (kvp.Key == MetaDataUID.UID_UNIX_TIME_STAMP)
                             {
                                 var value = item.First();
 

@@ -3,14 +3,12 @@ using System.Windows;
 using System.Windows.Input;
 using log4net;
 using ESRI.ArcGIS.Video.Integration.ViewModel;
-using ESRI.ArcGIS.Video.Integration.Utilities;
 using ESRI.ArcGIS.Video.Integration.Controller;
 using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Video.Common.Logging;
 using ESRI.ArcGIS.Video.GvPar.Controller;
 using System.Windows.Interop;
 using Xceed.Wpf.Toolkit;
-using ESRI.ArcGIS.Video.Common.Util;
 
 
 namespace ESRI.ArcGIS.Video.Integration.View
@@ -176,7 +174,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
             ((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.IsMarkingEnabled = _isMarkingEnabled;
             ((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.IsFeatureScanEnabled = _isFeatureScanEnabled;
 
-            if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Opened)
+            if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Ready)
             {
                 // Only the GvPar controller exposes a full resolution frame window, so other
                 // controllers skip this step.
@@ -326,7 +324,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
 
                 // Unlike WindowResized, this casts straight to GvParVideoMasterController, so any
                 // other controller type throws. That exception is caught and logged.
-                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Opened)
+                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Ready)
                 {
                     ((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoPlayerController.PanZoom();
                     ((GvParVideoMasterController)((VideoItemVM)DataContext).VideoItem.VideoMasterController).SetFrameWindowToFullResolution();
@@ -418,7 +416,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
                 ((VideoItemVM)DataContext).VideoItem.VideoGraphicsController.RemoveAllGraphicInfos();
                 ((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.ClearAllGraphics();
                 
-                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Opened)
+                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Ready)
                 {
                     if (((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                     {
@@ -537,7 +535,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
         {
             // Limits the zoom to the frame outline graphic only.
             var graphicInfoTypes = new System.Collections.Generic.List<GraphicInfoType>();
-            graphicInfoTypes.Add(GraphicInfoType.FrameOutlineGraphicInfo);
+            graphicInfoTypes.Add(GraphicInfoType.FrameOutline);
             
             ((VideoItemVM)DataContext).VideoItem.VideoGraphicsController.ZoomToVisibleExtent(2.2, 2.2, graphicInfoTypes);        
             Focus();

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using ESRI.ArcGIS.Geometry;
-using ESRI.ArcGIS.Video.Integration.BusinessObject;
 
 namespace ESRI.ArcGIS.Video.Integration.View
 {

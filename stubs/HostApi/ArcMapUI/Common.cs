@@ -7,6 +7,7 @@ namespace ESRI.ArcGIS.ArcMapUI
   {
     IMap FocusMap { get; set; }
     IActiveView ActiveView { get; set; }
+    IContentsView[] ContentsView { get; }
     void UpdateContents();
   }
 }

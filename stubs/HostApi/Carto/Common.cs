@@ -52,6 +52,8 @@ namespace ESRI.ArcGIS.Carto
   public interface IRasterLayer : ILayer
   {
     string FilePath { get; }
+    int BandCount { get; }
+    IRaster Raster { get; }
     void CreateFromDataset(IRasterDataset rasterDataset);
   }
 
@@ -62,6 +64,8 @@ namespace ESRI.ArcGIS.Carto
     public bool Visible { get; set; }
     public string FilePath { get; set; }
     public IRasterDataset RasterDataset { get; private set; }
+    public int BandCount { get; set; }
+    public IRaster Raster { get { return RasterDataset == null ? null : RasterDataset.CreateDefaultRaster(); } }
 
     public void CreateFromDataset(IRasterDataset rasterDataset)
     {
@@ -110,6 +114,8 @@ namespace ESRI.ArcGIS.Carto
     ISpatialReference SpatialReference { get; set; }
     esriUnits MapUnits { get; set; }
     int LayerCount { get; }
+    int SelectionCount { get; }
+    ISelection FeatureSelection { get; set; }
     LayersIndex Layers { get; }
     ILayer get_Layer(int index);
     IEnumLayer get_Layers(UID uid, bool recursive);
@@ -126,6 +132,7 @@ namespace ESRI.ArcGIS.Carto
   {
     IEnvelope Extent { get; set; }
     IMap FocusMap { get; }
+    IScreenDisplay ScreenDisplay { get; }
     tagRECT ExportFrame { get; }
     void Refresh();
     void PartialRefresh(esriViewDrawPhase phase, object data, IEnvelope envelope);
@@ -136,9 +143,28 @@ namespace ESRI.ArcGIS.Carto
   /// A map: keeps its layers in drawing order (the last added on top, at index 0), its spatial
   /// reference, units and extent. Redraws are counted, not drawn; output needs the host.
   /// </summary>
-  public class MapClass : IMap, IBasicMap, IActiveView
+  public class MapClass : IMap, IBasicMap, IActiveView, IActiveViewEvents_Event
   {
     private readonly List<ILayer> layers = new List<ILayer>();
+    private ISelection featureSelection = new FeatureSelectionClass();
+
+    public event Action SelectionChanged;
+
+    public IScreenDisplay ScreenDisplay { get; } = new ScreenDisplayClass();
+
+    public int SelectionCount { get { return ((FeatureSelectionClass)featureSelection).Count; } }
+
+    /// <summary>The selected features; setting a new selection raises SelectionChanged.</summary>
+    public ISelection FeatureSelection
+    {
+      get { return featureSelection; }
+      set
+      {
+        featureSelection = value;
+        var handler = SelectionChanged;
+        if (handler != null) handler();
+      }
+    }
 
     public MapClass()
     {

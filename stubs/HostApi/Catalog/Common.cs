@@ -69,6 +69,7 @@ namespace ESRI.ArcGIS.Catalog
 
   public interface IGxGPTool
   {
+    ESRI.ArcGIS.Geoprocessing.IGPTool Tool { get; }
   }
 
   public interface IGxToolboxesFolder

@@ -27,6 +27,7 @@ namespace ESRI.ArcGIS.CatalogUI
     bool RememberLocation { get; set; }
     IGxObjectFilter ObjectFilter { get; set; }
     IGxObject FinalLocation { get; }
+    bool ReplacingObject { get; }
     bool DoModalOpen(int parentWindow, out IEnumGxObject selection);
     bool DoModalSave(int parentWindow);
   }
@@ -42,6 +43,7 @@ namespace ESRI.ArcGIS.CatalogUI
     public bool RememberLocation { get; set; }
     public IGxObjectFilter ObjectFilter { get; set; }
     public IGxObject FinalLocation { get; set; }
+    public bool ReplacingObject { get; set; }
     public IList<IGxObjectFilter> Filters { get { return filters; } }
 
     public void AddFilter(IGxObjectFilter filter, bool defaultFilter)

@@ -34,6 +34,7 @@ namespace ESRI.ArcGIS.DataSourcesRaster
 
     public interface IRaster2 : IRaster
     {
+        void MapToPixel(double x, double y, out int column, out int row);
         IRasterDataset RasterDataset { get; }
         IGeodataXform GeodataXform { get; set; }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the desktop GIS host API (ESRI.ArcGIS.DisplayUI): only the members this project calls.
-// The symbol selector keeps the symbols added to it; its dialog needs the host, so it is never confirmed.
+// The symbol selector keeps the symbols added to it; its dialog needs the host's user interface.
+using System;
 using System.Collections.Generic;
 using ESRI.ArcGIS.Display;
 
@@ -18,7 +19,10 @@ namespace ESRI.ArcGIS.DisplayUI
 
         public void AddSymbol(ISymbol symbol) { symbols.Add(symbol); }
 
-        public bool SelectSymbol(int hWnd) { return false; }
+        public bool SelectSymbol(int hWnd)
+        {
+            throw new NotSupportedException("The symbol selector needs the host's user interface.");
+        }
 
         public ISymbol GetSymbolAt(int index) { return symbols[index]; }
     }

@@ -9,7 +9,7 @@ namespace ESRI.ArcGIS.Editor
     ILayer Layer { get; }
   }
 
-  public interface IEditor3
+  public interface IEditor3 : IEditor
   {
     int TemplateCount { get; }
     IEditTemplate CurrentTemplate { get; }

@@ -5,6 +5,7 @@ namespace ESRI.ArcGIS.Framework
   {
     string Title { get; }
     IApplication Parent { get; }
+    ICommandBars CommandBars { get; }
   }
 
   public interface IApplication
@@ -12,6 +13,8 @@ namespace ESRI.ArcGIS.Framework
     string Name { get; }
     int hWnd { get; }
     IDocument Document { get; }
+    ICommandItem CurrentTool { get; set; }
     ESRI.ArcGIS.esriSystem.IExtension FindExtensionByName(string extensionName);
+    object FindExtensionByCLSID(ESRI.ArcGIS.esriSystem.UID extensionCLSID);
   }
 }

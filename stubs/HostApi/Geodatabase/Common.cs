@@ -56,6 +56,7 @@ namespace ESRI.ArcGIS.Geodatabase
   public interface IFeatureBuffer
   {
     IFields Fields { get; }
+    IList<object> Value { get; }
     IGeometry Shape { get; set; }
     object get_Value(int index);
     void set_Value(int index, object value);
@@ -100,10 +101,13 @@ namespace ESRI.ArcGIS.Geodatabase
 
   public interface IRaster
   {
+    IPixelBlock CreatePixelBlock(IPnt size);
+    void Read(IPnt topLeft, IPixelBlock block);
   }
 
   public interface IRasterProps
   {
+    ISpatialReference SpatialReference { get; set; }
     int Width { get; set; }
     int Height { get; set; }
     IEnvelope Extent { get; set; }

@@ -223,6 +223,7 @@ namespace ESRI.ArcGIS.Geodatabase
         esriFieldType Type { get; }
         int Length { get; }
         IGeometryDef GeometryDef { get; }
+        bool CheckValue(object value);
     }
 
     public interface IFieldEdit : IField
@@ -253,6 +254,22 @@ namespace ESRI.ArcGIS.Geodatabase
         public object DefaultValue { get; set; }
         public bool Editable_2 { set { Editable = value; } }
         public object DefaultValue_2 { set { DefaultValue = value; } }
+        /// <summary>A value fits a field when it is null or of the field's kind; text must fit the length.</summary>
+        public bool CheckValue(object value)
+        {
+            if (value == null || value is DBNull) return true;
+            switch (Type)
+            {
+                case esriFieldType.esriFieldTypeDate: return value is DateTime;
+                case esriFieldType.esriFieldTypeString: return value is string && (Length <= 0 || ((string)value).Length <= Length);
+                case esriFieldType.esriFieldTypeDouble:
+                case esriFieldType.esriFieldTypeSingle:
+                case esriFieldType.esriFieldTypeInteger:
+                case esriFieldType.esriFieldTypeSmallInteger: return value is IConvertible && !(value is string) && !(value is DateTime);
+                default: return true;
+            }
+        }
+
         public void IFieldEdit2_set_Name(string name) { Name = name; }
         public void IFieldEdit2_set_AliasName(string aliasName) { AliasName = aliasName; }
         public void IFieldEdit2_set_Type(esriFieldType type) { Type = type; }
@@ -410,6 +427,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
     public interface ICursor
     {
+        IFields Fields { get; }
         IRow NextRow();
     }
 
@@ -494,9 +512,13 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public bool IsBeingEdited() { return editing; }
 
-        public bool IsInEditOperation { get { return false; } }
+        public bool IsInEditOperation { get; private set; }
 
-        public void StopEditOperation() { }
+        public void StartEditOperation() { IsInEditOperation = true; }
+
+        public void AbortEditOperation() { IsInEditOperation = false; }
+
+        public void StopEditOperation() { IsInEditOperation = false; }
 
         public IEnumDataset get_Datasets(esriDatasetType datasetType)
         {
@@ -593,6 +615,11 @@ namespace ESRI.ArcGIS.Geodatabase
             if (filter != null && !string.IsNullOrEmpty(filter.WhereClause))
             {
                 throw NoEngine.Error("IFeatureClass.Search (where clause)");
+            }
+            ISpatialFilter spatialFilter = filter as ISpatialFilter;
+            if (spatialFilter != null && spatialFilter.Geometry != null)
+            {
+                return new FeatureCursorClass(this, rows.Where(r => SpatialFilter.Matches(spatialFilter, r.Shape)), false);
             }
             return new FeatureCursorClass(this, rows, false);
         }

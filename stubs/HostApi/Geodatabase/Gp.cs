@@ -192,6 +192,8 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IWorkspaceEdit2 : IWorkspaceEdit
     {
         bool IsInEditOperation { get; }
+        void StartEditOperation();
+        void AbortEditOperation();
         void StopEditOperation();
     }
 
@@ -306,6 +308,8 @@ namespace ESRI.ArcGIS.Geodatabase
             this.rows = rows.ToList().GetEnumerator();
             this.useBuffering = useBuffering;
         }
+
+        public IFields Fields { get { return owner.Fields; } }
 
         public IFeature NextFeature() { return rows.MoveNext() ? rows.Current : null; }
 

@@ -3,5 +3,6 @@ namespace ESRI.ArcGIS.Geoprocessing
 {
     public interface IGPTool
     {
+        string PathName { get; }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the desktop GIS host API (ESRI.ArcGIS.GeoprocessingUI): only the members this project calls.
-// The tool dialogs need the host: a tool helper keeps the tool it is given, and its dialog is never confirmed.
+// A tool helper keeps the tool it is given; its dialog needs the host's user interface.
+using System;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geoprocessing;
@@ -39,8 +40,7 @@ namespace ESRI.ArcGIS.GeoprocessingUI
 
         public void InvokeModal(int hWnd, IArray parameters, out bool result, out IGPMessages messages)
         {
-            result = false;
-            messages = new GPMessagesClass();
+            throw new NotSupportedException("The tool dialog needs the host's user interface.");
         }
     }
 }

@@ -4,9 +4,15 @@ using System.Linq;
 
 namespace ESRI.ArcGIS.esriSystem
 {
-  public class UIDClass : UID
+  public class UIDClass : UID, IUID
   {
     public object Value { get; set; }
+
+    /// <summary>Two ids are the same when their values are equal.</summary>
+    public bool Compare(UID otherID)
+    {
+      return otherID != null && object.Equals(Value, otherID.Value);
+    }
   }
 
   public interface IEnumName

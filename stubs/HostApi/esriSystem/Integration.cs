@@ -81,3 +81,11 @@ namespace ESRI.ArcGIS.esriSystem
         }
     }
 }
+
+namespace ESRI.ArcGIS.esriSystem
+{
+    public interface IUID : UID
+    {
+        bool Compare(UID otherID);
+    }
+}

@@ -11,12 +11,12 @@ using ESRI.ArcGIS.Video.Common.Enums;
 using ESRI.ArcGIS.Video.Common;
 using ESRI.ArcGIS.Video.Common.ArcObjects;
 using ESRI.ArcGIS.Video.Common.Extensions;
+using SpatialReferenceExtensions = ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.SpatialReferenceExtensions;
 using ESRI.ArcGIS.Video.Common.Functions;
 using ESRI.ArcGIS.Video.Common.Logging;
 using log4net;
 using ESRI.ArcGIS.Video.Base.Model;
 using System.Timers;
-using ESRI.ArcGIS.Video.Base.VideoImagery;
 using ESRI.ArcGIS.Video.Common.Threading;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Video.Common.Commands;
@@ -104,7 +104,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
             // differs from the new value.
             OutputDirectory = defaultDirectory;
             _savedDirPath = OutputDirectory;
-            MosaicDatasetImageFormat = MosaicDatasetImageFormat.TIFF;
+            MosaicDatasetImageFormat = MosaicDatasetImageFormat.tif;
 
             _taskScheduler = new Lazy<TaskScheduler>(() => new SingleThreadTaskSchedulerFactory().Create());
             _taskFactory = new Lazy<TaskFactory>(() => new TaskFactory(TaskScheduler));
@@ -373,7 +373,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
             {
                 FileInfo outputFile = CreateImageFileInfo(mosaicDatasetImageFormat);
 
-                if (mosaicDatasetImageFormat == MosaicDatasetImageFormat.NITF)
+                if (mosaicDatasetImageFormat == MosaicDatasetImageFormat.ntf)
                 {
                     // NITF frames are snapped straight to their final file, with no conversion
                     // step.
@@ -392,16 +392,16 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                         _ntfDirectoryInfo.Create();
                     }
 
-                    FileInfo ntfOutputFile = new FileInfo(_ntfDirectoryInfo.FullName + @"\" + Path.GetFileNameWithoutExtension(outputFile.Name) + "." + ImageExtension.nitf);
+                    FileInfo ntfOutputFile = new FileInfo(_ntfDirectoryInfo.FullName + @"\" + Path.GetFileNameWithoutExtension(outputFile.Name) + "." + ImageExtension.ntf);
                     _mosaicControllerVideoItem.VideoMasterController.VideoImageryController.SnapFrameToFile(ntfOutputFile.FullName);
 
                     string imageFormatCode = string.Empty;
 
-                    if (mosaicDatasetImageFormat == MosaicDatasetImageFormat.JPEG2000)
+                    if (mosaicDatasetImageFormat == MosaicDatasetImageFormat.jp2)
                     {
                         imageFormatCode = _JP2FileExtension;
                     }
-                    else if (mosaicDatasetImageFormat == MosaicDatasetImageFormat.TIFF)
+                    else if (mosaicDatasetImageFormat == MosaicDatasetImageFormat.tif)
                     {
                         imageFormatCode = _TIFFFileExtension;
                     }
@@ -768,11 +768,11 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                 var rasterTypeDefName = String.Empty;
                 // NITF frames use the NITF raster type. JPEG 2000 and TIFF frames use the generic
                 // raster dataset type.
-                if (MosaicDatasetImageFormat == MosaicDatasetImageFormat.NITF)
+                if (MosaicDatasetImageFormat == MosaicDatasetImageFormat.ntf)
                 {
                     rasterTypeDefName = "NITF";
                 }
-                else if (MosaicDatasetImageFormat == MosaicDatasetImageFormat.JPEG2000 || MosaicDatasetImageFormat == MosaicDatasetImageFormat.TIFF)
+                else if (MosaicDatasetImageFormat == MosaicDatasetImageFormat.jp2 || MosaicDatasetImageFormat == MosaicDatasetImageFormat.tif)
                 {
                     rasterTypeDefName = "Raster Dataset";
                 }
@@ -800,7 +800,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                 addRastersParameters.Crawler = dataSourceCrawler;
                 addRastersParameters.RasterType = rasterType;
                 // Duplicates are excluded because every run crawls the same folder again.
-                addRastersParameters.DuplicateItemsAction = esriDuplicateItemsAction.esriDuplicateItemsExclude;
+                addRastersParameters.DuplicateItemsAction = esriDuplicateItemsAction.esriDuplicateActionExclude;
                 mosaicDatasetOperation.AddRasters(addRastersParameters, null);
 
                 //Run calculate cell size ranges
@@ -820,7 +820,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                     // If building the boundary fails, footprints are rebuilt from geometry and the
                     // boundary is tried once more. A second failure falls to the outer catch.
                     IBuildFootprintsParameters buildFootprintsParams = new BuildFootprintsParametersClass() as IBuildFootprintsParameters;
-                    buildFootprintsParams.Method = esriBuildFootprintsMethods.esriBuildFootprintsByGeometry;
+                    buildFootprintsParams.Method = esriBuildFootprintsMethods.esriBFMByGeometry;
                     mosaicDatasetOperation.BuildFootprints(buildFootprintsParams, null);
                     mosaicDatasetOperation.BuildBoundary(buildBoundariesParams, null);
                 }
