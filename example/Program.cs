@@ -10,6 +10,7 @@ namespace ESRI.ArcGIS.Video.Example
         private static void Main(string[] args)
         {
             StartGeoprocessing();
+            AddInStart.Run();
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin
         // Cached after the first non-null hook; stays null and is retried on each access until
         // startup has registered a hook.
         if (s_app == null)
-          s_app = AddInStartupObject.GetHook<IMxApplication>() as IApplication;
+          s_app = Video.ArcMap.Application = AddInStartupObject.GetHook<IMxApplication>() as IApplication;
 
         return s_app;
       }

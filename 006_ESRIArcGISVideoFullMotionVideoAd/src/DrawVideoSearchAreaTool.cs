@@ -5,6 +5,7 @@ using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Video.Common.Extensions;
 using ESRI.ArcGIS.Video.Common.Logging;
+using SpatialReferenceExtensions = ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions.SpatialReferenceExtensions;
 using log4net;
 using System;
 

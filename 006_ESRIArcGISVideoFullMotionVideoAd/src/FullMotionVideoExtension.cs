@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Interop;
-using ESRI.ArcGIS.ADF.BaseClasses;
 using ESRI.ArcGIS.ADF.Serialization;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Catalog;
@@ -73,6 +72,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
 
                 this.InitializeDefaultValues();
                 Assembly.Load("Xceed.Wpf.Toolkit");
+                AddFileExtensionsToCatalog(ExtractVideoFileIcon(GetVideoAppDataDirectory()));
             } catch ( Exception ex ) {
                 log.Error(ex.Message, ex);
             }
@@ -121,6 +121,14 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
         }
 
         /// <summary>
+        /// Attaches the open and close handlers to the current document's events.
+        /// </summary>
+        void WireDocumentEvents() {
+            ArcMap.Events.OpenDocument += Events_OpenDocument;
+            ArcMap.Events.CloseDocument += Events_CloseDocument;
+        }
+
+        /// <summary>
         /// Handles the CloseDocument event
         /// </summary>
         void Events_CloseDocument() {
@@ -128,7 +136,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
 
 
                 this.MasterVideoVM.MasterVideoVMController.DeleteAllVideos(); // Close out all the Videos cleared by the previous ArcMap Document.
-                this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.FromCurrentSampleInMap;
+                this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.None;
                 this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.ElevationConstant = 0;
                 this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.RasterFilePath = null;
                 this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.RasterMapLayer = null;
@@ -136,8 +144,8 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
                 this.masterVideoVM.MasterVideoVMController.IsAddDefaultDataWhenDigitizingEnabled = true;
                 this.masterVideoVM.MasterVideoVMController.IsManuallyResizeVideoPlayerWindowsEnabled = false;
 
-                this.masterVideoVM.MasterVideoVMController.FollowExtentType = FollowExtentType.Follow;
-                this.masterVideoVM.MasterVideoVMController.GraphicsRefreshRate = GraphicsRefreshRate.Normal;
+                this.masterVideoVM.MasterVideoVMController.FollowExtentType = FollowExtentType.FullExtent;
+                this.masterVideoVM.MasterVideoVMController.GraphicsRefreshRate = GraphicsRefreshRate.Medium;
                 this.masterVideoVM.MasterVideoVMController.HardwareAccelerationController.ProcessRenderMode = RenderMode.Default;
                 this.masterVideoVM.MasterVideoVMController.HardwareAccelerationController.BitmapScalingMode = BitmapScaling.LowQuality;
                 
@@ -338,7 +346,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
         void InitializeDefaultValues() {
 
             if ( savedData == null || savedData.Videos == null ) {
-                this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.FromCurrentSampleInMap;
+                this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.AccuracyElevationType = AccuracyElevationType.None;
                 this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.ElevationConstant = 0;
                 this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.RasterFilePath = null;
                 this.masterVideoVM.MasterVideoVMController.VideoXFormController.VideoXFormInfo.RasterMapLayer = null;
@@ -346,8 +354,8 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
                 this.masterVideoVM.MasterVideoVMController.IsAddDefaultDataWhenDigitizingEnabled = true;
                 this.masterVideoVM.MasterVideoVMController.IsManuallyResizeVideoPlayerWindowsEnabled = false;
 
-                this.masterVideoVM.MasterVideoVMController.FollowExtentType = FollowExtentType.Follow;
-                this.masterVideoVM.MasterVideoVMController.GraphicsRefreshRate = GraphicsRefreshRate.Normal;
+                this.masterVideoVM.MasterVideoVMController.FollowExtentType = FollowExtentType.FullExtent;
+                this.masterVideoVM.MasterVideoVMController.GraphicsRefreshRate = GraphicsRefreshRate.Medium;
                 this.masterVideoVM.MasterVideoVMController.HardwareAccelerationController.ProcessRenderMode = RenderMode.Default;
                 this.masterVideoVM.MasterVideoVMController.HardwareAccelerationController.BitmapScalingMode = BitmapScaling.LowQuality;
             }
@@ -441,10 +449,10 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
             foreach ( var videoLoopItem in this.masterVideoVM.Videos ) {
                 var persistedVideo = new PersistedVideo();
                 persistedVideo.VideoID = videoLoopItem.VideoItem.VideoItemInfo.VideoID;
-                if ( videoLoopItem.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.File ) {
+                if ( videoLoopItem.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Stream ) {
                     persistedVideo.Uri = videoLoopItem.VideoItem.VideoItemInfo.SourceUri.OriginalString;
                 }
-                else if ( videoLoopItem.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.LocalFile ) {
+                else if ( videoLoopItem.VideoItem.VideoItemInfo.VideoFileType == VideoFileType.Archive ) {
                     persistedVideo.Uri = videoLoopItem.VideoItem.VideoItemInfo.SourceUri.LocalPath;
                 }
                 persistedVideo.ShortName = videoLoopItem.VideoItem.VideoItemInfo.ShortName;
@@ -578,7 +586,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
                     if ( string.IsNullOrEmpty(fileName) || !fileName.IsValidFileName() || ( Path.GetExtension(fileName) != ".ppt" && Path.GetExtension(fileName) != ".pptx" ) ) {
                         fileName = "FullMotionVideo.ppt";
                     }
-                    fileName = fileName.RemoveInvalidFilePathCharacters(""); // Just some badass kung fu...
+                    fileName = GeneralFunctions.RemoveInvalidFilePathCharacters(fileName, ""); // Just some badass kung fu...
                     this.masterVideoVM.MasterVideoVMController.DefaultPowerPointDirectoryAndFileName = globalPowerPointDirectoryName + "\\" + fileName;
                 }
                 else {
@@ -601,7 +609,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin {
                 }
                 
                 // only if the video is a file will the seek be effective
-                if ( persistedVideo.VideoFileType == VideoFileType.LocalFile ) {
+                if ( persistedVideo.VideoFileType == VideoFileType.Archive ) {
                     videoItemVM.VideoItem.VideoMasterController.VideoPlayerController.SeekTo(persistedVideo.ElapsedTime, false, true);
                 }
                 videoItemVM.VideoItem.VideoItemInfo.IsAddDefaultDataWhenDigitizingEnabled = this.savedData.GlobalIsAddDefaultDataWhenDigitizingEnabled;

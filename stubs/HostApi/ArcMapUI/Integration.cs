@@ -1,5 +1,6 @@
 // Stand-in for the desktop GIS host API (ESRI.ArcGIS.ArcMapUI): only the members this project calls.
-// A document keeps its map, its active view and its command bars.
+// A document keeps its map, its active view, its command bars and the handlers of its events.
+using System;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Framework;
 
@@ -19,8 +20,11 @@ namespace ESRI.ArcGIS.ArcMapUI
     }
 
     /// <summary>The map document; a new one shows a new map in its active view.</summary>
-    public class MxDocumentClass : IMxDocument, IDocument
+    public class MxDocumentClass : IMxDocument, IDocument, IDocumentEvents_Event
     {
+        public event Action OpenDocument;
+        public event Action CloseDocument;
+
         public MxDocumentClass()
         {
             var map = new MapClass();

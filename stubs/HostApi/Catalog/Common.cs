@@ -17,6 +17,7 @@ namespace ESRI.ArcGIS.Catalog
     string BaseName { get; }
     string Category { get; }
     bool IsValid { get; }
+    void Refresh();
   }
 
   public interface IEnumGxObject

@@ -10,6 +10,9 @@ namespace ESRI.ArcGIS.CatalogUI
   {
     int FileTypeCount { get; }
     void GetFileType(int index, out string extension, out string description, out string bitmapPath, out int smallBitmap, out int largeBitmap);
+    int FindFileType(string extension);
+    void AddFileType(string extension, string description, string bitmapPath);
+    void DeleteFileType(int index);
   }
 
   public interface IGxObjectFilterCollection

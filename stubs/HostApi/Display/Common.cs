@@ -98,6 +98,7 @@ namespace ESRI.ArcGIS.Display
     void SetupDC(int hDC, ITransformation transformation);
     void Draw(IGeometry geometry);
     void ResetDC();
+    esriRasterOpCode ROP2 { get; set; }
   }
 
   public interface ITransformation
@@ -137,6 +138,8 @@ namespace ESRI.ArcGIS.Display
     {
       throw new NotSupportedException("Drawing symbols needs the host.");
     }
+
+    public esriRasterOpCode ROP2 { get; set; }
 
     public void ResetDC()
     {

@@ -8,6 +8,17 @@ namespace ESRI.ArcGIS.Framework
     void Show(bool show);
   }
 
+  /// <summary>A window the host docks; it keeps whether it is shown.</summary>
+  public class DockableWindowClass : IDockableWindow
+  {
+    public bool Visible { get; private set; }
+
+    public void Show(bool show)
+    {
+      Visible = show;
+    }
+  }
+
   public interface IDockableWindowManager
   {
     IDockableWindow GetDockableWindow(UID id);

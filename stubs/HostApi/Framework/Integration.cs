@@ -22,11 +22,15 @@ namespace ESRI.ArcGIS.Framework
         ICommandItem Find(object identifier, bool noRecurse, bool noCreate);
     }
 
-    /// <summary>The running application: it keeps its document, its current tool and its extensions.</summary>
-    public class ApplicationClass : IApplication
+    /// <summary>
+    /// The running application: it keeps its document, its current tool, its extensions, the
+    /// dockable windows docked under their IDs and the thread managers registered with it.
+    /// </summary>
+    public class ApplicationClass : IApplication, ESRI.ArcGIS.ArcMapUI.IMxApplication, IDockableWindowManager, IMultiThreadedApplication
     {
         private readonly List<IExtension> extensions = new List<IExtension>();
         private readonly Dictionary<object, object> extensionsByCLSID = new Dictionary<object, object>();
+        private readonly Dictionary<object, IDockableWindow> dockableWindows = new Dictionary<object, IDockableWindow>();
 
         public string Name { get; set; }
         public int hWnd { get; set; }
@@ -46,6 +50,19 @@ namespace ESRI.ArcGIS.Framework
         {
             object extension;
             return extensionsByCLSID.TryGetValue(extensionCLSID.Value, out extension) ? extension : null;
+        }
+
+        public IList<IDllThreadManager> ThreadManagers { get; } = new List<IDllThreadManager>();
+
+        public void RegisterThreadManager(IDllThreadManager threadManager) { ThreadManagers.Add(threadManager); }
+
+        /// <summary>The host docks an add-in's window under the ID that the add-in declares.</summary>
+        public void AddDockableWindow(string id, IDockableWindow window) { dockableWindows[id] = window; }
+
+        public IDockableWindow GetDockableWindow(UID id)
+        {
+            IDockableWindow window;
+            return dockableWindows.TryGetValue(id.Value, out window) ? window : null;
         }
     }
 

@@ -165,6 +165,9 @@ namespace ESRI.ArcGIS.Geometry
     double Height { get; set; }
     IPoint LowerLeft { get; }
     IPoint UpperRight { get; }
+    IPoint UpperLeft { get; }
+    IPoint LowerRight { get; }
+    void QueryCoords(out double xMin, out double yMin, out double xMax, out double yMax);
     void PutCoords(double xMin, double yMin, double xMax, double yMax);
     void CenterAt(IPoint p);
     void Expand(double dx, double dy, bool asRatio);
@@ -183,6 +186,16 @@ namespace ESRI.ArcGIS.Geometry
 
     public IPoint LowerLeft { get { return new PointClass { X = xMin, Y = yMin, SpatialReference = SpatialReference }; } }
     public IPoint UpperRight { get { return new PointClass { X = xMax, Y = yMax, SpatialReference = SpatialReference }; } }
+    public IPoint UpperLeft { get { return new PointClass { X = xMin, Y = yMax, SpatialReference = SpatialReference }; } }
+    public IPoint LowerRight { get { return new PointClass { X = xMax, Y = yMin, SpatialReference = SpatialReference }; } }
+
+    public void QueryCoords(out double xMin, out double yMin, out double xMax, out double yMax)
+    {
+      xMin = this.xMin;
+      yMin = this.yMin;
+      xMax = this.xMax;
+      yMax = this.yMax;
+    }
     public bool Contains(IGeometry other) { throw NoEngine.Error("Contains"); }
     public bool Overlaps(IGeometry other) { throw NoEngine.Error("Overlaps"); }
     public bool Touches(IGeometry other) { throw NoEngine.Error("Touches"); }

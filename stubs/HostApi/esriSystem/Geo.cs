@@ -25,6 +25,8 @@ namespace ESRI.ArcGIS.esriSystem
         object Open();
     }
 
+    /// <summary>Creatable like the host's interop type: new UID() makes a UIDClass.</summary>
+    [System.Runtime.InteropServices.ComImport, System.Runtime.InteropServices.Guid("4de8bd02-9550-4860-b112-3480ec9455ed"), System.Runtime.InteropServices.CoClass(typeof(UIDClass))]
     public interface UID
     {
         object Value { get; set; }

@@ -88,7 +88,8 @@ namespace ESRI.ArcGIS.esriSystem
         esriLicenseExtensionCodeDigitalVideo,
         esriLicenseExtensionCodeImageAnalysis,
         esriLicenseExtensionCodeImageAnalyst,
-        esriLicenseExtensionCodeImageExt
+        esriLicenseExtensionCodeImageExt,
+        esriLicenseExtensionCodeVideo
     }
 
     public enum esriLicenseStatus
