@@ -35,7 +35,7 @@ namespace ESRI.ArcGIS.Video.Example
                 try
                 {
                     Activator.CreateInstance(addIn.GetType((string)extension.Attribute("class"), true));
-                    Console.WriteLine("created; its licence check refused, so it stays disabled");
+                    Console.WriteLine("created");
                 }
                 catch (Exception ex)
                 {
