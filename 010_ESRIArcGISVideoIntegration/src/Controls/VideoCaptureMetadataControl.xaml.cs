@@ -191,6 +191,18 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
                 expr.UpdateSource();
             }
         }
+
+        private void LoadLayers_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                ((VideoItemVM)this.DataContext).VideoRecordingController.LoadRecordedFeatureClassesIntoArcMap();
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex.Message, ex);
+            }
+        }
         #endregion
 
         #region Helper Methods
