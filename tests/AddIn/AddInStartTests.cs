@@ -95,7 +95,7 @@ namespace ESRI.ArcGIS.Video.Tests
                 var viewModel = new MasterVideoVM();
                 viewModel.MasterVideoVMController.FollowExtentType = FollowExtentType.Manual;
                 viewModel.MasterVideoVMController.UnitsOfMeasure = UnitsOfMeasure.Metric;
-                viewModel.MasterVideoVMController.AutoCompleteUdpAddressCollection.Add("udp://239.1.1.1:5000");
+                viewModel.MasterVideoVMController.AutoCompleteUdpAddressCollection.Add("udp://127.0.0.1:5000");
                 FullMotionVideoExtension saving = BehindLicenceCheck();
                 Set(saving, "masterVideoVM", viewModel);
                 Set(saving, "savedData", new SavedData());
@@ -108,7 +108,7 @@ namespace ESRI.ArcGIS.Video.Tests
                 var data = (SavedData)Field("savedData").GetValue(opened);
                 Assert.Equal(FollowExtentType.Manual, data.GlobalFollowExtentType);
                 Assert.Equal(UnitsOfMeasure.Metric, data.GlobalUnitsOfMeasure);
-                Assert.Contains("udp://239.1.1.1:5000", data.GlobalAutoCompleteUdpAddressCollection);
+                Assert.Contains("udp://127.0.0.1:5000", data.GlobalAutoCompleteUdpAddressCollection);
                 Assert.Equal(0, data.Videos.GetNumEntries());
             });
         }
