@@ -503,8 +503,8 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                     // cleared below.
                     if (_savedDirPath.EndsWith(_gdbFileExtension))
                     {
-                        OutputDirectory = Path.GetDirectoryName(_savedDirPath);
                         GdbName = Path.GetFileNameWithoutExtension(_savedDirPath);
+                        OutputDirectory = Path.GetDirectoryName(_savedDirPath);
                         MosaicDatasetName = _mosaicControllerVideoItem.VideoItemInfo.ShortName.Replace(" ", "").Replace("-", "").Replace("/", "").Replace(".", "").Replace(":", "") + "MD";
                     }
                     else
