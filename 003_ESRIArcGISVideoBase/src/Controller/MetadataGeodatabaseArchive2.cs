@@ -470,30 +470,18 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                 if (_platformFeatureClassNameBinary != null)
                 {
                     _platformFeatureClass = OpenOrCreateFeatureClass(_platformFeatureClassNameBinary, metadata, esriGeometryType.esriGeometryPoint);
-                }
-
-                else
-                {
                     AddFieldsToCollection(metadata, _platformFeatureClass.Fields);
                 }
 
                 if (_targetFeatureClassNameBinary != null)
                 {
                     _targetFeatureClass = OpenOrCreateFeatureClass(_targetFeatureClassNameBinary, metadata, esriGeometryType.esriGeometryPoint);
-                }
-
-                else
-                {
                     AddFieldsToCollection(metadata, _targetFeatureClass.Fields);
                 }
 
                 if (_frameOutlineFeatureClassNameBinary != null)
                 {
                     _frameOutlineFeatureClass = OpenOrCreateFeatureClass(_frameOutlineFeatureClassNameBinary, metadata, esriGeometryType.esriGeometryPolygon);
-                }
-
-                else
-                {                   
                     AddFieldsToCollection(metadata, _frameOutlineFeatureClass.Fields);
                 }
             }

@@ -24,7 +24,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
                 throw new IOException("A file geodatabase already exists at " + path);
             }
             Directory.CreateDirectory(path);
-            return new WorkspaceNameClass { PathName = path, Type = esriWorkspaceType.esriLocalDatabaseWorkspace, WorkspaceFactory = this };
+            return new WorkspaceNameClass { PathName = path, Type = esriWorkspaceType.esriLocalDatabaseWorkspace, WorkspaceFactoryProgID = "esriDataSourcesGDB.FileGDBWorkspaceFactory", WorkspaceFactory = this };
         }
 
         public IWorkspace OpenFromFile(string fileName, int hWnd)

@@ -94,13 +94,20 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public IWorkspaceFactory WorkspaceFactory { get; set; }
 
+        /// <summary>Opens through its factory, or else through the stand-in factory that its factory ProgID names.</summary>
         public object Open()
         {
-            if (WorkspaceFactory == null)
+            return (WorkspaceFactory ?? CreateFactory(WorkspaceFactoryProgID)).OpenFromFile(PathName, 0);
+        }
+
+        private static IWorkspaceFactory CreateFactory(string progID)
+        {
+            switch (progID)
             {
-                throw NoEngine.Error("IName.Open (workspace name without a factory)");
+                case "esriDataSourcesGDB.FileGDBWorkspaceFactory": return new DataSourcesGDB.FileGDBWorkspaceFactoryClass();
+                case "esriDataSourcesGDB.SdeWorkspaceFactory": return new DataSourcesGDB.SdeWorkspaceFactoryClass();
+                default: throw NoEngine.Error("IName.Open (workspace name without a factory)");
             }
-            return WorkspaceFactory.OpenFromFile(PathName, 0);
         }
     }
 
@@ -118,7 +125,7 @@ namespace ESRI.ArcGIS.Geodatabase
         esriFeatureType FeatureType { get; set; }
     }
 
-    /// <summary>A feature class name: keeps its name, workspace name and shape type. Opening it needs the geodatabase engine.</summary>
+    /// <summary>A feature class name: keeps its name, workspace name and shape type. It opens from its workspace name's workspace.</summary>
     public class FeatureClassNameClass : IFeatureClassName, IName
     {
         public string Name { get; set; }
@@ -130,7 +137,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public object Open()
         {
-            throw NoEngine.Error("FeatureClassName.Open");
+            return ((IFeatureWorkspace)((IName)WorkspaceName).Open()).OpenFeatureClass(Name);
         }
     }
 

@@ -148,7 +148,7 @@ namespace ESRI.ArcGIS.Geoprocessing
             return new FeatureClassNameClass
             {
                 Name = Path.GetFileName(catalogPath),
-                WorkspaceName = new WorkspaceNameClass { PathName = Path.GetDirectoryName(catalogPath), Type = esriWorkspaceType.esriLocalDatabaseWorkspace }
+                WorkspaceName = new WorkspaceNameClass { PathName = Path.GetDirectoryName(catalogPath), Type = esriWorkspaceType.esriLocalDatabaseWorkspace, WorkspaceFactoryProgID = "esriDataSourcesGDB.FileGDBWorkspaceFactory" }
             };
         }
 
