@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Resources;
 using System.Runtime.Serialization;
 using AvDLL;
 using ESRI.ArcGIS.Video.Common.Enums;
@@ -35,7 +34,7 @@ namespace ESRI.ArcGIS.Video.Tests
         [Fact]
         public void WithoutItsLicenceBytesNoPlayerIsMade()
         {
-            Assert.Throws<MissingManifestResourceException>(() => new GvParLightVideoPlayer(new Uri("file:///video.ts")));
+            Assert.Throws<LicenseException>(() => new GvParLightVideoPlayer(new Uri("file:///video.ts")));
         }
 
         [Theory]

@@ -437,7 +437,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
 
         /// <summary>
         /// Every graphic info and every digitizing graphic is dropped first. The video overlays are
-        /// rebuilt only while the video is rendering, so outside Render the graphics stay empty
+        /// rebuilt only while a video is loaded, so once it has stopped the graphics stay empty
         /// until something else redraws them.
         /// </summary>
         private void RefreshGraphics()
@@ -445,8 +445,8 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
             _videoItemVM.VideoItem.VideoGraphicsController.RemoveAllGraphicInfos();
             _videoItemVM.VideoItem.VideoDigitizingController.ClearAllGraphics();
 
-            // Overlays are redrawn only in Render state. In any other state nothing is drawn back.
-            if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Ready)
+            // Overlays are redrawn only while a video is loaded. Once it has stopped nothing is drawn back.
+            if (_videoItemVM.VideoItem.VideoMasterController.VideoState != VideoState.Stopped)
             {
                 if (_videoItemVM.VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                 {
@@ -656,7 +656,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
             {
                 _videoItemVM.SetVideoPlayerWindowToDefaultSize();
 
-                if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Ready)
+                if (_videoItemVM.VideoItem.VideoMasterController.VideoState != VideoState.Stopped)
                 {
                     if (_videoItemVM.VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                     {
@@ -684,7 +684,7 @@ namespace ESRI.ArcGIS.Video.Integration.Commands
             {
                 _videoItemVM.SetVideoPlayerWindowToMaxResolution();
                 _videoItemVM.SetVideoPlayerWindowToMaxResolution();
-                if (_videoItemVM.VideoItem.VideoMasterController.VideoState == VideoState.Ready)
+                if (_videoItemVM.VideoItem.VideoMasterController.VideoState != VideoState.Stopped)
                 {
                     if (_videoItemVM.VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                     {

@@ -201,7 +201,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 // exception, including a null bookmark, is logged and also gives false.
                 var value = false;
                 foreach (var keyword in keywords)
-                    if (AndOr == AndOr.AND)
+                    if (AndOr == AndOr.OR)
                     {
                         var descriptionContainsKeyword = false;
                         var nameContainsKeyword = false;
@@ -334,11 +334,12 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         }
 
         /// <summary>
-        /// A filter is installed only when BookmarkFilterKeywords has text. The view applies the
-        /// filter, and rereads the keywords, when Filter is assigned.
+        /// The keywords become BookmarkFilterKeywords, and a filter is installed only when they
+        /// have text. The view applies the filter, and rereads the keywords, when Filter is assigned.
         /// </summary>
         public void SearchBookmarks(string keywords)
         {
+            BookmarkFilterKeywords = keywords;
             if (BookmarkFilterKeywords == null || BookmarkFilterKeywords.Length == 0)
             {
                 BookmarkCollectionView.Filter = null;

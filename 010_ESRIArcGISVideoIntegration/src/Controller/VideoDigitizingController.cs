@@ -94,6 +94,10 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 {
                     FrameControl.SymbolCanvas.Children.Clear();
                 }
+                else
+                {
+                    ShowIntersectingMapGeometryOnVideo();
+                }
                 OnPropertyChanged("IsFeatureScanEnabled");
             }
         }
@@ -114,6 +118,10 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             set
             {
                 isMarkingEnabled = value;
+                if (value)
+                {
+                    ShowIntersectingMarksOnVideo();
+                }
                 OnPropertyChanged("IsMarkingEnabled");
             }
         }
@@ -242,11 +250,14 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
 
         /// <summary>
         /// Draws on the frame the features of the map's feature layers that the frame outline
-        /// intersects.
+        /// intersects; the features drawn before are cleared first while auto-clear is on.
         /// </summary>
         public void ShowIntersectingMapGeometryOnVideo()
         {
-            FrameControl.SymbolCanvas.Children.Clear();
+            if (IsFeatureScanAutoClearEnabled)
+            {
+                FrameControl.SymbolCanvas.Children.Clear();
+            }
             if (!isTransformSet || frameCorners == null || ArcMap.Document == null)
             {
                 return;
@@ -340,8 +351,9 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         }
 
         /// <summary>
-        /// Sets the transform to the camera the metadata describes. Frames without the sensor
-        /// position, attitude and field of view leave the last transform in place.
+        /// Sets the transform to the camera the metadata describes and draws the feature scan and
+        /// marks again. Frames without the sensor position, attitude and field of view leave the
+        /// last transform in place.
         /// </summary>
         private void MetadataProducer_VideoMetadataChanged(object sender, VideoMetadataEventArgs e)
         {
@@ -392,6 +404,14 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                                            frameElevation);
                     frameCorners = metadata.FrameCorners;
                     isTransformSet = true;
+                }
+                if (IsFeatureScanEnabled)
+                {
+                    ShowIntersectingMapGeometryOnVideo();
+                }
+                if (IsMarkingEnabled)
+                {
+                    ShowIntersectingMarksOnVideo();
                 }
             }
             catch (Exception ex)

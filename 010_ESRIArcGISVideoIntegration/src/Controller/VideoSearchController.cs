@@ -1365,7 +1365,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     visibleBounds.Project(_wgs84GCS);
                 }
                 userDefinedMapBoundingBoxEnvelope = new EnvelopeClass();
-                userDefinedMapBoundingBoxEnvelope.SpatialReference = ArcMap.Document.ActiveView.FocusMap.SpatialReference;
+                userDefinedMapBoundingBoxEnvelope.SpatialReference = _wgs84GCS;
                 userDefinedMapBoundingBoxEnvelope.PutCoords(visibleBounds.LowerLeft.X, visibleBounds.LowerLeft.Y, visibleBounds.UpperRight.X, visibleBounds.UpperRight.Y);
             }
             else if (IsVideoSearchConfinedToExtent && IsVideoSearchConfinedToBoundingBox)
@@ -1388,7 +1388,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 }
 
                 userDefinedMapBoundingBoxEnvelope = new EnvelopeClass();
-                userDefinedMapBoundingBoxEnvelope.SpatialReference = ArcMap.Document.ActiveView.FocusMap.SpatialReference;
+                userDefinedMapBoundingBoxEnvelope.SpatialReference = _wgs84GCS;
                 userDefinedMapBoundingBoxEnvelope.PutCoords(LowerLeftBoundingBoxCoord.X, LowerLeftBoundingBoxCoord.Y, UpperRightBoundingBoxCoord.X, UpperRightBoundingBoxCoord.Y);
             }
 

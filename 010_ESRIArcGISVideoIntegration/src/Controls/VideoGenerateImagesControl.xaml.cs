@@ -24,7 +24,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
 
         /// <summary>
         /// Only containers can be selected, one at a time, and the dialog reopens at the last
-        /// location used. The result only sets the text box, because this box has no binding.
+        /// location used. The result is set on the controller, which the text box shows.
         /// </summary>
         private void directoryBrowseButton_Click(object sender, RoutedEventArgs e)
         {
@@ -49,7 +49,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
                     // else gets a message instead.
                     if (System.IO.Directory.Exists(selectedDir.FullName))
                     {
-                        this.VideoImagesDirectory.Text = selectedDir.FullName;
+                        ((ViewModel.VideoItemVM)DataContext).VideoItem.VideoGenerateImagesController.ImageOutputDirectory = new System.IO.DirectoryInfo(selectedDir.FullName);
                     }
                     else
                     {

@@ -22,8 +22,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
         }
 
         /// <summary>
-        /// Lets the user pick an output folder for captured images and writes the choice into
-        /// ImageOutputDirectory. Errors are logged rather than shown to the user.
+        /// Lets the user pick an output folder for captured images and sets it on the imagery
+        /// controller, which the text box shows. Errors are logged rather than shown to the user.
         /// </summary>
         private void directoryBrowseButton_Click(object sender, RoutedEventArgs e)
         {
@@ -49,12 +49,12 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
 
                     if (System.IO.Directory.Exists(browseResult.FullName) == true)
                     {
-                        this.ImageOutputDirectory.Text = browseResult.FullName;
+                        ((ViewModel.VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoImageryController.ImageOutputDirectory = new DirectoryInfo(browseResult.FullName);
                     }
                     else if (System.IO.File.Exists(browseResult.FullName) == true)
                     {
                         fileInfo = new FileInfo(browseResult.FullName);
-                        this.ImageOutputDirectory.Text = fileInfo.Directory.FullName;
+                        ((ViewModel.VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoImageryController.ImageOutputDirectory = fileInfo.Directory;
                     }
                     else
                     {

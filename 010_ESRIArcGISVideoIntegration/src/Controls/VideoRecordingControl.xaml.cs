@@ -9,6 +9,7 @@ using ESRI.ArcGIS.Video.Common.Extensions;
 using ESRI.ArcGIS.Video.Common.Logging;
 using log4net;
 using System.Windows.Interop;
+using ESRI.ArcGIS.Video.Common.Enums;
 
 namespace ESRI.ArcGIS.Video.Integration.Controls
 {
@@ -21,6 +22,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
         public VideoRecordingControl()
         {
             InitializeComponent();
+            recordingFileTypeComboBox.ItemsSource = Enum.GetValues(typeof(VideoFileExtensions));
         }
 
         /// <summary>
@@ -46,8 +48,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
         }
 
         /// <summary>
-        /// Lets the user pick the live stream output folder. The result is written only into the
-        /// text box, not into the recording info.
+        /// Lets the user pick the live stream output folder and sets it on the recording info,
+        /// which the text box shows.
         /// </summary>
         private void LiveStreamOutputDirectoryButton_Click(object sender, RoutedEventArgs e)
         {
@@ -66,17 +68,17 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
 
                 IGxObject result = CatalogExtensions.DoModalOpenSingleSelection(folderBrowser, Window.GetWindow(this));
 
-                // Cancelling leaves the text box unchanged.
+                // Cancelling leaves the folder unchanged.
                 if (result != null) //will be null if the user canceled
                 {
                     if (System.IO.Directory.Exists(result.FullName) == true)
                     {
-                        this.LiveStreamOutputDirectoryTextBox.Text = result.FullName;
+                        ((ViewModel.VideoItemVM)DataContext).VideoItem.VideoRecordingController.VideoRecordingInfo.LiveStreamOutputDirectory = new System.IO.DirectoryInfo(result.FullName);
                     }
                     else if (System.IO.File.Exists(result.FullName) == true)
                     {
                         System.IO.FileInfo fileInfo = new System.IO.FileInfo(result.FullName);
-                        this.LiveStreamOutputDirectoryTextBox.Text = fileInfo.Directory.FullName;
+                        ((ViewModel.VideoItemVM)DataContext).VideoItem.VideoRecordingController.VideoRecordingInfo.LiveStreamOutputDirectory = fileInfo.Directory;
                     }
                     else
                     {

@@ -18,6 +18,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
         public VideoSymbologyControl()
         {
             InitializeComponent();
+            fieldOfViewLineStyle.ItemsSource = Enum.GetValues(typeof(ESRI.ArcGIS.Display.esriSimpleLineStyle));
         }
 
         /// <summary>
@@ -106,8 +107,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
         }
 
         /// <summary>
-        /// Redraws the symbols in the new colour through the controller. Changes raised before the
-        /// control is loaded are ignored. Each missing link from DataContext to controller ends the
+        /// Makes the new colour the primary colour and redraws the symbols in it through the
+        /// controller. Changes raised before the control is loaded are ignored. Each missing link from DataContext to controller ends the
         /// handler quietly instead of throwing.
         /// </summary>
         private void colorPicker_SelectedColorChanged(object sender, RoutedPropertyChangedEventArgs<System.Nullable<System.Windows.Media.Color>> e)
@@ -128,6 +129,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
                     if (item.VideoGraphicsController == null) 
                         return;
 
+                    if (e.NewValue.HasValue)
+                        item.VideoGraphicsController.VideoGraphicsInfo.PrimaryColor = e.NewValue.Value;
                     item.VideoGraphicsController.UpdateSymbolColors();
                 }
             }
@@ -144,6 +147,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
         {
             try
             {
+                ((VideoItemVM)DataContext).VideoItem.VideoGraphicsController.VideoGraphicsInfo.AlwaysUsePrimaryColor = true;
                 ((VideoItemVM)DataContext).VideoItem.VideoGraphicsController.UpdateSymbolColors();
             }
             catch (Exception ex)

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
 using ESRI.ArcGIS.Video.Common.Enums;
 
@@ -83,6 +84,46 @@ namespace ESRI.ArcGIS.Video.Integration.Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// Checks the control, or shows it, while the value is the one the parameter names; checking
+    /// it sets that value. The controls of one choice each name their own value, and a two-way
+    /// choice names the unchecked value after a comma, as "Hidden,Visible".
+    /// </summary>
+    public sealed class ValueMatchConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var isMatch = value != null && value.ToString() == ((string)parameter).Split(',')[0];
+            if (targetType == typeof(Visibility))
+                return isMatch ? Visibility.Visible : Visibility.Collapsed;
+            return isMatch;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var values = ((string)parameter).Split(',');
+            if (value is bool && (bool)value)
+                return Enum.Parse(targetType, values[0]);
+            return values.Length > 1 ? Enum.Parse(targetType, values[1]) : Binding.DoNothing;
+        }
+    }
+
+    /// <summary>
+    /// Shows a time span as whole seconds, the steps the player moves by.
+    /// </summary>
+    public sealed class SecondsConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is TimeSpan ? (int?)((TimeSpan)value).TotalSeconds : null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return TimeSpan.FromSeconds((value as int?) ?? 0);
         }
     }
 }

@@ -7,7 +7,8 @@ namespace ESRI.ArcGIS.Video.Integration.Model
 {
     /// <summary>
     /// How the graphics of one video are drawn on the map and which of them the map follows.
-    /// Every setter raises a change with the property name.
+    /// Every setter raises a change with the property name, and the follow switches raise one for
+    /// ShouldFollow too.
     /// </summary>
     public class VideoGraphicsInfo : AbstractNotifyPropertyChanged, IVideoGraphicsInfo
     {
@@ -97,7 +98,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
         public bool IsFollowEnabled
         {
             get { return isFollowEnabled; }
-            set { isFollowEnabled = value; OnPropertyChanged("IsFollowEnabled"); }
+            set { isFollowEnabled = value; OnPropertyChanged("IsFollowEnabled"); OnPropertyChanged("ShouldFollow"); }
         }
 
         public bool IsPlatformPositionEnabled
@@ -115,7 +116,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
         public bool IsPlatformPositionFollowEnabled
         {
             get { return isPlatformPositionFollowEnabled; }
-            set { isPlatformPositionFollowEnabled = value; OnPropertyChanged("IsPlatformPositionFollowEnabled"); }
+            set { isPlatformPositionFollowEnabled = value; OnPropertyChanged("IsPlatformPositionFollowEnabled"); OnPropertyChanged("ShouldFollow"); }
         }
 
         public bool IsFrameCenterEnabled
@@ -127,7 +128,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
         public bool IsFrameCenterFollowEnabled
         {
             get { return isFrameCenterFollowEnabled; }
-            set { isFrameCenterFollowEnabled = value; OnPropertyChanged("IsFrameCenterFollowEnabled"); }
+            set { isFrameCenterFollowEnabled = value; OnPropertyChanged("IsFrameCenterFollowEnabled"); OnPropertyChanged("ShouldFollow"); }
         }
 
         public bool IsFrameOutlineEnabled
@@ -163,7 +164,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
         public bool IsFrameOutlineFollowEnabled
         {
             get { return isFrameOutlineFollowEnabled; }
-            set { isFrameOutlineFollowEnabled = value; OnPropertyChanged("IsFrameOutlineFollowEnabled"); }
+            set { isFrameOutlineFollowEnabled = value; OnPropertyChanged("IsFrameOutlineFollowEnabled"); OnPropertyChanged("ShouldFollow"); }
         }
 
         public bool IsSensorOrientationEnabled

@@ -174,7 +174,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
             ((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.IsMarkingEnabled = _isMarkingEnabled;
             ((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.IsFeatureScanEnabled = _isFeatureScanEnabled;
 
-            if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Ready)
+            if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState != VideoState.Stopped)
             {
                 // Only the GvPar controller exposes a full resolution frame window, so other
                 // controllers skip this step.
@@ -324,7 +324,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
 
                 // Unlike WindowResized, this casts straight to GvParVideoMasterController, so any
                 // other controller type throws. That exception is caught and logged.
-                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Ready)
+                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState != VideoState.Stopped)
                 {
                     ((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoPlayerController.PanZoom();
                     ((GvParVideoMasterController)((VideoItemVM)DataContext).VideoItem.VideoMasterController).SetFrameWindowToFullResolution();
@@ -416,7 +416,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
                 ((VideoItemVM)DataContext).VideoItem.VideoGraphicsController.RemoveAllGraphicInfos();
                 ((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.ClearAllGraphics();
                 
-                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState == VideoState.Ready)
+                if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState != VideoState.Stopped)
                 {
                     if (((VideoItemVM)DataContext).VideoItem.VideoDigitizingController.IsFeatureScanEnabled)
                     {

@@ -144,6 +144,14 @@ namespace ESRI.ArcGIS.Video.Integration.ViewModel
         }
 
         /// <summary>
+        /// The player's position, announced with each frame.
+        /// </summary>
+        public TimeSpan ElapsedTime
+        {
+            get { return VideoItem.VideoMasterController.VideoPlayerController.ElapsedTime; }
+        }
+
+        /// <summary>
         /// The units distances measured on this video are shown in.
         /// </summary>
         public UnitsOfMeasure UnitsOfMeasure
@@ -257,6 +265,8 @@ namespace ESRI.ArcGIS.Video.Integration.ViewModel
                 slider.PrimarySliderValue = playerController.ElapsedTime.TotalMilliseconds;
                 VideoPlayerWindow.VideoPlaybackControl.elapsedTime.Text = string.Format("{0} / {1}",
                     playerController.ElapsedTime.ToString("hh\\:mm\\:ss"), playerController.EndTime.ToString("hh\\:mm\\:ss"));
+                VideoPlayerWindow.VideoPlaybackControl.playbackRate.Text = string.Format("{0}x", playerController.Rate);
+                OnPropertyChanged("ElapsedTime");
             }
             finally
             {
@@ -331,7 +341,12 @@ namespace ESRI.ArcGIS.Video.Integration.ViewModel
                 VideoItem.VideoBookmarkController.BookmarkDataGrid.CellEditEnding -= BookmarkDataGrid_CellEditEnding;
             }
             VideoPlayerWindow.VideoPlaybackControl.VideoRangeSlider.PropertyChanged -= VideoRangeSlider_PropertyChanged;
-            VideoMosaicController.Dispose();
+            foreach (IDisposable controller in new object[] { VideoItem.VideoBookmarkController, VideoItem.VideoDigitizingController,
+                VideoItem.VideoGraphicsController, VideoItem.VideoGenerateImagesController, VideoItem.VideoTimeSyncController,
+                VideoItem.VideoPanZoomController, VideoMosaicController, VideoItem.VideoMasterController }.OfType<IDisposable>())
+            {
+                controller.Dispose();
+            }
 
             foreach (Window window in new Window[] { VideoPlayerWindow, VideoPropertyWindow, VideoMetadataWindow })
             {
@@ -443,6 +458,14 @@ namespace ESRI.ArcGIS.Video.Integration.ViewModel
             if (e.MetadataInfo2 != null && e.MetadataInfo2.FrameCorners != null)
             {
                 FrameCorners = e.MetadataInfo2.FrameCorners;
+            }
+            if (e.MetadataInfo2 != null && e.MetadataInfo2.Timestamp.HasValue)
+            {
+                VideoPlayerWindow.UNIXTimeStamp.Text = e.MetadataInfo2.Timestamp.Value.ToString("MMM. dd, yyyy. H:mm:ss.fff");
+            }
+            if (e.MetadataInfo2 != null && e.MetadataInfo2.CameraPoint.HasValue)
+            {
+                VideoPlayerWindow.Position.Text = string.Format("{0:0.000000}, {1:0.000000}", e.MetadataInfo2.CameraPoint.Value.Y, e.MetadataInfo2.CameraPoint.Value.X);
             }
         }
 

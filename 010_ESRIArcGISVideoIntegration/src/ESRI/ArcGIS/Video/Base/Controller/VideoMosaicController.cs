@@ -411,10 +411,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                         return;
                     }
                     //Create the image
-                    if (frameCorners == null)
-                    {
-                        GeneralArcObjectsFunctions.SaveImageAsType(ntfOutputFile, outputFile, imageFormatCode);
-                    }
+                    GeneralArcObjectsFunctions.SaveImageAsType(ntfOutputFile, outputFile, imageFormatCode);
                     // The baseline is re-read after the save, so the time spent saving counts
                     // toward the next interval.
                     _currentTime = _mosaicControllerVideoItem.VideoMasterController.VideoPlayerController.ElapsedTime;
