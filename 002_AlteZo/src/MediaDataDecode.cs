@@ -257,6 +257,8 @@ public class MediaMetadataDecode {
     Marshal.StructureToPtr(klv, csrcData, false);
     int ndecoded = MediaMetadataDecode_decodeKLV(csrcData, ref dec);
     decoded = new DecodedMetadataItem_s[ndecoded];
+    if (ndecoded != 0)
+      trackNativeArray(decoded, dec, false);
     for (int i = 0; i < ndecoded; i++) {
       DecodedMetadataItem_s res;
       res = (DecodedMetadataItem_s) Marshal.PtrToStructure(dec,
@@ -293,6 +295,8 @@ public class MediaMetadataDecode {
 
     int ndecoded = MediaMetadataDecode_decodeESD(csrcData, ref dec);
     decoded = new DecodedMetadataItem_s[ndecoded];
+    if (ndecoded != 0)
+      trackNativeArray(decoded, dec, true);
     // Unlike decodeKLV, this result is an array of pointers, so each element is dereferenced
     // before it is copied.
     for (i = 0; i < ndecoded; i++) {
@@ -317,10 +321,29 @@ public class MediaMetadataDecode {
     return ndecoded;
   }
 
+  private static readonly Dictionary<DecodedMetadataItem_s[], KeyValuePair<IntPtr, bool>>
+    nativeArrays = new Dictionary<DecodedMetadataItem_s[], KeyValuePair<IntPtr, bool>>();
+
+  private static void trackNativeArray(DecodedMetadataItem_s[] decoded, IntPtr dec,
+                                       bool pointerArray)
+  {
+    lock (nativeArrays) {
+      nativeArrays[decoded] = new KeyValuePair<IntPtr, bool>(dec, pointerArray);
+    }
+  }
+
   public static void releaseDecodedMetadataItemArray(DecodedMetadataItem_s[]decoded)
   {
-    IntPtr dec = Marshal.GetIUnknownForObject(decoded);
-    MediaMetadataDecode_releaseDecodedMetadataItemArray(dec);
+    KeyValuePair<IntPtr, bool> entry;
+    lock (nativeArrays) {
+      if (!nativeArrays.TryGetValue(decoded, out entry))
+        return;
+      nativeArrays.Remove(decoded);
+    }
+    if (entry.Value)
+      MediaMetadataDecode_releaseDecodedMetadataItemPointerArray(entry.Key);
+    else
+      MediaMetadataDecode_releaseDecodedMetadataItemArray(entry.Key);
   }
 #endregion
 }
