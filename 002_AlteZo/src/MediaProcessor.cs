@@ -195,6 +195,10 @@ namespace AlteZo
                 // that needs releasing first.
                 Marshal.StructureToPtr(vid_consume, vidConsumerPtr, false);
             }
+            else
+            {
+                Marshal.StructureToPtr(vid_consume, vidConsumerPtr, true);
+            }
             MediaProcessor_setVideoConsumer(cprocessor, tracknum, vidConsumerPtr);
         }
 
@@ -205,6 +209,10 @@ namespace AlteZo
             {
                 this.klvConsumerPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(KLVConsumer_C_s)));
                 Marshal.StructureToPtr(this.klv_consume, this.klvConsumerPtr, false);
+            }
+            else
+            {
+                Marshal.StructureToPtr(this.klv_consume, this.klvConsumerPtr, true);
             }
             MediaProcessor_setKLVConsumer(cprocessor, tracknum, this.klvConsumerPtr);
         }
@@ -217,6 +225,10 @@ namespace AlteZo
                 this.esdConsumerPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ESDConsumer_C_s)));
                 Marshal.StructureToPtr(this.esd_consume, this.esdConsumerPtr, false);
             }
+            else
+            {
+                Marshal.StructureToPtr(this.esd_consume, this.esdConsumerPtr, true);
+            }
             MediaProcessor_setESDConsumer(cprocessor, this.esdConsumerPtr);
         }
 
@@ -228,6 +240,10 @@ namespace AlteZo
                 this.statusConsumerPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(StatusUpdateConsumer_C_s)));
                 Marshal.StructureToPtr(this.status_consume, this.statusConsumerPtr, false);
             }
+            else
+            {
+                Marshal.StructureToPtr(this.status_consume, this.statusConsumerPtr, true);
+            }
             MediaProcessor_setStatusUpdateConsumer(cprocessor, this.statusConsumerPtr);
         }
 
@@ -238,6 +254,10 @@ namespace AlteZo
             {
                 this.mediaConsumerPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MediaConsumer_C_s)));
                 Marshal.StructureToPtr(this.media_consume, this.mediaConsumerPtr, false);
+            }
+            else
+            {
+                Marshal.StructureToPtr(this.media_consume, this.mediaConsumerPtr, true);
             }
             MediaProcessor_setMediaConsumer(cprocessor, type, this.mediaConsumerPtr);
         }
