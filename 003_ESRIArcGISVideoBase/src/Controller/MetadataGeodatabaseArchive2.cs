@@ -398,8 +398,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                 case TypeCode.UInt32:
                 case TypeCode.Int64:
                 case TypeCode.UInt64:
-                    field.Type_2 = esriFieldType.esriFieldTypeInteger;
-                    field.Length_2 = 9;
+                    field.Type_2 = esriFieldType.esriFieldTypeDouble;
                     break;
                 case TypeCode.DateTime:
                     field.Type_2 = esriFieldType.esriFieldTypeDate;
@@ -521,7 +520,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
                 var targetChanged = SetNameBinaryIfDifferent(ref _targetFeatureClassNameBinary, targetName);
                 _targetFieldIndexes.Clear();
 
-                ArchiveLocationChanged = platformChanged | outlineChanged | targetChanged;
+                ArchiveLocationChanged |= platformChanged | outlineChanged | targetChanged;
             }
         }
 
