@@ -315,7 +315,7 @@ namespace ESRI.ArcGIS.Video.Base.Model
                             "Image Coordinate System", //udsName
                             "String", //units
                             "ISO 646",
-                            typeof (double),
+                            typeof (string),
                             "coord_sys") //String
                     },
                     {
