@@ -1387,9 +1387,9 @@ namespace ESRI.ArcGIS.Video.Common.ArcObjects
 
       ITopologicalOperator2 topoOp = geometry as ITopologicalOperator2;
 
-      // The flag is set to true before simplifying. The called simplify methods recompute anyway,
-      // but other geometry types are returned only marked as simple.
-      topoOp.IsKnownSimple = true;
+      // The flag is cleared before simplifying, so the called simplify methods do the work. Other
+      // geometry types are returned with the flag cleared.
+      topoOp.IsKnownSimple = false;
       switch (geometry.GeometryType)
       {
         case esriGeometryType.esriGeometryMultipoint:
@@ -1424,15 +1424,15 @@ namespace ESRI.ArcGIS.Video.Common.ArcObjects
         throw new ArgumentException("Extension name cannot be null or empty.", "extensionName");
       }
 
-      // A second lookup with the same name repeats the first, so Startup is reached only if
-      // FindExtension returns a different result on the second call.
+      // The extension is looked up by name and started with the ArcMap application when it is
+      // found.
       IExtension extension = extensionManager.FindExtension(extensionName);
-      if (extension == null)
+      if (extension != null)
       {
         extension = extensionManager.FindExtension(extensionName);
         if (extension != null)
         {
-          object arcMapApplication = extensionManager as IApplication;
+          object arcMapApplication = ArcMap.Application;
           extension.Startup(ref arcMapApplication);
         }
       }
@@ -1794,7 +1794,8 @@ namespace ESRI.ArcGIS.Video.Common.ArcObjects
 
         IRasterGeometryProc rasterGeometryProc = new RasterGeometryProcClass();
         //Open projected image
-        IRasterDataset2 projectedRasterDataset = (IRasterDataset2)rasterWorkspace.OpenRasterDataset(outputImageFile.Name);
+        IRasterWorkspace outputRasterWorkspace = (IRasterWorkspace)workspaceFactory.OpenFromFile(outputImageFile.DirectoryName, 0);
+        IRasterDataset2 projectedRasterDataset = (IRasterDataset2)outputRasterWorkspace.OpenRasterDataset(outputImageFile.Name);
         IRaster2 projectedImageFile = projectedRasterDataset.CreateFullRaster() as IRaster2;
 
         //Warp
