@@ -10,7 +10,7 @@ namespace ESRI.ArcGIS.Video.Common.ArcObjects
         /// <summary>
         /// Value reported when an object cannot be chosen
         /// </summary>
-        private const esriDoubleClickResult InvalidChoiceResult = (esriDoubleClickResult)100;
+        private const esriDoubleClickResult InvalidChoiceResult = esriDoubleClickResult.esriDCRShowChildren;
 
         /// <summary>
         /// Filter reasult
