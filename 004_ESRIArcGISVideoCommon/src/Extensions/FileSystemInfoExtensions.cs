@@ -84,7 +84,7 @@ namespace ESRI.ArcGIS.Video.Common.Extensions
         }
 
         /// <summary>
-        ///     Returns true if the path has invalid characters, otherwise false.
+        ///     Returns true if the path has no invalid characters, otherwise false.
         /// </summary>
         public static bool IsValidPathName(string path)
         {
@@ -98,9 +98,9 @@ namespace ESRI.ArcGIS.Video.Common.Extensions
                 throw new ArgumentException("Path is empty.", "path");
             }
 
-            // The result is true when an invalid character is found, which is the reverse of what
+            // The result is true when no invalid character is found, which matches what
             // the method name suggests.
-            return InvalidPathNameRegex.Value.Matches(path).Count > 0;
+            return InvalidPathNameRegex.Value.Matches(path).Count == 0;
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace ESRI.ArcGIS.Video.Common.Extensions
         }
 
         /// <summary>
-        ///     Returns true if the filename contains invalid characters, otherwise false.
+        ///     Returns true if the filename contains no invalid characters, otherwise false.
         /// </summary>
         public static bool IsValidFileName(string path)
         {
@@ -137,8 +137,8 @@ namespace ESRI.ArcGIS.Video.Common.Extensions
                 throw new ArgumentException("Path is empty.", "path");
             }
 
-            // The result is true when the name contains a forbidden character, for example "a:b".
-            return InvalidFileNameRegex.Value.Matches(path).Count > 0;
+            // The result is false when the name contains a forbidden character, for example "a:b".
+            return InvalidFileNameRegex.Value.Matches(path).Count == 0;
         }
 
         /// <summary>
