@@ -482,6 +482,11 @@ namespace ESRI.ArcGIS.Video.Common.Functions
                 // Attempt to get a list of security permissions from the folder. 
                 // This will raise an exception if the path is read only or do not have access to view the permissions. 
                 Directory.GetAccessControl(folderPath);
+                // Create a temporary file in the folder, which is removed again when it is closed,
+                // to confirm that files can actually be written there.
+                using (FileStream probe = File.Create(Path.Combine(folderPath, Path.GetRandomFileName()), 1, FileOptions.DeleteOnClose))
+                {
+                }
                 return true;
             }
             catch (UnauthorizedAccessException)
