@@ -49,14 +49,14 @@ namespace ESRI.ArcGIS.Video.Common.Logging
       {
         using (StreamWriter sw = File.AppendText(path))
         {
-          sw.WriteLine(Span.Milliseconds + Environment.NewLine);
+          sw.WriteLine((long)Span.TotalMilliseconds + Environment.NewLine);
         }
       }
       else
       {
         using (StreamWriter sw = File.CreateText(path))
         {
-          sw.WriteLine(Span.Milliseconds + Environment.NewLine);
+          sw.WriteLine((long)Span.TotalMilliseconds + Environment.NewLine);
         }
       }
     }
