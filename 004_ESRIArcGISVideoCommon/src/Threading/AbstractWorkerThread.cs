@@ -8,15 +8,15 @@ namespace ESRI.ArcGIS.Video.Common.Threading
 {
   /// <summary>
   /// Keeps a background STA thread alive while a timer calls RunLoop every 5000 ms. Each call gets
-  /// a fresh DisposableCollection that is disposed right after. The timer field is static, so all
-  /// instances share the one most recently created by RunStart.
+  /// a fresh DisposableCollection that is disposed right after. Each instance owns the timer
+  /// created by its own RunStart.
   /// </summary>
   public abstract class AbstractWorkerThread
   {
     private static readonly ILog log = ApplicationLog.GetLog(typeof(AbstractWorkerThread));
     private readonly object _threadLock = new object();
     private Thread _thread;
-    private static System.Timers.Timer _timer;
+    private System.Timers.Timer _timer;
     private bool _isRunning;
 
     protected abstract void RunLoop(DisposableCollection disposableCollection);
