@@ -182,7 +182,7 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions
 
             IClone lhs = (IClone) lhsSr;
             IClone rhs = (IClone) rhsSr;
-            return lhs.Equals(rhs);
+            return lhs.IsEqual(rhs);
         }
         #endregion
     }

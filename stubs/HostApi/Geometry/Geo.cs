@@ -52,6 +52,13 @@ namespace ESRI.ArcGIS.Geometry
         public void SetDefaultXYTolerance() { HasDefaultXYTolerance = true; }
 
         public void ConstructFromHorizon() { HasDomainFromHorizon = true; }
+
+        /// <summary>Equal when made from the same factory code and the same definition.</summary>
+        public bool IsEqual(IClone other)
+        {
+            var reference = other as GeographicCoordinateSystemClass;
+            return reference != null && reference.FactoryCode == FactoryCode && reference.Definition == Definition;
+        }
     }
 
     public class SpatialReferenceEnvironmentClass : ISpatialReferenceFactory2

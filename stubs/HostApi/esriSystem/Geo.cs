@@ -18,7 +18,10 @@ namespace ESRI.ArcGIS.esriSystem
         public double Z;
     }
 
-    public interface IClone { }
+    public interface IClone
+    {
+        bool IsEqual(IClone other);
+    }
 
     public interface IName
     {
