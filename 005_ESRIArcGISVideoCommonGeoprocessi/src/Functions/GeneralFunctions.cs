@@ -45,7 +45,7 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Functions
             // leading dot, e.g. ".MP4" matches and "mp4" does not.
             fileExtension = fileExtension.ToLower();
 
-            List<string> supportedExtensions = new List<string>() { ".ps", ".ts", ".mpg", ".mpeg", ".mp2", ".mpg2", ".mpeg2", ".mp4", ".mpg4", ".mpeg4", ".h264", ".vob", ".mt2s" };
+            List<string> supportedExtensions = new List<string>() { ".ps", ".ts", ".mpg", ".mpeg", ".mp2", ".mpg2", ".mpeg2", ".mp4", ".mpg4", ".mpeg4", ".h264", ".vob", ".mt2s", ".m2ts" };
 
             if (supportedExtensions.Contains(fileExtension))
             {
