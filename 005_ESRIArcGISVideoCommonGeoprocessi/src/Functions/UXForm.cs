@@ -219,6 +219,7 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Functions
             // Principal-point row: the centre row shifted by -PPy. Rows grow downward while PPy is
             // taken as growing upward, hence the opposite sign to the column.
             m_row0 = ((m_videoRows - 1) / 2.0) - m_PPy;
+            setVideoFOV(m_HorizontalFieldOfView, m_VerticalFieldOfView);
             m_videoSet = true;
             return 0;
         }
@@ -708,9 +709,9 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Functions
                     cnt++;
                 }
             }
-            // Returns 1 only when the budget is used up exactly. A valid bracket found on the last
-            // sample still counts as a failure.
-            if (cnt == niters)			// Couldn't find a bracket, so give up and call it a day
+            // Returns 1 whenever the samples do not form an above/below pair, whatever the count.
+            // A valid bracket found on the last sample is accepted.
+            if (!above[0] || above[1])			// Couldn't find a bracket, so give up and call it a day
                 return 1;
 
             // Now that we know we have a bracket and one is above while the other is below, zero in on the surface to some tolerance.  Note that we are
