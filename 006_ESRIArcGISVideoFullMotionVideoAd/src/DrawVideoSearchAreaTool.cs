@@ -138,9 +138,9 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin
         return;
       }
 
-      // Kept before projection so the later erase uses map coordinates; projection below changes
-      // this same object in place.
-      _previousEnvelope = pEnv;
+      // Copied before projection so the later erase uses map coordinates; projection below changes
+      // pEnv in place.
+      _previousEnvelope = pEnv.Envelope;
 
       // 4326 is the WGS 1984 code; envelopes in other references are projected so the search gets
       // geographic corners.
