@@ -64,6 +64,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin
         /// </summary>
         public void Remove(object table)
         {
+            counter -= videosArray.Take(counter).Count(val => val == (PersistedVideo)table);
             videosArray = videosArray.Where(val => val != (PersistedVideo)table).ToArray();
         }
 
@@ -111,8 +112,8 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin
             public bool MoveNext()
             {
                 index++;
-                // Stops at the array length, so every slot is visited, empty ones included.
-                if (index >= videosCol.videosArray.Length)
+                // Stops at the number of added entries, so unfilled slots are not visited.
+                if (index >= videosCol.counter)
                 {
                     return false;
                 }
@@ -140,7 +141,7 @@ namespace ESRI.ArcGIS.Video.FullMotionVideoAddin
         private int counter;
 
         /// <summary>
-        /// Reports counter, which only Add changes.
+        /// Reports counter, which Add and Remove change.
         /// </summary>
         public int GetNumEntries()
         {
