@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ESRI.ArcGIS.ADF;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geoprocessing;
@@ -464,7 +465,10 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 if (TimeSpan.TryParse(endTimeString.GetAsText(), out outpt))
                 {
                     if (outpt > videoItem.VideoMasterController.VideoPlayerController.EndTime)
+                    {
                         outpt = videoItem.VideoMasterController.VideoPlayerController.EndTime;
+                        outpt = new TimeSpan(outpt.Days, outpt.Hours, outpt.Minutes, outpt.Seconds);
+                    }
                     else if (outpt < new TimeSpan(0, 0, 0, 0))
                         outpt = new TimeSpan(0, 0, 0, 0);
                 }
@@ -507,7 +511,8 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 }
 
                 //validate the output workspace
-                IWorkspace wSpace = dataset.Workspace;
+                IDatasetName outputDatasetName = GeneralArcObjectsFunctions.GetFeatureClassNameFromPath(outputDatasetString) as IDatasetName;
+                IWorkspace wSpace = dataset != null ? dataset.Workspace : outputDatasetName != null ? ((IName)outputDatasetName.WorkspaceName).Open() as IWorkspace : null;
                 if (wSpace == null || !wSpace.Exists())
                 {
                     message.AddMessage("The output workspace is invalid. The operation has been cancelled.");
@@ -565,9 +570,8 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         // Only one queued item is written per pass, with a 25 ms sleep, so the
                         // queue can grow faster than it drains at high playback rates; the drain
                         // loop after playback stops writes the rest.
-                        if (metadataInfoQueue.Count > 0)
+                        if (TryDequeueMetadata(out metadataInfo))
                         {
-                            metadataInfo = metadataInfoQueue.Dequeue();
 
                             // The frame outline feature class is built from the first dequeued
                             // item's attributes, so its schema depends on which metadata fields
@@ -683,9 +687,8 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     message.AddMessage("Writing the remaining " + metadataInfoQueue.Count + " metadata item(s) to the database...");
                     writeCount = 0;
                 }
-                while (metadataInfoQueue.Count > 0 && !cancel)
+                while (!cancel && TryDequeueMetadata(out metadataInfo))
                 {
-                    metadataInfo = metadataInfoQueue.Dequeue();
                     WriteFeatures(metadataInfo, frameOutlineFeatureClass, VideoRecordingType.FrameOutline, true);
                     if (writeCount == SaveEditsRate)
                     {
@@ -748,8 +751,9 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                message.AddError(1, ex.Message);
             }
             finally
             {
@@ -919,17 +923,12 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
         #region Private Methods
 
         /// <summary>
-        /// Fields are added only when the packet has more attributes than the class has fields, so
-        /// a packet with new names but no greater count adds nothing. The session is stopped with
-        /// save first because the schema cannot change while editing.
+        /// Fields are added only when the packet has an attribute with no field in the class. The
+        /// session is stopped with save first because the schema cannot change while editing.
         /// </summary>
         private void AddAdditionalMetadataFields(IFeatureClass frameOutlineFeatureClass, MetadataInfo2 metadataInfo, IWorkspaceEdit workspaceEdit)
         {
-            int FieldCount = -1;
-            if (frameOutlineFeatureClass != null)
-                FieldCount = frameOutlineFeatureClass.Fields.FieldCount;
-
-            if (metadataInfo.MetadataAttributes.Count > FieldCount)
+            if (frameOutlineFeatureClass != null && metadataInfo.MetadataAttributes.Values.Any(a => frameOutlineFeatureClass.Fields.FindField(a.EsriFieldName) == -1))
             {
                 if (workspaceEdit.IsBeingEdited())
                 {
@@ -1439,10 +1438,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 case TypeCode.UInt32:
                 case TypeCode.Int64:
                 case TypeCode.UInt64:
-                    // 64-bit and unsigned 32-bit values go into a 32-bit integer field, so values
-                    // beyond its range are rejected when the buffer is set and skipped.
-                    tempClass.Type_2 = esriFieldType.esriFieldTypeInteger;
-                    tempClass.Length_2 = 9;
+                    tempClass.Type_2 = esriFieldType.esriFieldTypeDouble;
                     break;
                 case TypeCode.DateTime:
                     tempClass.Type_2 = esriFieldType.esriFieldTypeDate;
@@ -1553,8 +1549,25 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             {
                 // metadataInfoQueue must already exist; Execute creates it right after
                 // subscribing, so a packet arriving before that line would hit a null queue.
-                metadataInfoQueue.Enqueue(e.MetadataInfo2);
+                lock (metadataInfoQueue)
+                {
+                    metadataInfoQueue.Enqueue(e.MetadataInfo2);
+                }
             }
+        }
+
+        private bool TryDequeueMetadata(out MetadataInfo2 item)
+        {
+            lock (metadataInfoQueue)
+            {
+                if (metadataInfoQueue.Count > 0)
+                {
+                    item = metadataInfoQueue.Dequeue();
+                    return true;
+                }
+            }
+            item = null;
+            return false;
         }
 
         void progressTimer_Elapsed(object sender, ElapsedEventArgs e)

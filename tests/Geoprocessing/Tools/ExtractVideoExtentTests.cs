@@ -12,7 +12,7 @@ namespace ESRI.ArcGIS.Video.Tests
     public class ExtractVideoExtentTests
     {
         [Fact]
-        public void ValidationNamesTheOutputsAndTheRunEndsQuietlyWhenTheEngineRefuses()
+        public void ValidationNamesTheOutputsAndTheRunReportsTheEnginesRefusal()
         {
             string folder = GpHost.Folder();
             var tool = new ExtractVideoExtentFunction();
@@ -24,8 +24,7 @@ namespace ESRI.ArcGIS.Video.Tests
             Assert.Equal("clip1_FrameOutline", GpHost.Get(tool, "frameOutlineFCName"));
             var messages = GpHost.Execute(tool, parameters);
 
-            // The tool drops any error of its run without a message, the engine's refusal included.
-            Assert.Single(messages);
+            Assert.Equal("ERROR License  specifies an invalid or missing license!", messages.Last());
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(folder, "out.gdb")));
         }
 
