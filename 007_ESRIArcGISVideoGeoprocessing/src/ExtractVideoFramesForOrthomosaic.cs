@@ -245,9 +245,16 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         break;
                     }
 
-                    if (metadataInfoQueue.Count > 0)
+                    MetadataInfo2 queuedMetadataInfo = null;
+                    lock (metadataInfoQueue)
                     {
-                        MetadataInfo2 queuedMetadataInfo = metadataInfoQueue.Dequeue();
+                        if (metadataInfoQueue.Count > 0)
+                        {
+                            queuedMetadataInfo = metadataInfoQueue.Dequeue();
+                        }
+                    }
+                    if (queuedMetadataInfo != null)
+                    {
                         WriteVideoMetadataToTempFile(queuedMetadataInfo, tempCoordsFilePath);
                     }
 
@@ -277,9 +284,16 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         break;
                     }
 
-                    if (metadataInfoQueue.Count > 0)
+                    MetadataInfo2 queuedMetadataInfo = null;
+                    lock (metadataInfoQueue)
                     {
-                        MetadataInfo2 queuedMetadataInfo = metadataInfoQueue.Dequeue();
+                        if (metadataInfoQueue.Count > 0)
+                        {
+                            queuedMetadataInfo = metadataInfoQueue.Dequeue();
+                        }
+                    }
+                    if (queuedMetadataInfo != null)
+                    {
                         WriteVideoMetadataToTempFile(queuedMetadataInfo, tempCoordsFilePath);
                     }
                 }
@@ -733,7 +747,10 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     // temp file uses this time to skip duplicates and to order the frames.
                     e.MetadataInfo2.ElapsedTime = _videoItem.VideoMasterController.VideoPlayerController.ElapsedTime;
 
-                    metadataInfoQueue.Enqueue(e.MetadataInfo2);
+                    lock (metadataInfoQueue)
+                    {
+                        metadataInfoQueue.Enqueue(e.MetadataInfo2);
+                    }
                 }
             }
             catch (Exception ex)
@@ -785,7 +802,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 }
                 else
                 {
-                    imageRootFileName = String.Format("{0:0.00}.", videoItem.VideoMasterController.VideoPlayerController.ElapsedTime);
+                    imageRootFileName = String.Format("{0:0.00}.", videoItem.VideoMasterController.VideoPlayerController.ElapsedTime.TotalSeconds);
                 }
             }
             string imageVideoSourceName = String.Empty;
@@ -859,9 +876,8 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     using (var stream = new MemoryStream(fileContents))
                     {
                         var bmp = new System.Drawing.Bitmap(stream);
-                        // Save without a format argument writes PNG bytes, whatever the .tif
-                        // extension.
-                        bmp.Save(outputImageNameFileInfo.FullName);
+                        // The image is written in TIFF format.
+                        bmp.Save(outputImageNameFileInfo.FullName, System.Drawing.Imaging.ImageFormat.Tiff);
                         bmp.Dispose();
                     }
 
@@ -1107,7 +1123,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             {
                 {
                     // check to make sure that this is a new elapsedTime
-                    if (!elapsedTimeExists)
+                    if (!elapsedTimeExists && metadataInfo.FrameCorners != null && metadataInfo.FrameCorners.Count() == 4)
                     {
                         using (StreamWriter sw = new StreamWriter(File.Open(path, FileMode.Append, FileAccess.Write)))
                         {
