@@ -91,6 +91,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
         private System.Timers.Timer progressTimer = new System.Timers.Timer();
         private int metadataInfoCounter;
         private Queue<MetadataInfo2> metadataInfoQueue;
+        private readonly object metadataInfoQueueLock = new object();
 
         #endregion
 
@@ -674,7 +675,8 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     //Do stuff with the metadata
                     if (metadataInfoQueue.Count > 0)
                     {
-                        metadataInfo = metadataInfoQueue.Dequeue();
+                        lock (metadataInfoQueueLock)
+                            metadataInfo = metadataInfoQueue.Dequeue();
 
                         // The feature classes are created from the first dequeued item, so their
                         // schema follows that item's attributes. Later items with more attributes
@@ -783,7 +785,8 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     triggerCommit = 0;
                     while (this.metadataInfoQueue.Count > 0 && !isCancelled)
                     {
-                        metadataInfo = metadataInfoQueue.Dequeue();
+                        lock (metadataInfoQueueLock)
+                            metadataInfo = metadataInfoQueue.Dequeue();
 
                         //Write the features.  Turn on/off what is necessary
                         this.WriteFeatures(metadataInfo, platformFeatureClass, VideoRecordingType.Platform, false, videoItem.VideoItemInfo.FormattedSourceUri);
@@ -849,10 +852,13 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                     }
                 }
 
-                if (metadataInfoQueue != null)
+                lock (metadataInfoQueueLock)
                 {
-                    metadataInfoQueue.Clear();
-                    metadataInfoQueue = null;
+                    if (metadataInfoQueue != null)
+                    {
+                        metadataInfoQueue.Clear();
+                        metadataInfoQueue = null;
+                    }
                 }
 
                 if (videoItem != null)
@@ -1016,7 +1022,9 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             // The counter is not reset in Execute, so the phase carries over between runs on the
             // same instance.
             if ((recordIntervalCounter % recordingInterval) == 0)
-                metadataInfoQueue.Enqueue(e.MetadataInfo2);
+                lock (metadataInfoQueueLock)
+                    if (metadataInfoQueue != null)
+                        metadataInfoQueue.Enqueue(e.MetadataInfo2);
         }
 
         #endregion
@@ -1033,10 +1041,9 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             IFeatureClass frameCenterFeatureClass, IFeatureClass frameOutlineFeatureClass,
             MetadataInfo2 metadataInfo, IWorkspaceEdit workspaceEdit)
         {
-            // Field count includes OBJECTID, SHAPE and the three extra time and path fields, so
-            // the schema is only touched once an item's attribute count exceeds that total. For an
-            // attribute count equal to or below it, no new fields are added.
-            if (metadataInfo.MetadataAttributes.Count > platformFeatureClass.Fields.FieldCount)
+            // The schema is only touched when at least one of the item's attributes has no
+            // matching field in the platform feature class.
+            if (metadataInfo.MetadataAttributes.Values.Any(a => platformFeatureClass.Fields.FindField(a.EsriFieldName) == -1))
             {
                 //Stop editing
                 if (workspaceEdit.IsBeingEdited())
@@ -1320,8 +1327,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 case TypeCode.UInt32:
                 case TypeCode.Int64:
                 case TypeCode.UInt64:
-                    field.IFieldEdit2_set_Type(esriFieldType.esriFieldTypeInteger);
-                    field.IFieldEdit2_set_Length(9);
+                    field.IFieldEdit2_set_Type(esriFieldType.esriFieldTypeDouble);
                     break;
                 case TypeCode.DateTime:
                     field.IFieldEdit2_set_Type(esriFieldType.esriFieldTypeDate);

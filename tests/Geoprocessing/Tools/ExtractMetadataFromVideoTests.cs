@@ -102,7 +102,7 @@ namespace ESRI.ArcGIS.Video.Tests
         [InlineData(typeof(bool), esriFieldType.esriFieldTypeSmallInteger, 5)]
         [InlineData(typeof(float), esriFieldType.esriFieldTypeSingle, 0)]
         [InlineData(typeof(decimal), esriFieldType.esriFieldTypeDouble, 0)]
-        [InlineData(typeof(ulong), esriFieldType.esriFieldTypeInteger, 9)]
+        [InlineData(typeof(ulong), esriFieldType.esriFieldTypeDouble, 0)]
         [InlineData(typeof(DateTime), esriFieldType.esriFieldTypeDate, 0)]
         [InlineData(typeof(Guid), esriFieldType.esriFieldTypeGUID, 0)]
         [InlineData(typeof(byte[]), esriFieldType.esriFieldTypeBlob, 0)]
