@@ -386,11 +386,12 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 else  //the mosaic dataset already exists
                 {
                     // The tool never appends to an existing dataset. A name clash leads to a new
-                    // uniquely named dataset, and the derived output parameter still holds the
-                    // original name.
+                    // uniquely named dataset, and the derived output parameter is updated to the
+                    // new name.
                     mosaicDatasetName = GeneralArcObjectsFunctions.CreateUniqueMosaicDatasetName(mosaicDatasetName, outputWorkspace);
                     ISpatialReference protoTypeSpatialRef = GeneralArcObjectsFunctions.GetWGSGeographicCoordinateSystem();
                     targetMosaicDataset = GeneralArcObjectsFunctions.CreateMosaicDataset(mosaicDatasetName, protoTypeSpatialRef, outputWorkspace, message);
+                    outputMosaicDataset.SetAsText(String.Concat(gpValueOutputWorkspace.GetAsText(), "\\", mosaicDatasetName));
                 }
 
                 if (targetMosaicDataset == null)
@@ -428,8 +429,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 }
 
                 // The five control points are allocated once for the whole run and are overwritten
-                // only when corners parse. A frame whose corners do not parse therefore gets the
-                // points from the previous frame, or all zeros for the first frame.
+                // only when corners parse. A frame whose corners do not parse gets no transform.
                 WKSPointZ[] controlPoints = new WKSPointZ[5];
 
                 _mosaicDatasetVideoAttributes = new List<MosaicDatasetVideoAttributes>();
@@ -459,6 +459,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                             // The first line has to be the header row, because every column below
                             // is looked up by its exact header text.
                             string[] headers = parser.ReadFields();
+                            bool frameHasCorners = false;
 
                             while (!parser.EndOfData)
                             {
@@ -537,22 +538,22 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                                 index = System.Array.IndexOf(headers, "Offset Corner Latitude Point 1");
                                 parsingCorners = double.TryParse(fields[index], out lat1);
                                 index = System.Array.IndexOf(headers, "Offset Corner Longitude Point 1");
-                                parsingCorners = double.TryParse(fields[index], out long1);
+                                parsingCorners &= double.TryParse(fields[index], out long1);
 
                                 index = System.Array.IndexOf(headers, "Offset Corner Latitude Point 2");
-                                parsingCorners = double.TryParse(fields[index], out lat2);
+                                parsingCorners &= double.TryParse(fields[index], out lat2);
                                 index = System.Array.IndexOf(headers, "Offset Corner Longitude Point 2");
-                                parsingCorners = double.TryParse(fields[index], out long2);
+                                parsingCorners &= double.TryParse(fields[index], out long2);
 
                                 index = System.Array.IndexOf(headers, "Offset Corner Latitude Point 3");
-                                parsingCorners = double.TryParse(fields[index], out lat3);
+                                parsingCorners &= double.TryParse(fields[index], out lat3);
                                 index = System.Array.IndexOf(headers, "Offset Corner Longitude Point 3");
-                                parsingCorners = double.TryParse(fields[index], out long3);
+                                parsingCorners &= double.TryParse(fields[index], out long3);
 
                                 index = System.Array.IndexOf(headers, "Offset Corner Latitude Point 4");
-                                parsingCorners = double.TryParse(fields[index], out lat4);
+                                parsingCorners &= double.TryParse(fields[index], out lat4);
                                 index = System.Array.IndexOf(headers, "Offset Corner Longitude Point 4");
-                                parsingCorners = double.TryParse(fields[index], out long4);
+                                parsingCorners &= double.TryParse(fields[index], out long4);
 
                                 // The fifth point repeats the first so the four corners form a
                                 // closed ring.
@@ -563,6 +564,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                                     controlPoints[2] = new WKSPointZ() { X = long3, Y = lat3 };
                                     controlPoints[3] = new WKSPointZ() { X = long4, Y = lat4 };
                                     controlPoints[4] = new WKSPointZ() { X = long1, Y = lat1 };
+                                    frameHasCorners = true;
                                 }
 
                             }
@@ -581,17 +583,19 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
 
                             // The transform is added to the source dataset before the TIFF copy,
                             // so the copied file has the same georeferencing.
-                            GeneralArcObjectsFunctions.AddProjectiveXFormToRasterDataset(rasterDataset, controlPoints, rasterSpatialRef);
+                            if (frameHasCorners)
+                            {
+                                GeneralArcObjectsFunctions.AddProjectiveXFormToRasterDataset(rasterDataset, controlPoints, rasterSpatialRef);
+                            }
 
                             imageName = file.Name;
                             // For NITF output the frame is used in place and ImageName is the bare
-                            // file name. For TIFF output it is a full path in the input folder.
-                            // Later matching strips the extension, so both forms compare the same
-                            // way.
-                            if (saveAsEnum ==  ImageExtension.tif)
+                            // file name. For TIFF output from a non-TIFF source it is a full path
+                            // in the input folder. Later matching strips the extension, so both
+                            // forms compare the same way.
+                            if (saveAsEnum ==  ImageExtension.tif && !file.Extension.Equals(fileExtension, StringComparison.InvariantCultureIgnoreCase))
                             {
-                                // When the source is already a .tif, this path is the same as the
-                                // input file, so the copy writes over its own source.
+                                // A source that is already a .tif is used in place.
                                 imageName = String.Concat(inputDirectory.FullName, "\\", Path.GetFileNameWithoutExtension(file.Name), fileExtension);
                                 GeneralArcObjectsFunctions.CopyRaster(_raster.RasterDataset.CompleteName, imageName, SaveAsType.TIFF, false, true);
                             }
