@@ -625,7 +625,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         // The custom value is in megabits per second and is capped at the input
                         // video's bit rate. For example, 8 against a 5,000,000 bps input gives
                         // 5,000,000.
-                        if (double.TryParse(optimalBitRate, out result))
+                        if (double.TryParse(optimalBitRate, out result) && result > 0)
                         {
                             outputBitRate = (float)result * 1000 * 1000;
                             if (outputBitRate > inputBitRate)
@@ -635,7 +635,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         }
                         else
                         {
-                            // Text that does not parse falls back to the 3.5 mbps default.
+                            // Text that does not parse, or a value not above zero, falls back to the 3.5 mbps default.
                             outputBitRate = (float)System.Math.Round(_defaultBitRate, 1) * 1000 * 1000;
                         }
                     }
@@ -703,7 +703,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         {
                             outputBitRate = 12000000;
                         }
-                        else if (frameSize >= (1920 * 1920))
+                        else if (frameSize <= (1920 * 1920))
                         {
                             outputBitRate = 16000000;
                         }
@@ -715,7 +715,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         {
                             outputBitRate = 60000000;
                         }
-                        else if (frameSize >= (5760 * 5760))
+                        else if (frameSize > (3072 * 2880))
                         {
                             outputBitRate = 120000000;
                         }
