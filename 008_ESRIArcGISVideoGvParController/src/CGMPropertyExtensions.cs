@@ -67,13 +67,17 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
         {
             VisualBrush nb = GetHatch(hs);
             var canvas = nb.Visual as Canvas;
+            var backing = canvas.Children[0] as Rectangle;
+            var copy = new Canvas();
+            copy.Children.Add(new Rectangle { Width = backing.Width, Height = backing.Height, Fill = backing.Fill });
             // Starts at 1 because child 0 is the transparent backing rectangle, which is not
             // recoloured.
             for (int i = 1; i < canvas.Children.Count; i++)
             {
                 var path = canvas.Children[i] as Path;
-                path.Stroke = new SolidColorBrush(c);
+                copy.Children.Add(new Path { Data = path.Data, StrokeThickness = path.StrokeThickness, Stroke = new SolidColorBrush(c) });
             }
+            nb.Visual = copy;
             return nb;
         }
 
