@@ -95,13 +95,16 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                         return;
                     break;
             }
+            Application app = Application.Current;
+            if (app == null)
+                return;
             this.klvInProgress = true;
             // A null array becomes an empty list. That list reaches the dispatcher, raises no
             // event, and still resets the collected metadata.
             List<MetaData> metaDataList = new List<MetaData>(entries == null ? new MetaData[] { } : entries);
 
             Action<List<MetaData>> receiveMetadata = this.ReceiveMetadata;
-            Application.Current.Dispatcher.BeginInvoke(receiveMetadata, metaDataList);
+            app.Dispatcher.BeginInvoke(receiveMetadata, metaDataList);
             
         }
 
