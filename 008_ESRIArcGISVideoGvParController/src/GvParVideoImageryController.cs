@@ -238,7 +238,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                     GeneralArcObjectsFunctions.ProjectImage(
                         imageFileInfo,
                         frameCorners,
-                        true);
+                        AddImageToMapAfterSnap);
                 }
                 else
                 {
@@ -259,7 +259,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                         image,
                         imageFileInfo,
                         frameCorners,
-                        true,
+                        AddImageToMapAfterSnap,
                         isTemp);
                 }
             }
@@ -508,7 +508,11 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             // recomputed for that region, so the georeference covers only what is on screen.
             GetCurrentPlayer().GetFrameWindow(out roiRectangle, out outSize);
             var corners = new WKSPointZ[4];
-            // This relies on frameCorners having been received from metadata.
+            // Without four corners from metadata the saved image is left unprojected.
+            if (frameCorners == null || frameCorners.Count() != 4)
+            {
+                return;
+            }
             FindLocalCorners(frameCorners, roiRectangle, outSize, ref corners);
             var image1 = new FileInfo(currentFrameFileName);
             if (SelectedImageExtension == ImageExtension.jpg || SelectedImageExtension == ImageExtension.png)
