@@ -45,6 +45,7 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
             // Replaced rather than cleared, because CurrentMetadataInfo and event handlers still
             // hold the old set.
             metadata2 = new MetadataInfo2();
+            dataAvailableFlag.Set();
         }
 
         /// <summary>
