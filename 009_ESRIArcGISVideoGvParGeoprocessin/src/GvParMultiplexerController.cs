@@ -809,7 +809,7 @@ public class GvParMultiplexerController : VideoConsumer, StatusUpdateConsumer
      if(fieldDesc.StartsWith("diff"))
        {metadataID = MetadataItemIDs.DIFFERENTIAL_CORRECTION_FLAG;return;}
      if(fieldDesc.StartsWith("generic"))
-       {metadataID = MetadataItemIDs.ALTERNATE_PLATFORM_NAME;return;}
+       {metadataID = MetadataItemIDs.GENERIC_FLAG_DATA;return;}
      if(fieldDesc.StartsWith("ground"))
        {metadataID = MetadataItemIDs.GROUNDRANGE;return;}
      if(fieldDesc.StartsWith("icing"))
