@@ -824,7 +824,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
             if (lnpath > 260)
             {
                 int overpath = lnpath - 260;
-                imageVideoSourceName = imageVideoSourceName.Truncate(260 - overpath);
+                imageVideoSourceName = imageVideoSourceName.Truncate(Math.Max(0, imageVideoSourceName.Length - overpath));
             }
 
             string imageName = imageVideoSourceName + imageRootFileName + imageExtension;

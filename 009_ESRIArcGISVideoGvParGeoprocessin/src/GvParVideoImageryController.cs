@@ -111,10 +111,10 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
             var filePathSize = ImageOutputDirectory.FullName.Count() + videoName.Count() + attributeString.Count() + 4;
             if (filePathSize > 260)
             {
-                // Example: a size of 300 gives an excess of 40, so the name is cut to 220
-                // characters, not by 40.
+                // Example: a size of 300 gives an excess of 40, so the name is cut by 40
+                // characters.
                 var extra = filePathSize - 260;
-                videoName = videoName.Truncate(260 - extra);
+                videoName = videoName.Truncate(Math.Max(0, videoName.Length - extra));
             }
 
             // For live streams the name has no video part, so the file name starts with the

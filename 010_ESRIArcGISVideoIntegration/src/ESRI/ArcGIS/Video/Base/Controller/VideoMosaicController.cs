@@ -226,7 +226,7 @@ namespace ESRI.ArcGIS.Video.Base.Controller
             if (totContCountdt > 260)
             {
                 int maxCharExcess = totContCountdt - 260;
-                prependText = prependText.Truncate(260 - maxCharExcess);
+                prependText = prependText.Truncate(Math.Max(0, prependText.Length - maxCharExcess));
             }
 
             string fileExt;
