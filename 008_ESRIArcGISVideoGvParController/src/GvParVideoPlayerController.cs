@@ -474,7 +474,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             }
 
             // Get the time you want to move forward in the video by.
-            TimeSpan movedForwardTimeSpan = this.ElapsedTime.Add(new TimeSpan(0, 0, 0, this.StepForwardTimeIncrement.Seconds));
+            TimeSpan movedForwardTimeSpan = this.ElapsedTime.Add(this.StepForwardTimeIncrement);
 
             // Ask CCK to seek to the position, without clearing all the AO's.
             this.SeekTo(movedForwardTimeSpan, true, false);
@@ -500,7 +500,11 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             }
 
             // Get the amount of time you want to move backwards in the video by.
-            TimeSpan movedBackwardTimeSpan = this.ElapsedTime.Subtract(new TimeSpan(0, 0, 0, this.StepBackwardTimeIncrement.Seconds));
+            TimeSpan movedBackwardTimeSpan = this.ElapsedTime.Subtract(this.StepBackwardTimeIncrement);
+            if (movedBackwardTimeSpan < TimeSpan.Zero)
+            {
+                movedBackwardTimeSpan = TimeSpan.Zero;
+            }
 
             // Ask CCK to seek to the position, without clearing all the AO's.
             this.SeekTo(movedBackwardTimeSpan, true, false);

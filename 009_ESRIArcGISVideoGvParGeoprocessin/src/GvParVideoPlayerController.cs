@@ -112,9 +112,8 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
             // player, so stepping depends on videoItem and its controller chain being set.
             TimeSpan elapsedTime = videoItem.VideoMasterController.VideoPlayerController.ElapsedTime;
             {
-                // Only the Seconds component of the increment is used, so 1.5 s steps by 1 s, 90 s
-                // steps by 30 s, and any increment under one second steps by nothing.
-                var steppedTime = elapsedTime.Add(new TimeSpan(0, 0, 0, StepForwardTimeIncrement.Seconds));
+                // The whole increment is used, including minutes and fractions of a second.
+                var steppedTime = elapsedTime.Add(StepForwardTimeIncrement);
                 SeekTo(steppedTime);
                 FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs()
                 {
@@ -137,9 +136,13 @@ namespace ESRI.ArcGIS.Video.GvParGeoprocessing.Controller
 
             TimeSpan elapsedTime = videoItem.VideoMasterController.VideoPlayerController.ElapsedTime;
             {
-                // Only the Seconds component of the increment is subtracted. Near the start this
-                // can give a negative TimeSpan, which is passed to SeekTo unchanged.
-                var timeStepped = elapsedTime.Subtract(new TimeSpan(0, 0, 0, StepBackwardTimeIncrement.Seconds));
+                // The whole increment is subtracted. Near the start a negative result is raised
+                // to zero before it is passed to SeekTo.
+                var timeStepped = elapsedTime.Subtract(StepBackwardTimeIncrement);
+                if (timeStepped < TimeSpan.Zero)
+                {
+                    timeStepped = TimeSpan.Zero;
+                }
                 SeekTo(timeStepped);
                 FirePlayerFunctionCalledEvent(new VideoPlayerFunctionEventArgs()
                 {
