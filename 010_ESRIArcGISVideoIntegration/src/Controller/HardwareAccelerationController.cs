@@ -221,7 +221,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 }
                 else if (this.BitmapScalingMode == BitmapScaling.Linear)
                 {
-                    RenderOptions.SetBitmapScalingMode(videoFrame, System.Windows.Media.BitmapScalingMode.HighQuality);
+                    RenderOptions.SetBitmapScalingMode(videoFrame, System.Windows.Media.BitmapScalingMode.Linear);
                 }
                 else if (this.BitmapScalingMode == BitmapScaling.LowQuality)
                 {
@@ -229,7 +229,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 }
                 else if (this.BitmapScalingMode == BitmapScaling.Fant)
                 {
-                    RenderOptions.SetBitmapScalingMode(videoFrame, System.Windows.Media.BitmapScalingMode.LowQuality);
+                    RenderOptions.SetBitmapScalingMode(videoFrame, System.Windows.Media.BitmapScalingMode.Fant);
                 }
                 else if (this.BitmapScalingMode == BitmapScaling.NearestNeighbor)
                 {
