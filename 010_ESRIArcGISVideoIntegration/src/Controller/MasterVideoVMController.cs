@@ -458,10 +458,11 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                                         // Layout is updated first so the grid has generated the
                                         // newly added row before it is selected and looked up.
                                         this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.UpdateLayout();
-                                        this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.SelectedIndex = newVideo.VideoItem.VideoItemInfo.VideoID;
-                                        this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.ScrollIntoView(newVideo.VideoItem.VideoItemInfo.VideoID, 0);
+                                        int newVideoRowIndex = this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.Items.IndexOf(newVideo);
+                                        this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.SelectedIndex = newVideoRowIndex;
+                                        this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.ScrollIntoView(newVideoRowIndex, 0);
 
-                                        DataGridRow bla = this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.GetRow(newVideo.VideoItem.VideoItemInfo.VideoID);
+                                        DataGridRow bla = this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.GetRow(newVideoRowIndex);
                                         if (bla != null)
                                         {
                                             bla.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
