@@ -34,6 +34,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         private bool _isGenerateImagesEnabled;
         private TimeSpan _imageCaptureInterval;
         private TimeSpan _elapsedTime = new TimeSpan(0);
+        private bool _captureNextFrame = true;
         /// <summary>
         /// 1 second. ImageCaptureInterval can be set to anything smaller, such as about 0.033 s for
         /// every frame at 30 fps.
@@ -163,6 +164,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 if (this._videoItem.VideoMasterController.VideoPlayerController.ElapsedTime < this._elapsedTime)
                 {
                     this._elapsedTime = this._videoItem.VideoMasterController.VideoPlayerController.ElapsedTime;
+                    this._captureNextFrame = true;
                 }
 
                 //determine if it's time to snap another frame based on the imageCaptureInterval defined by the user
@@ -170,10 +172,11 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 
                 if (this._isGenerateImagesEnabled)
                 {
-                    // A zero difference also snaps, so the first metadata after Start, a seek or a
+                    // A pending first capture also snaps, so the first metadata after Start, a seek or a
                     // rewind reset is captured at once instead of waiting a full interval.
-                    if (totalElapsedTime == new TimeSpan(0) || totalElapsedTime >= this.ImageCaptureInterval)
+                    if (this._captureNextFrame || totalElapsedTime >= this.ImageCaptureInterval)
                     {
+                        this._captureNextFrame = false;
 
                         // The baseline is moved before the task is queued, so the next interval
                         // counts from this capture even while the snap is still running.
@@ -213,7 +216,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                                         var directoryPath = Path.GetDirectoryName(prevTask.Result.Item1) + "\\"  + Path.GetFileNameWithoutExtension(prevTask.Result.Item1) + ".csv";
                                         byte[] encodedText = Encoding.UTF8.GetBytes(prevTask.Result.Item2);
 
-                                        using (var sourceStream = new FileStream(directoryPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None, bufferSize: 1028, useAsync: true))
+                                        using (var sourceStream = new FileStream(directoryPath, FileMode.Create, FileAccess.Write, FileShare.None, bufferSize: 1028, useAsync: true))
                                         {
                                             sourceStream.Write(encodedText, 0, encodedText.Length);
                                         }
@@ -460,6 +463,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                 if (e.PlayerFunction == PlayerFunctions.Seek)
                 {
                     this._elapsedTime = this._videoItem.VideoMasterController.VideoPlayerController.ElapsedTime;
+                    this._captureNextFrame = true;
                 }
             }
             catch (Exception ex)
@@ -541,6 +545,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             }
 
             // Capture only starts once the output directory is known to exist.
+            this._captureNextFrame = true;
             this._videoItem.VideoMasterController.MetadataProducer.VideoMetadataChanged += new EventHandler<VideoMetadataEventArgs>(this.MetadataProducer_VideoMetadataChanged);
             this.IsGenerateImagesEnabled = true;
         }
