@@ -483,7 +483,11 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     {
                         if (isSymbolColorDirty)
                         {
-                            graphicTrackerSymbol = GraphicTracker.CreateSymbol(videoGraphicsInfo.PlatformSymbol, null);
+                            ISymbol colorSymbol = kvp.Key == GraphicInfoType.Platform ? videoGraphicsInfo.PlatformSymbol
+                                : kvp.Key == GraphicInfoType.FrameCenter ? videoGraphicsInfo.FrameCenterSymbol
+                                : kvp.Key == GraphicInfoType.FrameOutline ? videoGraphicsInfo.FrameOutlineSymbol
+                                : CreateSymbol(graphicInfo.GeometryType);
+                            graphicTrackerSymbol = GraphicTracker.CreateSymbol(colorSymbol, null);
                             GraphicTracker.SetSymbol(graphicInfo.Id, graphicTrackerSymbol);
                         }
 
