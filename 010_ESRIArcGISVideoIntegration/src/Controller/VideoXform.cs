@@ -564,10 +564,9 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             double testAz = thisAz;
             double testElev = lookElevationOrigin;
 
-            // Both angles must differ from the frame center, or the point maps to the origin
-            // pixel. A target straight above or below the center in bearing alone also lands
-            // there.
-            if (System.Math.Abs(thisAz - elevation) > 0.00001 && System.Math.Abs(lookElevationOrigin - azimuth) > 0.00001)
+            // Only a point matching the frame center in both angles maps to the origin
+            // pixel.
+            if (System.Math.Abs(thisAz - elevation) > 0.00001 || System.Math.Abs(lookElevationOrigin - azimuth) > 0.00001)
             {
                 /*
                  * The frame center is pointing 
