@@ -34,7 +34,7 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
             { 
                 minimum = value;
 
-                this.NotifyPropertyChanged("MaxMinimumimum");
+                this.NotifyPropertyChanged("Minimum");
             }
         }
 
