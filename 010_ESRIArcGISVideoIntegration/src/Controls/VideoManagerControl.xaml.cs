@@ -240,9 +240,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
 
                 VideoItemVM targetItem = (VideoItemVM)VideoItemsDataGrid.SelectedItem;
                 // When a drag target is selected, the dragged item moves to the target's index. If
-                // the selection is null, IndexOf returns -1 and Move throws; the error is only
-                // logged.
-                if (targetItem == null || !ReferenceEquals(DraggedItem, targetItem))
+                // the selection is null, nothing is moved.
+                if (targetItem != null && !ReferenceEquals(DraggedItem, targetItem))
                 {
                     // ObservableCollection.Move shifts the items in between. For example, moving
                     // index 0 to index 2 of [A,B,C] gives [B,C,A].
@@ -335,8 +334,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
                         //handle the XML file separately than the other video files (as there could be multiple videos in the xml)
                         if (fileExtension == "xml")
                         {
-                            // Each video listed in the playlist opens and gets its window shown,
-                            // with no null check like the one made for single files.
+                            // Each video listed in the playlist opens and gets its window shown;
+                            // a video that cannot be loaded is skipped.
                             XDocument xmlDocument = XDocument.Load(file);
 
                             List<XMLVideo> videosXML = XMLVideo.ReadVideoXML(xmlDocument);
@@ -344,6 +343,11 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
                             foreach (XMLVideo videoXml in videosXML)
                             {
                                 VideoItemVM videoItem = ((MasterVideoVM)DataContext).MasterVideoVMController.CreateVideoItemVM(videoXml.Path);
+
+                                if (videoItem == null)
+                                {
+                                    continue;
+                                }
 
                                 videoItem.VideoPlayerWindow.Show();
                                 videoItem.SetVideoPlayerWindowToDefaultSize();
@@ -367,11 +371,10 @@ namespace ESRI.ArcGIS.Video.Integration.Controls
                                     // The layout is refreshed first so that the row for the new
                                     // item exists before it is selected and looked up.
                                     VideoItemsDataGrid.UpdateLayout();
-                                    // VideoID is used as both a row index and an item, which
-                                    // assumes IDs match row positions.
-                                    VideoItemsDataGrid.SelectedIndex = videoItem.VideoItem.VideoItemInfo.VideoID;
-                                    VideoItemsDataGrid.ScrollIntoView(videoItem.VideoItem.VideoItemInfo.VideoID);
-                                    DataGridRow selectedRow = VideoItemsDataGrid.GetRow(videoItem.VideoItem.VideoItemInfo.VideoID);
+                                    int videoRowIndex = VideoItemsDataGrid.Items.IndexOf(videoItem);
+                                    VideoItemsDataGrid.SelectedIndex = videoRowIndex;
+                                    VideoItemsDataGrid.ScrollIntoView(videoItem);
+                                    DataGridRow selectedRow = VideoItemsDataGrid.GetRow(videoRowIndex);
                                     if (selectedRow != null)
                                     {
                                         selectedRow.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
