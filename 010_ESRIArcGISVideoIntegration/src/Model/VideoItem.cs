@@ -116,7 +116,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
         {
           IVideoRecordingController oldValue = videoRecordingController;
           videoRecordingController = value;
-          base.OnPropertyChanged("VideoItemRecordingController", oldValue, value);      
+          base.OnPropertyChanged("VideoRecordingController", oldValue, value);      
         }
     }
 
