@@ -36,6 +36,7 @@ namespace ESRI.ArcGIS.Video.Integration.View
         private bool _recordMetadata;
         private bool _isUpdatingMetadataGridUI;
         private List<string> fieldNames = new List<string>();
+        private readonly object _csvWriteLock = new object();
         private List<IDictionary> _recordedMetadataDictionary = new List<IDictionary>();
         private IVideoItem _videoItem;
 
@@ -94,14 +95,14 @@ namespace ESRI.ArcGIS.Video.Integration.View
 
         /// <summary>
         /// Runs on whatever thread raises VideoMetadataChanged and touches UI elements directly.
-        /// Because _updateMetadataGrid is part of both sides of the condition, pausing also stops
-        /// recording.
+        /// Packets still pass through while the display is paused and recording is on, so
+        /// recording continues.
         /// </summary>
         private void MetadataProducer_VideoMetadataChanged(object sender, VideoMetadataEventArgs e)
         {
             try
             {
-                if (this._updateMetadataGrid || (this._updateMetadataGrid && this._recordMetadata))
+                if (this._updateMetadataGrid || this._recordMetadata)
                 {
                     if (this.IsVisible)
                     {
@@ -178,11 +179,11 @@ namespace ESRI.ArcGIS.Video.Integration.View
             try
             {
                 // The path is checked only when recording is about to start. If it is missing,
-                // already exists, has no existing folder or has an invalid name, recording still
-                // turns on below, fieldNames keeps its old content, and rows are appended without
-                // a new header.
+                // already exists, has no existing folder or has an invalid name, recording stays
+                // off.
                 if (!this._recordMetadata)
                 {
+                    bool pathIsValid = false;
                     string filePath = this._videoItem.VideoRecordingController.VideoRecordingInfo.MetadataRecordingFilePath;
                     if (!string.IsNullOrEmpty(filePath) || !string.IsNullOrWhiteSpace(filePath))
                     {
@@ -204,10 +205,19 @@ namespace ESRI.ArcGIS.Video.Integration.View
 
                                     // Emptying fieldNames makes the next write emit a fresh header
                                     // for the new file.
-                                    fieldNames.Clear();
+                                    lock (_csvWriteLock)
+                                    {
+                                        fieldNames.Clear();
+                                    }
+                                    pathIsValid = true;
                                 }
                             }
                         }
+                    }
+
+                    if (!pathIsValid)
+                    {
+                        return;
                     }
                 }
 
@@ -323,8 +333,8 @@ namespace ESRI.ArcGIS.Video.Integration.View
                         // whatever order the dictionary enumerates in.
                         fieldNames.Sort();
 
-                        // Field names and values are joined with bare commas and no quoting, so a
-                        // value that contains a comma shifts the columns that follow it.
+                        // Field names are joined with bare commas; values that contain a comma are
+                        // quoted.
                         string fieldNamesString = string.Join(",", fieldNames.ToArray());
                         header.Append(fieldNamesString);
                         f.WriteLine(header.ToString());           
@@ -347,13 +357,16 @@ namespace ESRI.ArcGIS.Video.Integration.View
                         }
                         else
                         {
-                            rowText += (indexer.Value.ReturnValue).ToString() + ",";
+                            rowText += ToCsvField(indexer.Value.ReturnValue) + ",";
                         }
                     }
 
-                    // Removes the trailing comma left by the last column. It also removes a comma
-                    // belonging to a value in the last column if that value ends with one.
-                    rowText = rowText.TrimEnd(',');
+                    // Removes the trailing comma left by the last column. Only that one comma is
+                    // removed, so empty trailing columns are kept.
+                    if (rowText.Length > 0)
+                    {
+                        rowText = rowText.Remove(rowText.Length - 1);
+                    }
                     if (f != null)
                     {
                         if (!string.IsNullOrEmpty(rowText) && rowText.Length > 0)
@@ -366,6 +379,16 @@ namespace ESRI.ArcGIS.Video.Integration.View
                     }
                 }
             }
+        }
+
+        private static string ToCsvField(object value)
+        {
+            string text = (value is byte[] ? Convert.ToString(MetadataAttribute.ConvertByteArray(value as byte[])) : Convert.ToString(value)) ?? string.Empty;
+            if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                text = "\"" + text.Replace("\"", "\"\"") + "\"";
+            }
+            return text;
         }
 
         private void RecordMetadataUI()
@@ -415,21 +438,30 @@ namespace ESRI.ArcGIS.Video.Integration.View
                 }
 
                 // The CSV write runs on a thread-pool task so file I/O stays off the UI thread.
-                // Because each packet gets its own task, two writes to the same file can overlap,
-                // and the order of rows is not guaranteed to follow the order of packets.
+                // Each packet gets its own task; writes are serialised by _csvWriteLock, but the
+                // order of rows is not guaranteed to follow the order of packets.
                 if (this._recordMetadata)
                 {
                     Task.Factory.StartNew(() =>
                     {
-                        WriteMetadataToCSVFile(metadataInfo2, this._videoItem.VideoRecordingController.VideoRecordingInfo.MetadataRecordingFilePath);
+                        lock (_csvWriteLock)
+                        {
+                            try
+                            {
+                                WriteMetadataToCSVFile(metadataInfo2, this._videoItem.VideoRecordingController.VideoRecordingInfo.MetadataRecordingFilePath);
+                            }
+                            catch (Exception ex)
+                            {
+                                log.Error(ex.Message, ex);
+                            }
+                        }
                     }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
                 }
 
                 // No line in the shown code sets this flag to true, and the finally block clears
-                // it, so this early return is only reached if something else sets it. Recording
-                // has already been scheduled above, so a packet skipped here is still written to
-                // the CSV file.
-                if (this._isUpdatingMetadataGridUI)
+                // it. The return is also taken while the display is paused. Recording has already
+                // been scheduled above, so a packet skipped here is still written to the CSV file.
+                if (this._isUpdatingMetadataGridUI || !this._updateMetadataGrid)
                 {
                     return;
                 }
