@@ -322,12 +322,15 @@ namespace ESRI.ArcGIS.Video.Integration.View
                 
                 SyncVideoFrameControls();
 
-                // Unlike WindowResized, this casts straight to GvParVideoMasterController, so any
-                // other controller type throws. That exception is caught and logged.
+                // As in WindowResized, only the GvPar controller exposes a full resolution frame
+                // window, so other controllers skip that step.
                 if (((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoState != VideoState.Stopped)
                 {
                     ((VideoItemVM)DataContext).VideoItem.VideoMasterController.VideoPlayerController.PanZoom();
-                    ((GvParVideoMasterController)((VideoItemVM)DataContext).VideoItem.VideoMasterController).SetFrameWindowToFullResolution();
+                    if (((VideoItemVM)DataContext).VideoItem.VideoMasterController is GvParVideoMasterController)
+                    {
+                        ((GvParVideoMasterController)((VideoItemVM)DataContext).VideoItem.VideoMasterController).SetFrameWindowToFullResolution();
+                    }
 
                     RefreshIntersectingGraphicsMarks();
                 }
