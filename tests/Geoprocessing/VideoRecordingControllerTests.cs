@@ -51,7 +51,7 @@ namespace ESRI.ArcGIS.Video.Tests
         [InlineData(typeof(string), esriFieldType.esriFieldTypeString, 4096)]
         [InlineData(typeof(bool), esriFieldType.esriFieldTypeSmallInteger, 5)]
         [InlineData(typeof(int), esriFieldType.esriFieldTypeInteger, 9)]
-        [InlineData(typeof(ulong), esriFieldType.esriFieldTypeInteger, 9)]
+        [InlineData(typeof(ulong), esriFieldType.esriFieldTypeDouble, 0)]
         [InlineData(typeof(float), esriFieldType.esriFieldTypeSingle, 0)]
         [InlineData(typeof(decimal), esriFieldType.esriFieldTypeDouble, 0)]
         [InlineData(typeof(DateTime), esriFieldType.esriFieldTypeDate, 0)]

@@ -251,12 +251,11 @@ namespace ESRI.ArcGIS.Video.IntegrationGeoprocessing.Controller
                 #endregion
 
                 #region Long
-                // These are stored as 32-bit integers, so values above Int32.MaxValue do not fit.
+                // These are stored as doubles, so values above 2^53 can lose precision.
                 case TypeCode.UInt32:
                 case TypeCode.Int64:
                 case TypeCode.UInt64:
-                    fieldEdit.Type_2 = esriFieldType.esriFieldTypeInteger;
-                    fieldEdit.Length_2 = 9;
+                    fieldEdit.Type_2 = esriFieldType.esriFieldTypeDouble;
                     break;
                 #endregion
 
