@@ -39,7 +39,7 @@ namespace ESRI.ArcGIS.Video.IntegrationGeoprocessing.Model
                 {
                     // Unlike validation, this check does not require a well-formed string, so a
                     // relative URI counts as a stream here.
-                    bool isStream = !sourceUri.IsFile && !sourceUri.IsUnc;
+                    bool isStream = !sourceUri.IsAbsoluteUri || (!sourceUri.IsFile && !sourceUri.IsUnc);
                     // Streams keep the string as typed; files show their local path.
                     formattedSourceUri = isStream ? sourceUri.OriginalString : sourceUri.LocalPath;
                 }
