@@ -60,7 +60,9 @@ namespace InvokeESRIRegAsm
             arg2 = @"""" + param2 + @""""+ arg2;
 
             //Execute ESRIRegAsm.exe
-            ExecuteCommand(arg1, arg2, 30000);
+            int exitCode = ExecuteCommand(arg1, arg2, 30000);
+            if (exitCode != 0)
+                throw new InstallException("ESRIRegAsm.exe exited with code " + exitCode + ".");
         }
 
         public override void Uninstall(IDictionary savedState)
@@ -102,7 +104,11 @@ namespace InvokeESRIRegAsm
 
             Process = Process.Start(ProcessInfo);
             // This blocks the installer for at most Timeout milliseconds.
-            Process.WaitForExit(Timeout);
+            if (!Process.WaitForExit(Timeout))
+            {
+                Process.Close();
+                throw new InstallException("ESRIRegAsm.exe did not finish within " + Timeout + " milliseconds.");
+            }
             int retValue= Process.ExitCode;
             //Cleanup
             Process.Close();
