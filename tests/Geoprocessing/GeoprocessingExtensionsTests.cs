@@ -54,6 +54,7 @@ namespace ESRI.ArcGIS.Video.Tests
             ISpatialReference reference = SpatialReferenceExtensions.CreateSpatialReference(4326);
 
             Assert.True(SpatialReferenceExtensions.Equals(reference, reference));
+            Assert.True(SpatialReferenceExtensions.Equals(reference, SpatialReferenceExtensions.CreateSpatialReference(4326)));
             Assert.False(SpatialReferenceExtensions.Equals(reference, null));
             Assert.False(SpatialReferenceExtensions.Equals(null, null));
         }

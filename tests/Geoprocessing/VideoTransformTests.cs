@@ -62,6 +62,19 @@ namespace ESRI.ArcGIS.Video.Tests
         }
 
         [Fact]
+        public void TheDefaultFieldOfViewSpreadsThePixelsOverTheGround()
+        {
+            var xform = new UXForm();
+            xform.setVideoProperties(640, 480, 0, 0);
+            xform.setPlatform(-117, 34, 1000, 0, 0, 0, 0, -90, 0);
+            double centerLon = 0, centerLat = 0, lon = 0, lat = 0, elev = 0;
+            xform.transformForward(319.5, 239.5, ref centerLon, ref centerLat, ref elev);
+
+            Assert.Equal(0, xform.transformForward(639, 239.5, ref lon, ref lat, ref elev));
+            Assert.True(lon > centerLon);
+        }
+
+        [Fact]
         public void TransformsRefuseUntilTheFrameAndPlatformAreSet()
         {
             var xform = new UXForm();

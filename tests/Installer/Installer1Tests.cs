@@ -65,6 +65,7 @@ namespace ESRI.ArcGIS.Video.Tests
         public void ExecuteCommandReturnsTheToolsExitCode()
         {
             Assert.Equal(3, Installer1.ExecuteCommand("/bin/sh", "-c \"exit 3\"", 30000));
+            Assert.Throws<InstallException>(() => Installer1.ExecuteCommand("/bin/sh", "-c \"sleep 2\"", 100));
         }
     }
 }

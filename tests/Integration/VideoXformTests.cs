@@ -38,6 +38,7 @@ namespace ESRI.ArcGIS.Video.Tests
         [InlineData(0, 0, 0, 0)]
         [InlineData(600, 100, 5, 10)]
         [InlineData(319.5, 470, -3, 2)]
+        [InlineData(319.5, 400, 0, 0)]
         public void AGroundPointFoundForAPixelMapsBackToThatPixel(double column, double row, double roll, double pitch)
         {
             var xform = ObliqueCamera(roll, pitch);
