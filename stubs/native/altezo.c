@@ -2,7 +2,7 @@
  * [DllImport]s declare. There is no demultiplexer, decoder or encoder. The licence check always
  * refuses: AlteZoInit returns non-zero whatever it is given. The library is therefore never
  * initialised, no processor, multiplexer or encoding can be made, and the calls that would need
- * one report failure. The structs below mirror the managed declarations in 002_AlteZo field for
+ * one report failure. The structs below mirror the managed declarations in AlteZo field for
  * field. */
 #include <stdint.h>
 #include <stdlib.h>

@@ -7,7 +7,7 @@ using ESRI.ArcGIS.esriSystem;
 
 namespace ESRI.ArcGIS.Geometry
 {
-  // WKSPoint and WKSPointZ are declared in esriSystem: VideoXformUtils (005, 010) imports only that namespace.
+  // WKSPoint and WKSPointZ are declared in esriSystem: VideoXformUtils (CommonGeoprocessing, Integration) imports only that namespace.
 
   public enum esriGeometryType
   {
