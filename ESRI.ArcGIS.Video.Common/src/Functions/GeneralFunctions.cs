@@ -830,7 +830,6 @@ namespace ESRI.ArcGIS.Video.Common.Functions
         /// </summary>
         /// <param name="proposedName">Name of the proposed file geodatabase.</param>
         /// <returns>Formatted string of the geodatabase name.</returns>
-        /// <remarks>As part of Issue 261, compatibility with all versions of ArcMap went into affect.</remarks>
         public static string ValidateFileGeodatabaseName(string proposedName)
         {
             // proposedName must not be empty, as index 0 is read. "7 flight" becomes "video_7
@@ -839,7 +838,7 @@ namespace ESRI.ArcGIS.Video.Common.Functions
                 // 10.0 and above require geodatabase names to start with a letter.  Should be anyway.
                 proposedName = "video_" + proposedName;
 
-            // Issue 265:  File name may not end or start with a space.
+            // File name may not end or start with a space.
             char[] charsToTrim = { ' ' };
             proposedName = proposedName.Trim(charsToTrim);
 
