@@ -462,10 +462,10 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                                         this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.SelectedIndex = newVideoRowIndex;
                                         this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.ScrollIntoView(newVideoRowIndex, 0);
 
-                                        DataGridRow bla = this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.GetRow(newVideoRowIndex);
-                                        if (bla != null)
+                                        DataGridRow selectedRow = this.masterVideoVM.VideoManagerControl.VideoItemsDataGrid.GetRow(newVideoRowIndex);
+                                        if (selectedRow != null)
                                         {
-                                            bla.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                                            selectedRow.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                                         }
                                     }
                                     // Without a player window the video stays listed in the
@@ -1686,10 +1686,10 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                                 dataGrid.SelectedIndex = i;
                                 dataGrid.ScrollIntoView(i, 0);
 
-                                DataGridRow bla = dataGrid.GetRow(i);
-                                if (bla != null)
+                                DataGridRow selectedRow = dataGrid.GetRow(i);
+                                if (selectedRow != null)
                                 {
-                                    bla.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                                    selectedRow.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                                 }
 
                                 // Do NOT remove this focus call, or else the video manager window will become the active, focused window every time.  Once a video player window is activated, it must then be given focus.
