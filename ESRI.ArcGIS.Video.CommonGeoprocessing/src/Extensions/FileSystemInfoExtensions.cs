@@ -58,15 +58,13 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.Extensions
 
         private static Regex CreateRegex(char[] chars)
         {
-            string validFileNameChars = new string(chars);
-            string escapedCharsment = Regex.Escape(validFileNameChars);
+            string reservedChars = new string(chars);
+            string escapedChars = Regex.Escape(reservedChars);
             // The "+" makes a run of bad characters count as one match, so "a<<b" yields one match
             // and is replaced by a single replacement string.
-            string escapedlResevedFilenameChars = string.Format("[{0}]+", escapedCharsment);
+            string reservedCharsPattern = string.Format("[{0}]+", escapedChars);
 
-            var regex = new Regex(escapedlResevedFilenameChars, RegexOptions.Compiled);
-
-            return regex;
+            return new Regex(reservedCharsPattern, RegexOptions.Compiled);
         }
 
         public static bool IsValidPathName(this string path)
