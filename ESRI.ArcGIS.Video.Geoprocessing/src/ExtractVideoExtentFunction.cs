@@ -729,7 +729,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                         message.AddMessage("Creating and adding metadata to the output feature class...");
                         string tempDataset = DissolveFeatureClass(inputFCName, null, frameOutlineFeatureClass, wSpace, videoItem, message);
 
-                        IGPValue outputFC = gpUtilities.UnpackGPValue(paramvalues.get_Element(6));
+                        IGPValue outputFC = gpUtilities.UnpackGPValue(paramvalues.get_Element(outputFeatureClassIndex));
                         outputFC.SetAsText(tempDataset);
                     }
                     else

@@ -110,7 +110,7 @@ namespace ESRI.ArcGIS.Video.Geoprocessing
                 message.AddMessage(VideoGeprocessingGlobal.VersionMessage);
                 // First we need to unpack the values from the parameters array. This is done by using the GPUtilities object to access specific IGPParameters and return
                 // the actual value. This helps us extract values from the parameter array based on their position.
-                IGPValue videoValue = _gpUtilities.UnpackGPValue(paramvalues.get_Element(0));
+                IGPValue videoValue = _gpUtilities.UnpackGPValue(paramvalues.get_Element(VideoPathParameterIndex));
 
                 // get the path selected from the video value
                 string videoPath = videoValue.GetAsText();
