@@ -15,13 +15,13 @@ namespace AvDLL
     internal static class StrokeTypeExtension
     {
         /// <summary>
-        /// Emits width first, then line type, then colour, all under the edge colour command
-        /// regardless of stroke type.
+        /// Emits width first, then line type, then colour, under the edge or line colour command
+        /// that matches the stroke type.
         /// </summary>
         public static byte[] Data(this StrokeType st, CGMLineStyle style, int strokeWidth, Color color)
         {
             Byte[] xx = style.Data(st);
-            Byte[] yy = color.Data(CGMColorExtension.CGMColorType.EDGE);
+            Byte[] yy = color.Data(st == StrokeType.EDGE ? CGMColorExtension.CGMColorType.EDGE : CGMColorExtension.CGMColorType.LINE);
             Byte[] zz = null;
             if(st == StrokeType.EDGE)
             {

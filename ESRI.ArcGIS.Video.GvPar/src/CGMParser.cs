@@ -209,7 +209,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 }
                 if (typeof(T) == typeof(UInt32))
                 {
-                    val = (T)(object)BitConverter.ToUInt32(toParse, 0);
+                    val = (T)(object)BitConverter.ToUInt32(toParse.Concat(new byte[4 - toParse.Length]).ToArray(), 0);
                 }
                 if (typeof(T) == typeof(float))
                 {
@@ -278,7 +278,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 get
                 {
                     CGMParameter param = owner.owner.owner["color model"] as CGMParameter;
-                    return (CGMColorType)(UInt16)param.Value;
+                    return (CGMColorType)Convert.ToUInt16(param.Value);
                 }
             }
             public int Precision
@@ -286,7 +286,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 get
                 {
                     CGMParameter param = owner.owner.owner["color precision"] as CGMParameter;
-                    return (UInt16)param.Value;
+                    return Convert.ToUInt16(param.Value);
                 }
             }
             public override void Parse(byte[] toParse)
@@ -320,7 +320,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                     size++;
                     if (pSize == 255)
                     {
-                        pSize = ((spec[1] & 0xff) << 8) | (spec[1] & 0xff);
+                        pSize = ((spec[offset] & 0xff) << 8) | (spec[offset + 1] & 0xff);
                         bPartitions = ((pSize >> 15) == 1) ? true : false;
                         offset += 2;
                         size += 2;
@@ -329,8 +329,8 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                     size += pSize;
                 } while (bPartitions);
 
-                // serialized string terminator is terminal >= {space}
-                for (int i = 1; i < size && i + startOffset < spec.Length; i++)
+                // serialized string terminator is terminal >= {space}; the scan starts after the length header
+                for (int i = (spec[startOffset] == 255) ? 3 : 1; i < size && i + startOffset < spec.Length; i++)
                 {
                     if (Char.IsControl((char)(spec[i + startOffset])))
                     {
@@ -355,7 +355,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                     offset++;
                     if (pSize == 255)
                     {
-                        pSize = ((toParse[1] & 0xff) << 8) | (toParse[1] & 0xff);
+                        pSize = ((toParse[offset] & 0xff) << 8) | (toParse[offset + 1] & 0xff);
                         bPartitions = ((pSize >> 15) == 1) ? true : false;
                         offset += 2;
                     }
@@ -602,7 +602,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 CGMParameter ptype = this[skey + " type"] as CGMParameter;
                 if (ptype != null)
                 {
-                    UInt16 lookup_type = (UInt16)ptype.Value;
+                    UInt16 lookup_type = Convert.ToUInt16(ptype.Value);
 
                     switch (lookup_type)
                     {
@@ -646,13 +646,14 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 CGMParameter prec = owner.owner[spec] as CGMParameter;
                 if (prec != null)
                 {
-                    UInt16 precision = (UInt16)prec.Value;
+                    UInt16 precision = Convert.ToUInt16(prec.Value);
                     if (precision != 0)
                     {
                         switch (precision)
                         {
                             case 8: parm = new CGMTypedParameter<byte>(cfg, this); break;
                             case 16: parm = new CGMTypedParameter<UInt16>(cfg, this); break;
+                            case 24:
                             case 32: parm = new CGMTypedParameter<UInt32>(cfg, this); break;
                             default: break;
                         }
@@ -668,7 +669,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                 CGMParameter prec = owner.owner[spec] as CGMParameter;
                 if (prec != null)
                 {
-                    UInt16 precision = (UInt16)prec.Value;
+                    UInt16 precision = Convert.ToUInt16(prec.Value);
                     switch (precision)
                     {
                         case 9:// flt
@@ -1010,9 +1011,9 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                     while (bPartitions)
                     {
 
-                        int pSize = ((toParse[offset] & 0xff) << 8) | ((toParse[offset + 1] & 0xff));
+                        int pSize = ((toParse[offset + info.headerOffset] & 0xff) << 8) | ((toParse[offset + info.headerOffset + 1] & 0xff));
                         bPartitions = ((pSize >> 15) == 1) ? true : false;
-                        offset += 2 + (pSize & 127);
+                        offset += 2 + (pSize & 0x7fff);
                     }
 
                 }
@@ -1093,7 +1094,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                                         var ctab = owner["color table"] as CGMClass;
                                         if (ctab != null)
                                         {
-                                            pColor = ctab[(int)gcColor] as CGMParameter;
+                                            pColor = ctab[(int)gcColor + 1] as CGMParameter;
                                             GetValue<UInt32>(pColor, ref gcColor);
                                         }
                                     }
@@ -1247,7 +1248,6 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                                     arc.SweepDirection = SweepDirection.Clockwise;
                                     start.Point = new Point(Cx, Cy);
                                     (p.Data as PathGeometry).Figures[0].Segments.Add(arc);
-                                    (p.Data as PathGeometry).Figures[0].IsClosed = true;
                                     if ((int)ctyp != 0)
                                     {
                                         (p.Data as PathGeometry).Figures[0].IsClosed = true;
@@ -1322,15 +1322,15 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                                 {
                                     GetValue<UInt32>(pFColor, ref fColor);
                                     GetValue<UInt32>(pEColor, ref eColor);
-                                    pFColor = ctab[(int)fColor] as CGMParameter;
-                                    pEColor = ctab[(int)eColor] as CGMParameter;
+                                    pFColor = ctab[(int)fColor + 1] as CGMParameter;
+                                    pEColor = ctab[(int)eColor + 1] as CGMParameter;
                                     GetValue<UInt32>(pFColor, ref fColor);
                                     GetValue<UInt32>(pEColor, ref eColor);
 
                                     if (pAColor != null)
                                     {
                                         GetValue<UInt32>(pAColor, ref aColor);
-                                        pAColor = ctab[(int)aColor] as CGMParameter;
+                                        pAColor = ctab[(int)aColor + 1] as CGMParameter;
                                         GetValue<UInt32>(pAColor, ref aColor);
                                     }
                                 }
@@ -1347,7 +1347,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                                 GetValue<CGMHatchStyles>(pHatch, ref hIndex);
                                 shape.Fill = CGMHatchStyleExtension.GetColoredHatch(hIndex, GetColor(fColor));
                             }
-                            if (edgeTrans == 1 || fStyle == CGMFillStyles.CGM_FILL_EMPTY || pEColor != null)
+                            if (edgeTrans == 1 || fStyle == CGMFillStyles.CGM_FILL_EMPTY || root == "line")
                             {
                                 shape.Stroke = new SolidColorBrush(GetColor(eColor));
                                 if (pAColor != null)
@@ -1444,7 +1444,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             int longSize = 0;
             if (cgm.Length >= 4)
             {
-                longSize = ((cgm[2] & 0xff) << 8) | (cgm[3] & 0xff & 0x7fff);
+                longSize = (((cgm[2] & 0xff) << 8) | (cgm[3] & 0xff)) & 0x7fff;
             }
             info.id = (CGMElementID)(header >> 12);
             info.cls = (header >> 5) & 127;
@@ -1452,7 +1452,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
             info.headerOffset = (shortSize == 31) ? 4 : 2;
             if (cgm.Length >= 4)
             {
-                info.bPartitions = ((((cgm[2] & 0xff) << 8) | ((cgm[3] & 0xff) >> 15)) == 1);
+                info.bPartitions = (shortSize == 31) && (((((cgm[2] & 0xff) << 8) | (cgm[3] & 0xff)) >> 15) == 1);
             }
             else
             {

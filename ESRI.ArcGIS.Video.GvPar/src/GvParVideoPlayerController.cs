@@ -227,15 +227,15 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
         {
             // When the master controller keeps its own buffer file, that file is copied. Otherwise
             // the player is asked for its buffer, and a null buffer means the stream is not UDP.
-            // In both branches a missing source file is skipped silently. FileInfo.CopyTo without
-            // overwrite throws if outputFilePath already exists.
+            // In both branches a missing source file is skipped silently, and an existing
+            // outputFilePath is overwritten.
             if (videoItem.VideoMasterController.IsLiveStreamReplayBufferEnabled)
             {
                 string replayBufferFilePath = videoItem.VideoMasterController.BufferPlayerFilePath;
                 FileInfo replayBufferFi = new FileInfo(replayBufferFilePath);
                 if (replayBufferFi.Exists)
                 {
-                    replayBufferFi.CopyTo(outputFilePath);
+                    replayBufferFi.CopyTo(outputFilePath, true);
                 }
             }
             else
@@ -254,7 +254,7 @@ namespace ESRI.ArcGIS.Video.GvPar.Controller
                     FileInfo replayBufferFi = new FileInfo(replayBuffer);
                     if (replayBufferFi.Exists)
                     {
-                        replayBufferFi.CopyTo(outputFilePath);
+                        replayBufferFi.CopyTo(outputFilePath, true);
                     }
                 }
             }

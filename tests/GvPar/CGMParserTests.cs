@@ -29,6 +29,19 @@ namespace ESRI.ArcGIS.Video.Tests
 
         static byte[] Cgm(params byte[][] elements) { return elements.SelectMany(e => e).ToArray(); }
 
+        /// <summary>A long-form element: the length follows the header in a word of its own, whose top bit says another partition follows.</summary>
+        static byte[] Long(int cls, int id, int[] partition, int[] next = null)
+        {
+            int header = (cls << 12) | (id << 5) | 31;
+            var all = new[] { header >> 8, header & 0xff }.Concat(W((next == null ? 0 : 0x8000) | partition.Length)).Concat(partition);
+            if (next != null)
+                all = all.Concat(W(next.Length)).Concat(next);
+            var bytes = all.Select(b => (byte)b).ToList();
+            if (bytes.Count % 2 == 1)
+                bytes.Add(0);
+            return bytes.ToArray();
+        }
+
         static string Colour(object brush) { return ((SolidColorBrush)brush).Color.ToString(); }
 
         [WpfFact]
@@ -57,6 +70,7 @@ namespace ESRI.ArcGIS.Video.Tests
             Wpf.Run(() =>
             {
                 var circle = (Ellipse)Assert.Single(new CGMParser().Parse(Cgm(
+                    El(5, 30, W(1)),
                     El(5, 22, W(1)),
                     El(5, 23, 0, 0, 255),
                     El(5, 29, 0, 255, 0),
@@ -68,6 +82,89 @@ namespace ESRI.ArcGIS.Video.Tests
                 Assert.Equal("#FF00FF00", Colour(circle.Stroke));
                 Assert.Equal(4, circle.StrokeThickness);
             });
+        }
+
+        [WpfFact]
+        public void WithEdgeVisibilityOffAClosedShapeHasNoEdge()
+        {
+            Wpf.Run(() =>
+            {
+                var circle = (Ellipse)Assert.Single(new CGMParser().Parse(Cgm(
+                    El(5, 22, W(1)),
+                    El(5, 29, 0, 255, 0),
+                    El(4, 12, W(100, 100, 25)))));
+                Assert.Equal(Brushes.Transparent, circle.Stroke);
+            });
+        }
+
+        [WpfFact]
+        public void AnOpenArcStaysOpenAndTakesTheLineColourWhileAClosedArcTakesTheEdgeColour()
+        {
+            Wpf.Run(() =>
+            {
+                var open = (Path)Assert.Single(new CGMParser().Parse(Cgm(
+                    El(5, 4, 255, 0, 0), El(5, 29, 0, 255, 0), El(4, 15, W(50, 50, 60, 50, 50, 60, 10)))));
+                Assert.False(((PathGeometry)open.Data).Figures[0].IsClosed);
+                Assert.Equal("#FFFF0000", Colour(open.Stroke));
+
+                var chord = (Path)Assert.Single(new CGMParser().Parse(Cgm(
+                    El(5, 4, 255, 0, 0), El(5, 29, 0, 255, 0), El(4, 16, W(50, 50, 60, 50, 50, 60, 10, 1)))));
+                Assert.True(((PathGeometry)chord.Data).Figures[0].IsClosed);
+                Assert.Equal("#FF00FF00", Colour(chord.Stroke));
+            });
+        }
+
+        [WpfFact]
+        public void AnIndexedColourIsLookedUpInTheColourTableAfterItsStartIndex()
+        {
+            Wpf.Run(() =>
+            {
+                var circle = (Ellipse)Assert.Single(new CGMParser().Parse(Cgm(
+                    El(2, 2, W(0)),
+                    El(5, 34, W(0).Concat(new[] { 255, 0, 0, 0, 0, 0, 255, 0 }).ToArray()),
+                    El(5, 22, W(1)),
+                    El(5, 23, 0, 0, 1),
+                    El(4, 12, W(100, 100, 25)))));
+                Assert.Equal("#FF0000FF", Colour(circle.Fill));
+            });
+        }
+
+        [WpfFact]
+        public void TheIntegerPrecisionSizesTheColourPrecisionThatFollows()
+        {
+            Wpf.Run(() =>
+            {
+                var bytePrecision = (Polyline)Assert.Single(new CGMParser().Parse(Cgm(
+                    El(1, 4, W(8)), El(1, 7, 8), El(5, 4, 255, 0, 0), El(4, 1, W(1, 2, 3, 4)))));
+                Assert.Equal("#FFFF0000", Colour(bytePrecision.Stroke));
+
+                var threeBytePrecision = (Polyline)Assert.Single(new CGMParser().Parse(Cgm(
+                    El(1, 4, W(24)), El(1, 7, 0, 0, 16), El(5, 4, 0, 255, 255, 0, 0, 0), El(4, 1, W(1, 2, 3, 4)))));
+                Assert.Equal("#FF00FF00", Colour(threeBytePrecision.Stroke));
+            });
+        }
+
+        [WpfFact]
+        public void AStringOfMoreThan254CharactersTakesItsLengthFromTheTwoBytesAfterTheMarker()
+        {
+            Wpf.Run(() =>
+            {
+                string longText = new string('a', 300);
+                var shapes = new CGMParser().Parse(Cgm(
+                    El(1, 13, Str("Arial")),
+                    Long(4, 4, W(5, 6, 1).Concat(new[] { 255 }).Concat(W(300)).Concat(longText.Select(c => (int)c)).ToArray()),
+                    El(4, 12, W(100, 100, 25))));
+                Assert.Equal(2, shapes.Length);
+                Assert.Equal(longText, ((TextBlock)shapes[0]).Text);
+                Assert.IsType<Ellipse>(shapes[1]);
+            });
+        }
+
+        [WpfFact]
+        public void APartitionedElementEndsAfterItsLastPartition()
+        {
+            Wpf.Run(() => Assert.IsType<Ellipse>(new CGMParser().Parse(Cgm(
+                Long(4, 1, W(1, 2, 3, 4), W(5, 6, 7)), El(4, 12, W(100, 100, 25)))).Last()));
         }
 
         [WpfFact]

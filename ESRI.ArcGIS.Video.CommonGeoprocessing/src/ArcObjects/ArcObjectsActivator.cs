@@ -421,12 +421,6 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.ArcObjects
                 var progId = arcObjectsSingletonGuids[i, 0];
                 var typePrefix = progId;
 
-                // The assembly key is the ProgID text before its last dot. For example,
-                // "esriDataSourcesGDB.AccessWorkspaceFactory" gives "esriDataSourcesGDB". It is
-                // taken from the untouched ProgID, before the prefix is rewritten below. The
-                // result must equal a key built from a loaded module's ScopeName, or the row is
-                // skipped.
-                var assemblyName = System.IO.Path.GetFileNameWithoutExtension(typePrefix) ?? String.Empty;
                 if (!typePrefix.StartsWith("esriSystem"))
                 {
                     // Every library except esriSystem loses its "esri" prefix.
@@ -439,6 +433,11 @@ namespace ESRI.ArcGIS.Video.CommonGeoprocessing.ArcObjects
                 // "ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactory" and
                 // "ESRI.ArcGIS.esriSystem.EnvironmentManager".
                 typePrefix = "ESRI.ArcGIS." + typePrefix;
+                // The assembly key is the managed name before its last dot. For example,
+                // "ESRI.ArcGIS.DataSourcesGDB.AccessWorkspaceFactory" gives
+                // "ESRI.ArcGIS.DataSourcesGDB". The result must equal a key built from a loaded
+                // module's ScopeName, or the row is skipped.
+                var assemblyName = System.IO.Path.GetFileNameWithoutExtension(typePrefix) ?? String.Empty;
 
                 System.Reflection.Assembly assembly;
                 // Rows whose assembly is not already loaded are silently skipped. Types from those

@@ -70,10 +70,9 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
             try
             {
                 var controller = videoItem.VideoMasterController;
-                controller.VideoPlayerController.Pause();
-
                 var rate = controller.VideoPlayerController.Rate;
                 var videoState = controller.VideoState;
+                controller.VideoPlayerController.Pause();
 
                 // The filter is cleared so the new bookmark is in the view and the scroll below
                 // can reach it.

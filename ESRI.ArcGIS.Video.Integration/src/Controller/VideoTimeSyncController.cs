@@ -147,14 +147,13 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
                     // The timestamp is copied at queue time, so metadata that arrives before the
                     // dispatcher runs does not change this update.
                     DispatcherOperation dispatcherOp = Application.Current.Dispatcher.BeginInvoke(action, new DateTime(metadataInfoDateTime.Value.Ticks));
+                    dispatcherOp.Completed += dispatcherOp_Completed;
 
                     // Below added to prevent the timer thread from getting locked while processing the method invocation.
                     if (dispatcherOp.Status == DispatcherOperationStatus.Completed || dispatcherOp.Status == DispatcherOperationStatus.Aborted)
                     {
                         isSetTimeExtentBusy = false;
                     }
-
-                    dispatcherOp.Completed += dispatcherOp_Completed;
                 }
             }
             catch (Exception ex)

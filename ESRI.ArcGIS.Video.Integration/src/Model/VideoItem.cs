@@ -47,7 +47,7 @@ namespace ESRI.ArcGIS.Video.Integration.Model
           // is made, so assigning the same instance still raises a change.
           var oldValue = videoInfo;
           videoInfo = value;
-          base.OnPropertyChanged("VideoInfo", oldValue, value);          
+          base.OnPropertyChanged("VideoItemInfo", oldValue, value);          
         }
     }
 

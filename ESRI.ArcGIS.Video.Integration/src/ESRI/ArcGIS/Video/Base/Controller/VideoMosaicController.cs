@@ -962,6 +962,11 @@ namespace ESRI.ArcGIS.Video.Base.Controller
             {
                 UnwireMetadataProducerEvents();
 
+                if (_refreshMosaicTimer != null)
+                {
+                    _refreshMosaicTimer.Dispose();
+                }
+
                 if (_mosaicControllerVideoItem != null && _mosaicControllerVideoItem.VideoMasterController != null && _mosaicControllerVideoItem.VideoMasterController.MetadataProducer != null)
                 {
                     // Each removal detaches one subscription. The handler can be attached both at
