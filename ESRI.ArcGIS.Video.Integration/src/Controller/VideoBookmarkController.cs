@@ -62,8 +62,8 @@ namespace ESRI.ArcGIS.Video.Integration.Controller
         #region ESRI.ArcGIS.Video.Base.Controller.IVideoBookmarkController Members
 
         /// <summary>
-        /// Playback is paused so the elapsed time read is the frame on screen. The rate is read
-        /// first so that playback can resume at the same speed.
+        /// Playback is paused so the elapsed time read is the frame on screen. The rate and state
+        /// are read first so that a playing video resumes at the same speed.
         /// </summary>
         public void AddBookmark()
         {
